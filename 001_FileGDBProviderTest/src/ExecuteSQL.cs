@@ -1,0 +1,85 @@
+namespace FileGDBProviderTest
+{
+  using System;
+
+  using DordeZa.Data;
+  using DordeZa.Data.FileGDBClient;
+  using DordeZa.Data.GeoDataTypes;
+
+
+  class ExecuteSQL
+  {
+    /// <summary>
+    /// Walks every column of every row, choosing the typed getter from the schema table's DataType.
+    /// </summary>
+    public static bool TestSQL()
+    {
+      FileGDBConnection fileGDBConnection = new FileGDBConnection();
+      fileGDBConnection.ConnectionString = @"database=C:\FileGDBProvider\data\ExecuteSQL.gdb";
+      fileGDBConnection.Open();
+
+      string query = "SELECT * FROM Cities WHERE TERM = 'City'";
+      FileGDBCommand fileGDBCommand = new FileGDBCommand(query, fileGDBConnection);
+      // Runs the select once purely for its affected count, then again as a reader.
+      int recordsAffected = fileGDBCommand.ExecuteNonQuery();
+      FileGDBDataReader fileGDBDataReader = fileGDBCommand.ExecuteReader() as FileGDBDataReader;
+      ITableInfo tableInfo = fileGDBDataReader as ITableInfo;
+      // Row count is read through ITableInfo before iteration starts.
+      long rowCount = tableInfo.RowCount;
+      System.Data.DataTable schemaTable = fileGDBDataReader.GetSchemaTable();
+
+      while (fileGDBDataReader.Read())
+      {
+        foreach (System.Data.DataRow schemaRow in schemaTable.Rows)
+        {
+          // Types with no branch here, such as doubles or dates, are silently skipped.
+          Type dataType = schemaRow["DataType"] as Type;
+          String columnName = schemaRow["ColumnName"] as String;
+          int fieldIndex = fileGDBDataReader.GetOrdinal(columnName);
+
+          object o; // The actual object read from row.
+          if (dataType == typeof(System.Int16))
+            o = fileGDBDataReader.GetInt16(fieldIndex);
+          else if (dataType == typeof(System.Int32))
+            o = fileGDBDataReader.GetInt32(fieldIndex);
+          else if (dataType == typeof(GeoDataString))
+            o = fileGDBDataReader.GetString(fieldIndex);
+          else if (dataType == typeof(System.Guid))
+            o = fileGDBDataReader.GetGuid(fieldIndex);
+
+          else if (dataType.GetInterface("IGeometry") == typeof(IGeometry))
+          {
+            IGeometry geom = fileGDBDataReader.GetValue(fieldIndex) as IGeometry;
+            // A null geometry value makes geom null and this switch throws.
+            switch (geom.GeometryType)
+            {
+              case GeometryType.Point:
+                Point point = (Point)geom;
+                break;
+
+              case GeometryType.MultiPoint:
+                MultiPoint multiPoint = geom as MultiPoint;
+                break;
+
+              case GeometryType.Polyline:
+                Polyline polyline = geom as Polyline;
+                break;
+
+              case GeometryType.Polygon:
+                Polygon polygon = geom as Polygon;
+                break;
+
+              case GeometryType.MultiPatch:
+                MultiPatch multiPatchType = geom as MultiPatch;
+                break;
+            }
+
+          }
+        }
+      }
+      fileGDBDataReader.Close();
+      fileGDBConnection.Close();
+      return true;
+    }
+  }
+}

@@ -1,0 +1,694 @@
+using System;
+using System.Collections;
+using System.Data;
+using System.Text;
+
+using DordeZa.Data.GeoDataTypes;
+using DordeZa.Data.GeoDataClient;
+using DordeZa.Data;
+
+namespace DordeZa.Data
+{
+    /// <summary>
+    /// GeoDataFeatureClass is the class that supports editing featureclasses in a dataset.
+    /// It contains the geometry, and attributes of each feature and supports searching and calculations using vector geometry.
+    /// All features contained by a GeoDataFeatureClass must have the same geometry type and SpatialReference.
+    /// Like a GeoDataTable, it is unconnected to the service, so changes must be comitted using the Communicator's Update method.
+    /// It will act as a featureclass should, except that shapefiles may not be physically removed from the featureclass, but instead marked for deletion
+    /// </summary>
+    [Serializable]
+    [System.Xml.Serialization.XmlType("GeoDataFeatureClass")]
+	public partial class GeoDataFeatureClass : DataTable
+	{
+        internal Proxies.SpatialReference m_spatialReference;
+        private Envelope m_extent;                           // Minimum bound of all shapes in featureclass
+        private double m_gridSize;                            // Indexing grid size
+        
+        /// <summary>
+        /// Copies only the column layout of pDT through InitClass. Rows are not copied.
+        /// </summary>
+        internal GeoDataFeatureClass(DataTable pDT, Proxies.SpatialReference sr, double gridSize)
+            : base(pDT.TableName)
+        {
+            // If setup fails, the partly built table is disposed before the exception is rethrown.
+            try
+            {
+                m_spatialReference = sr;
+                m_gridSize = gridSize;
+                // Unlike the name-based public constructor, this one does not first set m_extent
+                // to Envelope.Empty.
+                m_extent.SpatialRef = this.m_spatialReference;
+
+                this.InitClass(pDT);
+            }
+            catch (Exception)
+            {
+                Dispose();
+                throw;
+            }
+        }
+
+        internal GeoDataFeatureClass(String pName)
+            : base(pName)
+        {
+            ;
+        }
+
+        internal GeoDataFeatureClass()
+        {
+            ;
+        }
+
+        /// <summary>
+        /// Constructs and returns a GeoDataFeatureClass
+        /// </summary>
+        /// <param name="pName">The FeatureClass name.</param>
+        /// <param name="sr">The Spatial Reference of the FeatureClass.</param>
+        /// <param name="gridSize">The grid size to use for indexing features</param>
+        public GeoDataFeatureClass(String pName, Proxies.SpatialReference sr, double gridSize)
+            :base(pName)
+        {
+            try
+            {
+                m_spatialReference = sr;
+                m_gridSize = gridSize;
+                m_extent = Envelope.Empty;
+                m_extent.SpatialRef = this.m_spatialReference;
+            }
+            catch (Exception)
+            {
+                Dispose();
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// Constructs and returns a GeoDataFeatureClass
+        /// </summary>
+        /// <param name="sr">Spatial reference of the FeatureClass.</param>
+        /// <param name="gridSize">The grid size to use for indexing features</param>
+        public GeoDataFeatureClass(Proxies.SpatialReference sr, double gridSize)
+        {
+            try
+            {
+                m_spatialReference = sr;
+                m_gridSize = gridSize;
+                m_extent.SpatialRef = this.m_spatialReference;
+            }
+            catch (Exception)
+            {
+                Dispose();
+                throw;
+            }
+        }
+
+        /// <value> Get the index of the shape field</value>
+        public int ShapeFieldIndex
+        {
+            get
+            {
+                // The shape column is the first column whose type implements IGeometry. If there
+                // is none, the result is -1.
+                foreach (DataColumn dc in this.Columns)
+                {
+                    Type t = dc.DataType;
+
+                    Type[] tt = t.GetInterfaces();
+
+                    for (int j = 0; j < tt.Length; j++)
+                    {
+                        if (tt[j] == typeof(IGeometry))
+                        {
+                            return dc.Ordinal;
+                        }
+                    }
+                }
+                return -1;
+            }
+        }
+
+        /// <value>Gets the name of the shape field</value>
+        public string ShapeFieldName
+        {
+            get 
+            {
+                // Uses the same rule as ShapeFieldIndex, so both always name the same column.
+                foreach (DataColumn dc in this.Columns)
+                {
+                    Type t = dc.DataType;
+
+                    Type[] tt= t.GetInterfaces();
+
+                    for (int j = 0; j < tt.Length; j++)
+                    {
+                        if (tt[j] == typeof(IGeometry))
+                        {
+                            return dc.ColumnName;
+                        }
+                    }
+                }
+
+                return null;
+            } 
+        }
+
+        /// <value>
+        /// Gets the index of Object Id field. Returns -1 if not found.  All GeoData featureclasses should
+        /// have an id field
+        /// </value>
+        public int OIDFieldIndex
+        {
+            get
+            {
+                foreach (DataColumn dc in this.Columns)
+                {
+                    // The OID column is the first AutoIncrement column. InitClass also makes such
+                    // a column the primary key.
+                    if (dc.AutoIncrement)
+                    {
+                        return dc.Ordinal;
+                    }
+                }
+                return -1;
+            }
+        }
+
+        /// <value>Gets the name of the Object Id field. Null is returned if no Id field exists.</value>
+        public string OIDFieldName
+        {
+            get
+            {
+                int i;
+                DataColumn pDC=null;
+                int count =  this.Columns.Count;
+
+                for (i = 0; i < count; i++)
+                {
+                    pDC = Columns[i];
+                    if (pDC.AutoIncrement)
+                    {
+                        return pDC.ColumnName;
+                    }
+                }
+                return null;
+            }
+        }
+
+        /// <value>Gets the GeometryType contained by the shape column.</value>
+        public GeometryType ShapeType
+        {
+            get
+            {
+                int i;
+                Type pType=null;
+                DataColumn pDC=null;
+                int count= this.Columns.Count;
+
+                pType = null;
+                for (i = 0; i < count; i++)
+                {
+                    pDC = Columns[i];
+
+                    // Only exact type matches count, and the first geometry-typed column decides
+                    // the result.
+                    pType = pDC.DataType;
+
+                    if (pType == typeof(Point))
+                    {
+                        return GeometryType.GeometryTypePoint;
+                    }
+                    else if (pType == typeof(MultiPoint))
+                    {
+                        return GeometryType.GeometryTypeMultiPoint;
+                    }
+                    else if (pType == typeof(Envelope))
+                    {
+                        return GeometryType.GeometryTypeEnvelope;
+                    }
+                    else if (pType == typeof(Polyline))
+                    {
+                        return GeometryType.GeometryTypePolyline;
+                    }
+                    else if (pType == typeof(Polygon))
+                    {
+                        return GeometryType.GeometryTypePolygon;
+                    }
+                }
+                return GeometryType.GeometryTypeNull;
+            }
+        }
+
+        /// <value>Gets the extent of the geometry in the GeoDataFeatureClass</value>
+        public Envelope Extent
+        {
+            get
+            {
+                // The spatial reference is applied again on each read so the extent always reports
+                // the class's reference.
+                m_extent.SpatialRef = this.m_spatialReference;
+
+                return m_extent;
+            }
+        }
+
+        /// <value>Gets the spatial reference of the class</value>
+        public Proxies.SpatialReference SpatialRef
+        {
+            get
+            {
+                return m_spatialReference;
+            }
+        }
+
+        /// <value>Gets the grid size used in indexing.</value>
+        public double GridSize
+        {
+            get
+            {
+                return m_gridSize;
+            }
+        }
+
+        /// <value>Gets a GeoDataFeatureCollection of features in the FeatureClass</value>
+        public GeoDataFeatureCollection Features
+        {
+            get
+            {
+                // A new collection wrapper is created on every access.
+                return new GeoDataFeatureCollection(this);
+            }
+        }
+
+        /// <summary>
+        /// Constructs a new GeoDataFeature for the table, using column information
+        /// and any normal DataColumn extended properties
+        /// </summary>
+        /// <returns>A new GeoDataFeature object</returns>
+        public GeoDataFeature NewFeature()
+        {
+            // NewRow goes through NewRowFromBuilder, so the cast yields a GeoDataFeature.
+            return NewRow() as GeoDataFeature;
+        }
+
+        /// <summary>
+        /// Drops the spatial index for the featureclass from the GeoDataSet
+        /// </summary>
+        public void DropSpatialIndex()
+        {
+            String tableName=null;
+            String spTableName=null;
+            DataSet pDS = null;
+            DataTableCollection pDSTables = null;
+            pDS = null;
+            pDSTables = null;
+
+            tableName = TableName;
+            // The index table's name is derived from this table's name, so renaming the table
+            // changes which index table is found.
+            spTableName = GeoDataSet.GetSpatialIndexName(tableName);
+
+            pDS = DataSet;
+            pDSTables = pDS.Tables;
+
+            if (!pDSTables.Contains(spTableName)) return;
+
+            pDSTables.Remove(spTableName);
+            // AcceptChanges commits every pending change in the whole DataSet, not only the
+            // removal of the index table.
+            pDS.AcceptChanges();
+        }
+
+		/// <summary>
+		/// Gets features contained by the FeatureClass according to parameter filters
+		/// </summary>
+		/// <param name="pFilterExpression">DataSQL expression</param>
+        /// <param name="pSpatialFilter">SpatialFilter for a spatial query</param>
+		/// <param name="sort">Sort expression</param>
+        /// <param name="recordStates">An enum describing record state</param>
+		/// <returns>Array of GeoDataFeatures</returns>
+        public GeoDataFeature[]  SelectFeatures(String pFilterExpression, DordeZa.Data.GeoDataClient.GeoDataSpatialParameter pSpatialFilter, String sort, DataViewRowState recordStates)
+        {
+            GeoDataFeature[] results=null;
+            DataRow[] rows =null;
+
+            if (pSpatialFilter == null)
+            {
+                rows = Select(pFilterExpression,sort, recordStates);
+                results = ToFeatureArray(rows);
+            }
+            else
+            {
+                results = null;
+            }
+            return results;
+        }
+
+        /// <summary>
+        /// Gets features for the FeatureClass according to parameter filters
+        /// </summary>
+        /// <param name="pFilterExpression">DataSQL expression</param>
+        /// <param name="pSpatialFilter">SpatialFilter for a spatial query</param>
+        /// <param name="sort">Sort expression</param>
+        /// <returns>Array of GeoDataFeatures</returns>
+        public GeoDataFeature[] SelectFeatures(string pFilterExpression,DordeZa.Data.GeoDataClient.GeoDataSpatialParameter pSpatialFilter, string sort)
+        {
+            GeoDataFeature[] results=null;
+            DataRow[] rows=null;
+
+            if (pSpatialFilter == null)
+            {
+                rows = Select(pFilterExpression, sort);
+                results = ToFeatureArray(rows);
+            }
+            else
+            {
+                results = null;
+            }
+
+            return results;
+        }
+
+        /// <summary>
+        /// Gets features for the FeatureClass according to parameter filters
+        /// </summary>
+        /// <param name="pFilterExpression">DataSQL expression</param>
+        /// <param name="pSpatialFilter">SpatialFilter for a spatial query</param>
+        /// <returns>Array of GeoDataFeatures</returns>
+        public GeoDataFeature[] SelectFeatures(String pFilterExpression, DordeZa.Data.GeoDataClient.GeoDataSpatialParameter pSpatialFilter)
+        {
+            GeoDataFeature[] results=null;
+            DataRow[] pFilteredRows = null;
+
+            if (pSpatialFilter == null)
+            {
+                pFilteredRows = Select(pFilterExpression);
+                results = ToFeatureArray(pFilteredRows);
+            }
+            else if ((pFilterExpression != null) && (pFilterExpression.Length > 0))
+            {
+                pFilteredRows = Select(pFilterExpression);
+                results = GetFilteredRows(pFilteredRows, pSpatialFilter);
+            }
+            else
+            {
+                // When there is no expression, the candidates come from the spatial index instead
+                // of a full table scan.
+                results = GetFilteredRowsFromIndex(pSpatialFilter);
+            }
+
+            return results;
+        }
+
+        /// <summary>
+        /// Gets all Features in the featureclass
+        /// </summary>
+        /// <returns>Array of GeoDataFeatures</returns>
+        public GeoDataFeature[] SelectFeatures()
+        {
+            DataRow[] rows = null;
+            rows = Select();
+            GeoDataFeature[] features = ToFeatureArray(rows);
+            return features;
+        }
+
+        #region Protected methods
+
+        protected override DataRow NewRowFromBuilder(DataRowBuilder pDataBuilder)
+        {
+            string nameStr=null;
+            string oidFieldName = null;
+            nameStr = null;
+            DataRow tempNewRow;
+            int shapeFieldIndex;
+
+            // Column positions are looked up for each new row, so a schema change is picked up by
+            // the next row created.
+            int oidFieldIndex = OIDFieldIndex;
+
+            oidFieldName = OIDFieldName;
+
+            shapeFieldIndex = ShapeFieldIndex;
+            nameStr = ShapeFieldName;
+
+            tempNewRow = new GeoDataFeature(pDataBuilder, oidFieldIndex, oidFieldName, shapeFieldIndex, nameStr);
+
+            return (tempNewRow);
+        }
+
+        #endregion
+
+        #region Private and Internal methods
+        
+        private void UpdateSpatialIndex(DataTable pDataTable, int fid, double xMin, double yMin, double xMax, double yMax)
+        {
+            DataRow pDR = null;
+            StringBuilder pSB=null;
+            DataRow[] DR=null;
+
+            pDR = null;
+            DR = null;
+
+            // Looks up an existing index row for this feature so that an update overwrites it
+            // instead of adding a duplicate.
+            pSB = new StringBuilder(TableDefs.c_Spatial_Index_Fn_FeatureID);
+            pSB.Append(" = ");
+            pSB.Append(fid.ToString());
+            DR = pDataTable.Select(pSB.ToString());
+
+            pDR = null;
+            if (DR.Length == 0)
+            {
+                pDR = pDataTable.NewRow();
+            }
+            else
+            {
+                pDR = DR[0];
+            }
+
+            pDR[TableDefs.c_Spatial_Index_Fn_FeatureID] = fid;
+            // Grid coordinates are the offset from the Module1 origin divided by the grid size.
+            // Example: xMin 25, origin 5, gridSize 10 gives (25 - 5) / 10 = 2. The result is not
+            // rounded here.
+            pDR[TableDefs.c_Spatial_Index_Fn_MinGX] = (xMin - Module1.cq) / m_gridSize;
+            pDR[TableDefs.c_Spatial_Index_Fn_MinGY] = (yMin - Module1.cp) / m_gridSize;
+            pDR[TableDefs.c_Spatial_Index_Fn_MaxGX] = (xMax - Module1.cq) / m_gridSize;
+            pDR[TableDefs.c_Spatial_Index_Fn_MaxGY] = (yMax - Module1.cp) / m_gridSize;
+
+            // A newly created row stays detached until it is added. An existing row is already in
+            // the table and is updated in place.
+            if (pDR.RowState == DataRowState.Detached)
+            {
+                pDataTable.Rows.Add(pDR);
+            }
+        }
+
+        private GeoDataFeature[] GetFilteredRows(DataRow[] rows, DordeZa.Data.GeoDataClient.GeoDataSpatialParameter pSpatialFilter)
+        {
+            int i;
+            int count = rows.Length;
+            int foundCount;
+            GeoDataFeature[] results=null;
+            BitArray baFilters=null;
+            object pObj=null;
+            GeoDataFeature pGF = null;
+
+            baFilters = null;
+            results = null;
+            ISpatialOperator pSpatialOp = null;
+
+            SpatialRelType relType;
+            pObj = null;
+
+            // Value holds the filter geometry. When it is null, no spatial test is applied and
+            // every row passes.
+            pObj = pSpatialFilter.Value;
+
+            if (pObj == null)
+            {
+                results = ToFeatureArray(rows);
+                return (results);
+            }
+
+            relType = pSpatialFilter.SpatialRelType;
+            // The as-cast gives null if the value does not implement ISpatialOperator.
+            pSpatialOp = pObj as ISpatialOperator;
+
+            // Two passes: the first marks and counts matches, and the second fills an array of
+            // exactly that size in the original row order.
+            baFilters = new BitArray(count, false);
+
+            foundCount = 0;
+
+            for (i = 0; i < count; i++)
+            {
+                if (PassesFilter(rows[i], pSpatialOp, relType))
+                {
+                    baFilters.Set(i, true);
+                    foundCount++;
+                }
+            }
+
+            results = new GeoDataFeature[foundCount];
+
+            int resultIndex = 0;
+            for (i = 0; i < count; i++)
+            {
+                if (!baFilters[i]) continue;
+
+                pGF = rows[i] as GeoDataFeature;
+                results[resultIndex++] = pGF;
+            }
+            return results;
+        }
+        private GeoDataFeature[] ToFeatureArray(DataRowCollection pRows)
+        {
+            int i;
+            GeoDataFeature[] features =null;
+            int count;
+            GeoDataFeature pFeature = null;
+
+            count = pRows.Count;
+
+            features = new GeoDataFeature[count];
+
+            for (i = 0; i < count; i++)
+            {
+                pFeature = pRows[i] as GeoDataFeature;
+                features[i] = pFeature;
+            }
+
+            return features;
+        }
+
+        private GeoDataFeature[] ToFeatureArray(DataRow[] rows)
+        {
+            int i;
+            GeoDataFeature[] features = null;
+            int count;
+            GeoDataFeature pFeature =null;
+            count = rows.Length;
+
+            features = new GeoDataFeature[count];
+
+            for (i = 0; i < count; i++)
+            {
+                pFeature = rows[i] as GeoDataFeature;
+                features[i] = pFeature;
+            }
+
+            return features;
+        }
+
+        private bool PassesFilter(DataRow pRow, ISpatialOperator pFilterGeometry,
+            SpatialRelType relType)
+        {
+            bool shouldIncludeRow;
+            IGeometry pGeometry2=null;
+            GeoDataFeature pGDF=null;
+            pGDF = pRow as GeoDataFeature;
+            // Every row must be a GeoDataFeature, which NewRowFromBuilder ensures for rows created
+            // by this table.
+            pGeometry2 = pGDF.Shape;
+
+            // The filter geometry is the operand. For example, Within asks whether the filter
+            // geometry lies within the row's shape. Any relation not listed here, such as
+            // intersects, excludes the row.
+            switch (relType)
+            {
+                case SpatialRelType.SpatialRelTouches:
+                    shouldIncludeRow = pFilterGeometry.Touches(pGeometry2);
+                    break;
+                case SpatialRelType.SpatialRelOverlaps:
+                    shouldIncludeRow = pFilterGeometry.Overlaps(pGeometry2);
+                    break;
+                case SpatialRelType.SpatialRelCrosses:
+                    shouldIncludeRow = pFilterGeometry.Crosses(pGeometry2);
+                    break;
+                case SpatialRelType.SpatialRelWithin:
+                    shouldIncludeRow = pFilterGeometry.Within(pGeometry2);
+                    break;
+                case SpatialRelType.SpatialRelContains:
+                    shouldIncludeRow = pFilterGeometry.Contains(pGeometry2);
+                    break;
+                default:
+                    shouldIncludeRow = false;
+                    break;
+            }
+            return shouldIncludeRow;
+        }
+
+        // This function is important because it represents how this class will
+        // distinguish between different column types
+        private void InitClass(DataTable pDT)
+        {
+            DataColumn pDC, pNewDC=null;
+            int i;
+            int j;
+            DataColumn[] pDCArray;
+            System.Data.PropertyCollection pProperties;
+            Type pType;
+            Type[] pTypes;
+            System.Data.DataColumnCollection pSrcDataTableColumns = null;
+            System.Data.DataColumnCollection pDestDataTableColumns = null;
+            int colCount;
+
+            pDC=null;
+            pNewDC = null;
+            pType = null;
+            pTypes = null;
+            pProperties = null;
+            pDCArray = null;
+
+            pSrcDataTableColumns =pDT.Columns;
+            pDestDataTableColumns = this.Columns;
+            colCount = pSrcDataTableColumns.Count;
+            for (i = 0; i < colCount; i++)
+            {
+                pDC = pSrcDataTableColumns[i];
+                pNewDC = null;
+
+                pType = pDC.DataType;
+
+                pTypes = pType.GetInterfaces();
+
+                for (j = 0; j < pTypes.Length; j++)
+                {
+                    // A geometry column becomes a GeoDataColumn that carries the spatial reference
+                    // and grid size in its ExtendedProperties.
+                    if (pTypes[j] == typeof(IGeometry))
+                    {
+                        pNewDC = new GeoDataColumn();
+                        pProperties = pNewDC.ExtendedProperties;
+                        pProperties["SpatialReference"] = this.m_spatialReference;
+                        pProperties["GridSize"] = this.m_gridSize;
+                        // Element mapping writes the shape as a child element in XML, not as an
+                        // attribute.
+                        pNewDC.ColumnMapping = MappingType.Element;
+                    }
+                }
+
+                if (pNewDC == null) pNewDC = new DataColumn();
+
+                pNewDC.ColumnName = pDC.ColumnName;
+                pNewDC.MaxLength = pDC.MaxLength;
+                pNewDC.AllowDBNull = pDC.AllowDBNull;
+                pNewDC.AutoIncrement = pDC.AutoIncrement;
+                pNewDC.DataType = pDC.DataType;
+                pNewDC.ReadOnly = pDC.ReadOnly;
+                pNewDC.Unique = pDC.Unique;
+
+                Columns.Add(pNewDC);
+
+                // Each AutoIncrement column replaces the primary key, so if there are several, the
+                // last one wins.
+                if (pDC.AutoIncrement)
+                {
+                    pDCArray = new DataColumn[1];
+                    pDCArray[0] = pNewDC;
+                    PrimaryKey = pDCArray;
+                }
+            }
+        }
+        #endregion
+    }
+}

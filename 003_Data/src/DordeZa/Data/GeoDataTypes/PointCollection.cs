@@ -1,0 +1,203 @@
+using System;
+using System.Collections.Generic;
+using System.Collections;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Xml.Serialization;
+using System.Runtime.InteropServices;
+ 
+
+namespace DordeZa.Data.GeoDataTypes
+{
+    [Serializable]
+    // Point Collection is an object designed to hold many points.
+    [XmlRootAttribute("PointCollection")]
+    public class PointCollection : IDisposable
+    {
+        /// <summary>
+        /// point objects
+        /// </summary>
+        private List<Point> m_points;
+
+        /// <summary>
+        /// Constructor for the PointCollection class
+        /// </summary>
+        public PointCollection()
+        {		
+            // Creating the list here keeps m_points non-null for every member, including when a
+            // deserializer fills Points through its getter.
+            m_points = new System.Collections.Generic.List<Point>();
+        }
+
+        /// <summary>
+        /// Release of resources on disposal
+        /// </summary>
+        private void ReleaseResources()
+        {
+        }
+
+        #region Operators
+        /// <summary>
+        /// Equals operator for the outside world
+        /// </summary>
+        /// <param name="object">Object to test for equivalency</param>
+        /// <returns>if equivalent</returns>
+        public override bool Equals(Object @object)
+        {
+            PointCollection pts = null;
+            pts = @object as PointCollection;
+
+            if (pts == null)
+                return false;
+
+            // List<T> does not override Equals, so two collections are equal only when they share
+            // the same list instance; equal contents in separate lists compare false.
+            return m_points.Equals(pts.m_points);
+        }
+        #endregion
+
+        /// <summary>
+        /// Add POint
+        /// </summary>
+        /// <param name="pt">Point to add</param>
+        public void AddPoint(Point pt)
+        {
+            // Duplicates are kept and appended at the end.
+            m_points.Add(pt);
+        }
+
+        /// <summary>
+        /// Clear contents
+        /// </summary>
+        public void Clear()
+        {
+            m_points.Clear();
+        }
+
+        /// <summary>
+        /// Check if Contains item
+        /// </summary>
+        /// <param name="pt">Item to Check</param>
+        /// <returns>true if item</returns>
+        public bool Contains(Point pt)
+        {
+            bool ret = m_points.Contains(pt);
+
+            return ret;
+        }
+
+        /// <summary>
+        /// Get enumerator
+        /// </summary>
+        /// <returns>Enumerator for class</returns>
+        public IEnumerator GetEnumerator()
+        {
+            // Adding or removing points during enumeration makes the next MoveNext throw
+            // InvalidOperationException.
+            IEnumerator ret = m_points.GetEnumerator();
+
+            return ret;
+        }
+
+        /// <summary>
+        /// Get the index of a point
+        /// </summary>
+        /// <param name="pt">point to check</param>
+        /// <returns>index location of point</returns>
+        public int IndexOf(Point pt)
+        {
+            // Matches by Point equality and returns the first match, or -1 when absent.
+            int ret = m_points.IndexOf(pt);
+
+            return ret;
+        }
+
+        /// <summary>
+        /// Remove a point
+        /// </summary>
+        /// <param name="pt">point to remove</param>
+        public void Remove(Point pt)
+        {
+            // Removes only the first equal point; does nothing if none matches.
+            m_points.Remove(pt);
+        }
+
+        #region Properties
+        #region Members
+        /// <summary>
+        /// Count of current points
+        /// </summary>
+        public int Count
+        {
+            get 
+            {
+                int ret = m_points.Count;
+
+                return ret;
+            }
+        }
+
+        /// <summary>
+        /// Points
+        /// </summary>
+        public List<Point> Points
+        {
+            get
+            {
+                // This hands out the internal list itself, so changes made through it change this
+                // collection.
+                List<Point> points = m_points;
+
+                return points;
+            }
+        }
+        #endregion
+
+        #region Operators
+
+        /// <summary>
+        /// Index operator
+        /// </summary>
+        /// <param name="index">Index</param>
+        /// <returns>Element in class at that index</returns>
+        public Point this[int index]
+        {
+            get
+            {
+                // Index must be in 0..Count-1, else ArgumentOutOfRangeException.
+                Point point = m_points[index];
+
+                return point;
+            }
+            set 
+            { 
+                m_points[index] = value; 
+            }
+        }
+        #endregion
+        #endregion
+
+
+        #region Disposal
+
+        // Tidy up resources
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        {
+            // When false, other managed objects must not be touched.
+            if (disposing)
+            {
+                ReleaseResources();
+            }
+        }
+
+        /// <summary>
+        /// Dispose interface for class
+        /// </summary>
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+        #endregion
+    }
+}
