@@ -100,8 +100,8 @@ namespace FileGDBProviderTest
       Envelope envelope = new Envelope(X, Y1, X1 - X, Y1 - Y);
       GeoDataSpatialParameter geoDataSpatialParameter = new GeoDataSpatialParameter();
       geoDataSpatialParameter.SourceColumn = "Shape";
-      geoDataSpatialParameter.SpatialRelType = SpatialRelType.Contains;
-      geoDataSpatialParameter.GeoDataType = GeoDataType.EnvelopeType;
+      geoDataSpatialParameter.SpatialRelType = SpatialRelType.SpatialRelContains;
+      geoDataSpatialParameter.GeoDataType = GeoDataType.Geometry;
       geoDataSpatialParameter.Value = envelope;
 
       selectCommand.CommandText = "Select * from Cities";

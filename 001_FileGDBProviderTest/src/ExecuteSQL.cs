@@ -53,23 +53,23 @@ namespace FileGDBProviderTest
             // A null geometry value makes geom null and this switch throws.
             switch (geom.GeometryType)
             {
-              case GeometryType.Point:
+              case GeometryType.GeometryTypePoint:
                 Point point = (Point)geom;
                 break;
 
-              case GeometryType.MultiPoint:
+              case GeometryType.GeometryTypeMultiPoint:
                 MultiPoint multiPoint = geom as MultiPoint;
                 break;
 
-              case GeometryType.Polyline:
+              case GeometryType.GeometryTypePolyline:
                 Polyline polyline = geom as Polyline;
                 break;
 
-              case GeometryType.Polygon:
+              case GeometryType.GeometryTypePolygon:
                 Polygon polygon = geom as Polygon;
                 break;
 
-              case GeometryType.MultiPatch:
+              case GeometryType.GeometryTypeMultiPatch:
                 MultiPatch multiPatchType = geom as MultiPatch;
                 break;
             }

@@ -92,11 +92,11 @@ namespace FileGDBProviderTest
       slc.XMax = -64;
       slc.YMax = 48;
       GeoDataSpatialParameter spatialParam = new GeoDataSpatialParameter();
-      spatialParam.GeoDataType = GeoDataType.EnvelopeType;
+      spatialParam.GeoDataType = GeoDataType.Geometry;
       spatialParam.SourceColumn = "Shape";
       // The spatial filter travels as a command parameter, not in the SQL text, and keeps rows
       // whose Shape intersects the box.
-      spatialParam.SpatialRelType = SpatialRelType.Intersect;
+      spatialParam.SpatialRelType = SpatialRelType.SpatialRelIntersects;
       spatialParam.Value = slc;
 
       string selectCmd = "Select Name from Cities;";

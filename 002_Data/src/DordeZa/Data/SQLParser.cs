@@ -193,7 +193,8 @@ namespace DordeZa.Data
                 statement = m_deleteList[index] as SQLStatement;
             }
             string str;
-            // Only update statements set a where clause; for the other types this returns null.
+            // Only select and update statements set a where clause; for the other types this returns
+            // null.
             if (statement.m_pWhereClause != null)
             {
                 str = new string(statement.m_pWhereClause.ToCharArray());
@@ -235,6 +236,64 @@ namespace DordeZa.Data
             }
         } 
          
+        /// <summary>
+        /// Splits the text at each ';' and files every statement by its first keyword, in any case.
+        /// A statement of any other kind throws.
+        /// </summary>
+        public void Parse()
+        {
+            foreach (string text in m_pCmdText.Split(';'))
+            {
+                string statement = text.Trim();
+                if (statement.Length == 0)
+                {
+                    continue;
+                }
+                string keyword = statement.Split(' ', '\t', '\r', '\n')[0].ToUpperInvariant();
+                if (keyword == "SELECT")
+                {
+                    ParseSelect(statement);
+                }
+                else if (keyword == "INSERT")
+                {
+                    ParseInsert(statement + ";");
+                }
+                else if (keyword == "UPDATE")
+                {
+                    ParseUpdate(statement + ";");
+                }
+                else if (keyword == "DELETE")
+                {
+                    ParseDelete(statement + ";");
+                }
+                else
+                {
+                    throw new InvalidOperationException("Unsupported SQL statement: " + statement);
+                }
+            }
+        }
+
+        /////////////////////////////////////////////////////////////////////////////////////
+        // GetSelectStatement
+        // format: [tag_select] columns [tag_from] table [[tag_where] clause], keywords in any case
+        void ParseSelect(string pSelectCmd)
+        {
+            System.Text.RegularExpressions.Match match = System.Text.RegularExpressions.Regex.Match(pSelectCmd,
+                @"^SELECT\s+(?<columns>.+?)\s+FROM\s+(?<table>[^\s;]+)(\s+WHERE\s+(?<where>.+))?$",
+                System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Singleline);
+            if (!match.Success)
+            {
+                throw new InvalidOperationException("Invalid SELECT statement: " + pSelectCmd);
+            }
+            SQLStatement pSQL = new SQLStatement();
+            pSQL.m_pColumns = match.Groups["columns"].Value.Trim();
+            pSQL.m_pTables = match.Groups["table"].Value;
+            pSQL.m_pWhereClause = match.Groups["where"].Success ? match.Groups["where"].Value.Trim() : null;
+            pSQL.m_pParameters = "";
+            pSQL.m_type = StatementType.Select;
+            m_selectList.Add(pSQL);
+        }
+
         /////////////////////////////////////////////////////////////////////////////////////
         // GetInsertStatement
         // format: [Tag_Insert] ... ([Tag_Fields] ...) VALUES ... ([TAG_Values] ...)

@@ -435,9 +435,166 @@ namespace DordeZa.Data
             return (tempNewRow);
         }
 
+        /// <summary>
+        /// Keeps the spatial index current: an added or changed row, or one whose changes are
+        /// rejected, gets its box written again through UpdateSpatialIndex.
+        /// </summary>
+        protected override void OnRowChanged(DataRowChangeEventArgs e)
+        {
+            base.OnRowChanged(e);
+            IndexFeature(e.Row);
+        }
+
+        /// <summary>
+        /// Removes the row's entry from the spatial index while the row can still be read.
+        /// </summary>
+        protected override void OnRowDeleting(DataRowChangeEventArgs e)
+        {
+            base.OnRowDeleting(e);
+            DataTable pIndexTable = SpatialIndexTable;
+            GeoDataFeature pGDF = e.Row as GeoDataFeature;
+
+            if (pIndexTable == null || pGDF == null || OIDFieldIndex < 0 || pGDF.IsNull(OIDFieldIndex)) return;
+
+            DataRow[] DR = pIndexTable.Select(TableDefs.c_Spatial_Index_Fn_FeatureID + " = " + pGDF.ObjectID.ToString());
+            for (int i = 0; i < DR.Length; i++)
+            {
+                DR[i].Delete();
+            }
+        }
+
         #endregion
 
         #region Private and Internal methods
+
+        /// <summary>
+        /// The "&lt;name&gt;_SHAPE_Index" table of this class in its DataSet, or null.
+        /// </summary>
+        private DataTable SpatialIndexTable
+        {
+            get
+            {
+                string spTableName = GeoDataSet.GetSpatialIndexName(TableName);
+                if (DataSet == null || !DataSet.Tables.Contains(spTableName)) return null;
+                return DataSet.Tables[spTableName];
+            }
+        }
+
+        /// <summary>
+        /// Adds the spatial index table beside this class in its DataSet and fills it from the
+        /// current rows; from then on OnRowChanged keeps it current. Each index row holds the
+        /// feature's ObjectID and its bounding box in grid units (see UpdateSpatialIndex). Does
+        /// nothing when the DataSet already has a table of that name.
+        /// </summary>
+        internal void CreateSpatialIndex()
+        {
+            int i;
+            DataTable pIndexTable = null;
+            DataColumn pDC = null;
+            SpatialIndexField pField = null;
+            string[] names = { TableDefs.c_Spatial_Index_Fn_FeatureID, TableDefs.c_Spatial_Index_Fn_MinGX,
+                TableDefs.c_Spatial_Index_Fn_MinGY, TableDefs.c_Spatial_Index_Fn_MaxGX, TableDefs.c_Spatial_Index_Fn_MaxGY };
+            string spTableName = GeoDataSet.GetSpatialIndexName(TableName);
+
+            if (DataSet.Tables.Contains(spTableName)) return;
+
+            pIndexTable = new DataTable(spTableName);
+            for (i = 0; i < names.Length; i++)
+            {
+                // The first field is the feature ID, the key of the table; the four grid bounds
+                // are doubles.
+                pField = new SpatialIndexField();
+                pField.pName = names[i];
+                pField.pType = (i == 0) ? typeof(int) : typeof(double);
+                pField.AllowDBNull = (i != 0);
+                pField.IsUnique = (i == 0);
+
+                pDC = new DataColumn(pField.pName, pField.pType);
+                pDC.AllowDBNull = pField.AllowDBNull;
+                pDC.AutoIncrement = pField.AutoInc;
+                pDC.ReadOnly = pField.ReadOnly;
+                pDC.Unique = pField.IsUnique;
+                pIndexTable.Columns.Add(pDC);
+            }
+            pIndexTable.PrimaryKey = new DataColumn[] { pIndexTable.Columns[0] };
+            DataSet.Tables.Add(pIndexTable);
+
+            for (i = 0; i < Rows.Count; i++)
+            {
+                IndexFeature(Rows[i]);
+            }
+        }
+
+        /// <summary>
+        /// Writes the row's bounding box to the spatial index, if there is one. Rows without an
+        /// ObjectID column or shape, and deleted or detached rows, are left out, and so are rows
+        /// that come while the DataSet's constraints are off: ReadXml and Merge then bring the
+        /// index table's own rows along.
+        /// </summary>
+        private unsafe void IndexFeature(DataRow pRow)
+        {
+            double xMin = double.NaN, yMin = double.NaN, xMax = double.NaN, yMax = double.NaN;
+            DataTable pIndexTable = SpatialIndexTable;
+            GeoDataFeature pGDF = pRow as GeoDataFeature;
+
+            if (pIndexTable == null || pGDF == null || OIDFieldIndex < 0 || ShapeFieldIndex < 0) return;
+            if (!DataSet.EnforceConstraints) return;
+            if (pGDF.RowState == DataRowState.Deleted || pGDF.RowState == DataRowState.Detached) return;
+            if (pGDF.IsNull(ShapeFieldIndex) || pGDF.IsNull(OIDFieldIndex)) return;
+
+            pGDF.Shape.GetExtent(&xMin, &yMin, &xMax, &yMax);
+            UpdateSpatialIndex(pIndexTable, pGDF.ObjectID, xMin, yMin, xMax, yMax);
+        }
+
+        /// <summary>
+        /// Candidates are the rows whose box in the spatial index meets the filter geometry's box;
+        /// only they get the exact test of GetFilteredRows. Without an index table, an ObjectID
+        /// column or a filter geometry every row is a candidate.
+        /// </summary>
+        private unsafe GeoDataFeature[] GetFilteredRowsFromIndex(DordeZa.Data.GeoDataClient.GeoDataSpatialParameter pSpatialFilter)
+        {
+            int i;
+            double xMin = double.NaN, yMin = double.NaN, xMax = double.NaN, yMax = double.NaN;
+            DataTable pIndexTable = SpatialIndexTable;
+            IGeometry pFilterGeometry = pSpatialFilter.Value as IGeometry;
+            System.Collections.Generic.HashSet<int> fids = null;
+            System.Collections.Generic.List<DataRow> pCandidates = null;
+            DataRow[] rows = Select();
+
+            if (pIndexTable == null || pFilterGeometry == null || OIDFieldIndex < 0)
+            {
+                return GetFilteredRows(rows, pSpatialFilter);
+            }
+
+            // The filter's box in the grid units of the index.
+            pFilterGeometry.GetExtent(&xMin, &yMin, &xMax, &yMax);
+            xMin = (xMin - Module1.cq) / m_gridSize;
+            yMin = (yMin - Module1.cp) / m_gridSize;
+            xMax = (xMax - Module1.cq) / m_gridSize;
+            yMax = (yMax - Module1.cp) / m_gridSize;
+
+            fids = new System.Collections.Generic.HashSet<int>();
+            foreach (DataRow pDR in pIndexTable.Select())
+            {
+                if ((double)pDR[TableDefs.c_Spatial_Index_Fn_MinGX] > xMax || (double)pDR[TableDefs.c_Spatial_Index_Fn_MaxGX] < xMin ||
+                    (double)pDR[TableDefs.c_Spatial_Index_Fn_MinGY] > yMax || (double)pDR[TableDefs.c_Spatial_Index_Fn_MaxGY] < yMin)
+                {
+                    continue;
+                }
+                fids.Add((int)pDR[TableDefs.c_Spatial_Index_Fn_FeatureID]);
+            }
+
+            // Rows keep their table order.
+            pCandidates = new System.Collections.Generic.List<DataRow>();
+            for (i = 0; i < rows.Length; i++)
+            {
+                if (fids.Contains((rows[i] as GeoDataFeature).ObjectID))
+                {
+                    pCandidates.Add(rows[i]);
+                }
+            }
+            return GetFilteredRows(pCandidates.ToArray(), pSpatialFilter);
+        }
         
         private void UpdateSpatialIndex(DataTable pDataTable, int fid, double xMin, double yMin, double xMax, double yMax)
         {
@@ -592,9 +749,12 @@ namespace DordeZa.Data
 
             // The filter geometry is the operand. For example, Within asks whether the filter
             // geometry lies within the row's shape. Any relation not listed here, such as
-            // intersects, excludes the row.
+            // disjoint, excludes the row.
             switch (relType)
             {
+                case SpatialRelType.SpatialRelIntersects:
+                    shouldIncludeRow = pFilterGeometry.Intersects(pGeometry2);
+                    break;
                 case SpatialRelType.SpatialRelTouches:
                     shouldIncludeRow = pFilterGeometry.Touches(pGeometry2);
                     break;

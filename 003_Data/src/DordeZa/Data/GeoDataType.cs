@@ -8,6 +8,9 @@ namespace DordeZa.Data
     /// </summary>
     public enum GeoDataType
     {
+        Char = 14,
+        Boolean = 13,
+        Byte = 12,
         GlobalID = 11,
         GUID = 10,
         Raster = 9,

@@ -8,7 +8,7 @@ using System.ComponentModel;
 using System.Data;
 using System.Runtime.InteropServices;
 using DordeZa.Data.GeoDataClient;
-using GeoDataType = DordeZa.Data.GeoDataClient.GeoDataType;
+using GeoDataType = DordeZa.Data.GeoDataType;
 using DordeZa.Data.GeoDataTypes;
 
 namespace DordeZa.Data.FileGDBClient
@@ -249,11 +249,47 @@ public sealed class FileGDBException : System.SystemException
         }
     }
         
+    /// <summary>
+    /// Builds the exception from an error code and its text; Errors holds the one FileGDBError.
+    /// </summary>
+    internal FileGDBException(int hr, string desc)
+    {
+        FileGDBError error = new FileGDBError();
+        error.Init(hr, desc);
+        this.m_errors = new FileGDBErrorCollection();
+        this.m_errors.m_pArray.Add(error);
+        this.m_errorCode = hr;
+        this.m_pMessage = desc;
+        this.HResult = hr;
+    }
+
     // private members
     private FileGDBErrorCollection m_errors;
     private int m_errorCode;
     private string m_pMessage;
 } // FileGDBException
+
+/// <summary>
+/// Event data for FileGDBDataAdapter.RowUpdating.
+/// </summary>
+public sealed class FileGDBRowUpdatingEventArgs : RowUpdatingEventArgs
+{
+    public FileGDBRowUpdatingEventArgs(DataRow row, IDbCommand command, StatementType statementType, DataTableMapping tableMapping)
+        : base(row, command, statementType, tableMapping) {}
+}
+
+/// <summary>
+/// Event data for FileGDBDataAdapter.RowUpdated.
+/// </summary>
+public sealed class FileGDBRowUpdatedEventArgs : RowUpdatedEventArgs
+{
+    public FileGDBRowUpdatedEventArgs(DataRow row, IDbCommand command, StatementType statementType, DataTableMapping tableMapping)
+        : base(row, command, statementType, tableMapping) {}
+}
+
+public delegate void FileGDBRowUpdatingEventHandler(object sender, FileGDBRowUpdatingEventArgs e);
+
+public delegate void FileGDBRowUpdatedEventHandler(object sender, FileGDBRowUpdatedEventArgs e);
 
 /// <summary>
 /// Represents a FileGDB informational message.
@@ -458,7 +494,7 @@ public sealed class FileGDBCommandBuilder : System.Data.Common.DbCommandBuilder
 	    deleteSB.Append(this.m_pOIDColumnName);
 	    deleteSB.Append("=");
 	    deleteSB.Append("@OIDParameter ");
-	    deleteSB.Append("From ");
+	    deleteSB.Append("FROM ");
 	    deleteSB.Append(this.m_pSourceTableName);
 	    deleteSB.Append(";");	// terminate the delete command
 
@@ -979,35 +1015,35 @@ public sealed class FileGDBCommandBuilder : System.Data.Common.DbCommandBuilder
        // interface check.
        if (pType == typeof (GeoDataString))
        {
-           result = GeoDataType.NotNullChar;
+           result = GeoDataType.String;
 	   }
 	   else if (pType == typeof (Single))
 	   {
-	       result = GeoDataType.NotNullFloat;
+	       result = GeoDataType.Float;
 	   }
 	   else if (pType == typeof (Double))
 	   {
-	       result = GeoDataType.NotNullDouble;
+	       result = GeoDataType.Double;
 	   }
 	   else if (pType == typeof (DateTime))
 	   {
-	       result = GeoDataType.NotNullDate;
+	       result = GeoDataType.Date;
 	   }
 	   else if (pType == typeof (Int16))
 	   {
-	       result = GeoDataType.NotNullShort;
+	       result = GeoDataType.Int16;
 	   }
 	   else if (pType == typeof (Int32))
          {
-	       result = GeoDataType.NotNullLong;
+	       result = GeoDataType.Int32;
 	   }
 	   else if (pType == typeof (GeoDataBinary))
 	   {
-	       result = GeoDataType.NotNullBinArray;
+	       result = GeoDataType.Blob;
 	   }
 	   else if (pType == typeof (GeoDataGuid))
 	   {
-	       result = GeoDataType.NotNullGUID;
+	       result = GeoDataType.GUID;
 	   }
 	   else
 	   {
@@ -1018,7 +1054,7 @@ public sealed class FileGDBCommandBuilder : System.Data.Common.DbCommandBuilder
 		   {
 			   if (interfaces[i] == typeof (IGeometry))
 			   {
-				   return GeoDataType.NotNullShape;
+				   return GeoDataType.Geometry;
 			   }
 		   }
 		   result = null;

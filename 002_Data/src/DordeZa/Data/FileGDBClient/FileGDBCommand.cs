@@ -324,7 +324,8 @@ namespace DordeZa.Data.FileGDBClient
 
 		/// <summary>
 		/// Builds the query filter by appending each non-spatial parameter to the where text with "
-		/// AND ", so ("A &gt; 1", [Name = "x"]) gives "A &gt; 1 AND Name = 'x'". Parameters that
+		/// AND ", so ("A &gt; 1", [Name = "x"]) gives "A &gt; 1 AND Name = 'x'", and ("", [Name =
+		/// "x"]) gives "Name = 'x'". Parameters that
 		/// produce no text are skipped. The return value is always 0.
 		/// </summary>
 		internal static int GetFilterFromParameters(string pColumns,string pWhere,DbParameterCollection pParameters,ref Filter filter)
@@ -364,7 +365,8 @@ namespace DordeZa.Data.FileGDBClient
 					cmdStr = FileGDBCommand.GetCommandString(pGPVar);
 					if(cmdStr != null)
 					{
-						sb.Append(" AND ");
+						if(sb.Length > 0)
+							sb.Append(" AND ");
 						sb.Append(cmdStr);
 					}
 				}
@@ -419,7 +421,7 @@ namespace DordeZa.Data.FileGDBClient
 					break;
 
 				case GeoDataType.Char:
-				case GeoDataType.DateTime:
+				case GeoDataType.Date:
 				case GeoDataType.String:
 					sb.Append(pColumn);
 					sb.Append(" = ");

@@ -219,6 +219,94 @@ namespace DordeZa.Data.FileGDBClient
         }
 
         /// <summary>
+        /// Opens the geodatabase named by the Database key; a missing one raises FileGDBException
+        /// with the API's error code.
+        /// </summary>
+        public sealed override unsafe void Open()
+        {
+            if (m_state == ConnectionState.Open)
+            {
+                return;
+            }
+            FileGDBAPI.Geodatabase* pWorkspace;
+            Module1.Check(FileGDBAPI.GeodatabaseManagement.OpenGeodatabase(m_pDatabase, out pWorkspace));
+            m_pWorkspace = pWorkspace;
+            m_pDataSource = m_pDatabase;
+            m_state = ConnectionState.Open;
+        }
+
+        /// <summary>
+        /// Creates a geodatabase at the path and returns an open connection to it.
+        /// </summary>
+        public static unsafe FileGDBConnection CreateGeodatabase(string path)
+        {
+            FileGDBAPI.Geodatabase* pWorkspace;
+            Module1.Check(FileGDBAPI.GeodatabaseManagement.CreateGeodatabase(path, out pWorkspace));
+            FileGDBConnection connection = new FileGDBConnection("Database=" + path);
+            connection.m_pWorkspace = pWorkspace;
+            connection.m_pDataSource = path;
+            connection.m_state = ConnectionState.Open;
+            return connection;
+        }
+
+        public static void DeleteGeodatabase(string path)
+        {
+            Module1.Check(FileGDBAPI.GeodatabaseManagement.DeleteGeodatabase(path));
+        }
+
+        /// <summary>
+        /// Creates a table or feature class from its XML definition; parentPath is "" for the root
+        /// or the path of a feature dataset such as "\Transit".
+        /// </summary>
+        public unsafe void CreateTable(string tableDefinition, string parentPath)
+        {
+            FileGDBAPI.Table* pTable;
+            Module1.Check(m_pWorkspace->CreateTable(tableDefinition, parentPath, out pTable));
+            Module1.ReleaseTable(m_pWorkspace, pTable);
+        }
+
+        public unsafe void CreateFeatureDataset(string featureDatasetDefinition)
+        {
+            Module1.Check(m_pWorkspace->CreateFeatureDataset(featureDatasetDefinition));
+        }
+
+        public unsafe Proxies.DEDataset GetDatasetDefinition(string path, string datasetType)
+        {
+            string definition;
+            Module1.Check(m_pWorkspace->GetDatasetDefinition(path, datasetType, out definition));
+            return (Proxies.DEDataset)GdbInterop.FromXml(definition, m_types[datasetType], "DataElement");
+        }
+
+        public unsafe void CreateDomain(Proxies.Domain domain)
+        {
+            Module1.Check(m_pWorkspace->CreateDomain(GdbInterop.ToXml(domain, typeof(Proxies.Domain), "Domain")));
+        }
+
+        /// <summary>
+        /// Replaces the stored definition of the domain with the whole one given.
+        /// </summary>
+        public unsafe void AlterDomain(Proxies.Domain domain)
+        {
+            Module1.Check(m_pWorkspace->AlterDomain(GdbInterop.ToXml(domain, typeof(Proxies.Domain), "Domain")));
+        }
+
+        public unsafe void DeleteDomain(string domainName)
+        {
+            Module1.Check(m_pWorkspace->DeleteDomain(domainName));
+        }
+
+        /// <summary>
+        /// The stored domain as a CodedValueDomain or RangeDomain; a missing one raises
+        /// FileGDBException.
+        /// </summary>
+        public unsafe Proxies.Domain GetDomainDefinition(string domainName)
+        {
+            string definition;
+            Module1.Check(m_pWorkspace->GetDomainDefinition(domainName, out definition));
+            return (Proxies.Domain)GdbInterop.FromXml(definition, typeof(Proxies.Domain), "Domain");
+        }
+
+        /// <summary>
         /// used to communicate with remote services by wrapping an object reference.
         /// </summary>
         /// <param name="pType"></param>

@@ -24,7 +24,7 @@ namespace DordeZa.Data.FileGDBClient
             bool flag = false;
             try 
             {
-                m_pSelectCommand = new FileGDBCommand(strCommand,conn); 
+                SelectCommand = new FileGDBCommand(strCommand,conn); 
                 flag = true;
             }
             finally
@@ -41,7 +41,7 @@ namespace DordeZa.Data.FileGDBClient
             bool flag = false;
             try
             {
-                m_pSelectCommand = cmd;
+                SelectCommand = cmd;
                 flag = true;
             }
             finally
@@ -101,8 +101,21 @@ namespace DordeZa.Data.FileGDBClient
             }
             set
             {
+                // The base adapter gets the command too, so its Fill(DataSet) reaches it.
                 m_pSelectCommand = value;
+                base.SelectCommand = value as DbCommand;
             }
+        }
+
+        /// <summary>
+        /// Fill(DataSet) and Fill(DataSet, srcTable) come here: FillSchema builds the table (a
+        /// GeoDataFeatureClass in FeatureClasses for a feature class), then Fill(DataTable) loads it.
+        /// </summary>
+        protected override int Fill(DataSet dataSet, int startRecord, int maxRecords, string srcTable, IDbCommand command, CommandBehavior behavior)
+        {
+            FillSchema(dataSet, SchemaType.Mapped, command, srcTable, behavior);
+            DataTableMapping mapping = TableMappings.Contains(srcTable) ? TableMappings[srcTable] : null;
+            return Fill(dataSet.Tables[mapping != null ? mapping.DataSetTable : srcTable]);
         }
 
         
@@ -121,7 +134,7 @@ namespace DordeZa.Data.FileGDBClient
             FileGDBCommand cmd = (m_pSelectCommand as FileGDBCommand);
 			DbDataReader dr = cmd.ExecuteReader();
 			string tableName = dataTable.TableName;
-            IDbConnection conn = cmd.DbConnection;
+            IDbConnection conn = cmd.Connection;
 			bool bOpened = false;
 			// A connection opened here is closed again on the error paths, so the caller's open or
 			// closed state is kept.
@@ -134,9 +147,9 @@ namespace DordeZa.Data.FileGDBClient
 			ITableMappingCollection tmc = TableMappings;
 			MissingMappingAction mma = MissingMappingAction;
             System.Data.ITableMapping tm = null;
-			tm = tmc.GetByDataSetTable(tableName);
+			tm = FindByDataSetTable(tableName);
 			if(tm == null) {
-				tm = tmc.GetByDataSetTable(DefaultSourceTableName);
+				tm = FindByDataSetTable(DefaultSourceTableName);
 			}
 			if(tm == null) {
 				if(mma == MissingMappingAction.Ignore)
@@ -361,7 +374,7 @@ namespace DordeZa.Data.FileGDBClient
 			string pSrcTable=pDataTable.TableName;
 			string destTableName = new string(pSrcTable.ToCharArray());
 
-			IDbConnection conn = cmd.DbConnection;
+			IDbConnection conn = cmd.Connection;
 			if(conn.State == ConnectionState.Closed) {	// open if not open
 				conn.Open();
 				bOpened = true;
@@ -376,9 +389,9 @@ namespace DordeZa.Data.FileGDBClient
 			{
 				ITableMappingCollection pTMC = TableMappings;
 				if(pTMC != null) {
-					pTM = pTMC.GetByDataSetTable(pSrcTable);
+					pTM = FindByDataSetTable(pSrcTable);
 					if(pTM == null )
-						pTM = pTMC.GetByDataSetTable(DefaultSourceTableName);
+						pTM = FindByDataSetTable(DefaultSourceTableName);
 					if(pTM != null ) {
 						destTableName = pTM.SourceTable;	
 						pCC = pTM.ColumnMappings;
@@ -436,7 +449,7 @@ namespace DordeZa.Data.FileGDBClient
 			bool bIsOpen = true;
 
 			FileGDBCommand cmd = (m_pSelectCommand as FileGDBCommand);
-			IDbConnection conn = cmd.DbConnection;
+			IDbConnection conn = cmd.Connection;
 			bool bOpened = false;
 			if(conn.State == ConnectionState.Closed) {	// open if not open
 				conn.Open();
@@ -583,7 +596,7 @@ namespace DordeZa.Data.FileGDBClient
 						break;
 				}
 				RowUpdatingEventArgs e = CreateRowUpdatingEvent(dataRow, command, stmtType, tableMapping);
-				IColumnMappingCollection pCC=null;
+				DataColumnMappingCollection pCC=null;
 				if(tableMapping !=null) {
 					pCC = tableMapping.ColumnMappings;
 				}
@@ -663,12 +676,14 @@ namespace DordeZa.Data.FileGDBClient
 			int rowsAffected = 0;
 			DataRow dr;
 			DataRow[] drs;
-			// Rows are sent one at a time in collection order, and unchanged rows are skipped. A
-			// row that cannot be read by index is skipped without failing the whole table.
+			// Rows are sent one at a time in collection order, and unchanged rows are skipped. They
+			// are read from a copy, since a deleted row leaves the collection once it is accepted.
+			DataRow[] rows = new DataRow[total];
+			pDRC.CopyTo(rows, 0);
 			for(int i = 0; i < total; ++i) {
 				try {
 
-					dr = pDRC[i];
+					dr = rows[i];
 				}
 				catch(Exception) {
 					continue;
@@ -747,6 +762,15 @@ namespace DordeZa.Data.FileGDBClient
 				FileGDBAPI.Geodatabase* pGD = (FileGDBAPI.Geodatabase*)pConn.GetWorkspacePtr().ToPointer();
 				return pGD;
 			}
+		}
+
+		/// <summary>
+		/// The mapping for the data-set table, or null when there is none; the collection's own
+		/// GetByDataSetTable throws for a missing one.
+		/// </summary>
+		private ITableMapping FindByDataSetTable(string dataSetTable) {
+			int index = TableMappings.IndexOfDataSetTable(dataSetTable);
+			return index < 0 ? null : TableMappings[index];
 		}
 
 		private void NotSupported() {

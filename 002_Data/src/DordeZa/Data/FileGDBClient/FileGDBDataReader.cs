@@ -64,7 +64,7 @@ public virtual   unsafe string TableName
             throw new Exception();
         }
 
-        pTableDef =  Module1.GetTableDefinition (this.m_pTable);
+        pTableDef =  GdbInterop.GetDETable (this.m_pTable);
 
         string ret = pTableDef.Name  ;
 
@@ -87,7 +87,7 @@ public virtual   unsafe COM.DETable TableDefinition
             throw new Exception();
         }
 
-        COM.DETable pTableDef = Module1.GetTableDefinition (this.m_pTable);
+        COM.DETable pTableDef = GdbInterop.GetDETable (this.m_pTable);
 
         return pTableDef;
     }
@@ -971,7 +971,7 @@ private unsafe void SetupManagedRow ()
       {
           isOID = true;
       }
-      if (string.Compare(fieldName, m_gidFieldName, true) == 0)
+      if (string.Compare(fieldName, m_shapeFieldName, true) == 0)
       {
           isShapeField = true;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using Utils;
 using System.Data.Common;
 namespace DordeZa.Data.FileGDBClient
 {

@@ -38,6 +38,63 @@ namespace DordeZa.Data.GeoDataTypes
             Envelope.Empty = default(Envelope);
             Envelope.Empty.m_location = Point.Empty;
         }
+        /// <summary>Initializes a new instance of the Envelope structure from its upper-left corner and size.</summary>
+        /// <param name="x">The x-coordinate of the upper-left corner, the left edge.</param>
+        /// <param name="y">The y-coordinate of the upper-left corner, the top edge.</param>
+        /// <param name="width">The width, extending right from x.</param>
+        /// <param name="height">The height, extending down from y.</param>
+        public Envelope(double x, double y, double width, double height)
+            : this()
+        {
+            this.m_location = new Point(x, y);
+            this.m_width = width;
+            this.m_height = height;
+            this.m_size = new SizeF((float)width, (float)height);
+        }
+        /// <summary>Enlarges this Envelope so that it covers every point given.</summary>
+        /// <param name="pPoints">The points to cover. Empty points are skipped.</param>
+        /// <remarks>An empty Envelope starts at the first non-empty point, so covering points
+        /// (1, 2) and (4, 0) gives Left 1, Top 2, Width 3 and Height 2.</remarks>
+        public void Inflate(Point[] pPoints)
+        {
+            int i;
+            Point pt;
+            for (i = 0; i < pPoints.Length; i++)
+            {
+                pt = pPoints[i];
+                if (pt.IsEmpty)
+                {
+                    continue;
+                }
+                if (this.IsEmpty)
+                {
+                    this.m_location = new Point(pt.X, pt.Y);
+                    this.m_width = 0;
+                    this.m_height = 0;
+                    continue;
+                }
+                // Moving the left or top edge keeps the right or bottom edge where it was.
+                if (pt.X < this.Left)
+                {
+                    this.m_width += this.Left - pt.X;
+                    this.m_location.X = pt.X;
+                }
+                if (pt.X > this.Right)
+                {
+                    this.m_width = pt.X - this.Left;
+                }
+                if (pt.Y > this.Top)
+                {
+                    this.m_height += pt.Y - this.Top;
+                    this.m_location.Y = pt.Y;
+                }
+                if (pt.Y < this.Bottom)
+                {
+                    this.m_height = this.Top - pt.Y;
+                }
+            }
+            this.m_size = new SizeF((float)this.m_width, (float)this.m_height);
+        }
         /// <summary>Gets the y-coordinate of the lower-left corner of the Envelope structure.</summary>
         /// <returns>The y-coordinate of the lower-left corner of the Envelope structure.</returns>
         /// <filterpriority>1</filterpriority>

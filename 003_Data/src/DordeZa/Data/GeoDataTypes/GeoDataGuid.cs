@@ -23,6 +23,43 @@ namespace DordeZa.Data.GeoDataTypes
 
         //
         //Summary
+        //  Initializes a new instance of the GeoDataGuid structure from its text form.
+        //
+        //Parameters
+        //  s  The string to parse; null or malformed text throws as Guid(string) does.
+        //
+        public GeoDataGuid(string s)
+        {
+            m_guid = new Guid(s);
+        }
+
+        //
+        //Summary
+        //  Initializes a new instance of the GeoDataGuid structure from 16 bytes in the
+        //  ToByteArray layout.
+        //
+        //Parameters
+        //  value  The bytes; any other length throws ArgumentException.
+        //
+        public GeoDataGuid(byte[] value)
+        {
+            m_guid = new Guid(value);
+        }
+
+        //
+        //Summary
+        //  Initializes a new instance of the GeoDataGuid structure.
+        //
+        //Parameters
+        //  g  The Guid to wrap.
+        //
+        public GeoDataGuid(Guid g)
+        {
+            m_guid = g;
+        }
+
+        //
+        //Summary
         //  Provides the underlying GUID for instances of the GeoDataGuid structure.
         //
         //Return Value  Guid - The underlying GUID.

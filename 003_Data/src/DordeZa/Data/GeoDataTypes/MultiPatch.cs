@@ -254,7 +254,7 @@ namespace DordeZa.Data.GeoDataTypes
             Envelope pEnvelope;
 
             pPoints = this.Points;
-            pEnvelope = new Envelope();
+            pEnvelope = Envelope.Empty;
             pEnvelope.Inflate(pPoints);
 
             pEnvelope.GetExtent(pXMin, pYMin, pXMax, pYMax);
@@ -584,49 +584,49 @@ namespace DordeZa.Data.GeoDataTypes
 
         public bool Disjoint(IGeometry pGeometry)
         {
-            bool retVal = MultiPatchImp.DisjointPatch(this, pGeometry);
+            bool retVal = SpatialOperations.Disjoint(this, pGeometry);
             
             return retVal;
         }
 
         public bool Touches(IGeometry pGeometry)
         {
-            bool retVal = MultiPatchImp.TouchesPatch(this, pGeometry);
+            bool retVal = SpatialOperations.Touches(this, pGeometry);
             
             return retVal;
         }
 
         public bool Within(IGeometry pGeometry)
         {
-            bool retVal = MultiPatchImp.WithinPatch(this, pGeometry);
+            bool retVal = SpatialOperations.Within(this, pGeometry);
             
             return retVal;
         }
 
         public bool Contains(IGeometry pGeometry)
         {
-            bool retVal = MultiPatchImp.ContainsPatch(this, pGeometry);
+            bool retVal = SpatialOperations.Contains(this, pGeometry);
             
             return retVal;
         }
 
         public bool Crosses(IGeometry pGeometry)
         {
-            bool retVal = MultiPatchImp.CrossesPatch(this, pGeometry);
+            bool retVal = SpatialOperations.Crosses(this, pGeometry);
             
             return retVal;
         }
 
         public bool Overlaps(IGeometry pGeometry)
         {
-            bool retVal = MultiPatchImp.OverlapsPatch(this, pGeometry);
+            bool retVal = SpatialOperations.Overlaps(this, pGeometry);
             
             return retVal;
         }
 
         public bool Intersects(IGeometry pGeometry)
         {
-            bool retVal = MultiPatchImp.IntersectsPatch(this, pGeometry);
+            bool retVal = SpatialOperations.Intersects(this, pGeometry);
             
             return retVal;
         }

@@ -210,7 +210,7 @@ namespace DordeZa.Data.GeoDataTypes
             Point[] pPtArray = null;
             pPtArray = ToArray();
 
-            Envelope pEnvelope = new Envelope();
+            Envelope pEnvelope = Envelope.Empty;
             // The extent is the envelope inflated over every point in the collection.
             pEnvelope.Inflate(pPtArray);
 
@@ -345,7 +345,17 @@ namespace DordeZa.Data.GeoDataTypes
         /// </summary>
         public bool Contains(IGeometry pGeometry)
         {
-            return Module1.ix(this,pGeometry);
+            return SpatialOperations.Contains(this,pGeometry);
+        }
+
+        /// <summary>
+        /// Copies the Points of the MultiPoint to a new array, in collection order.
+        /// </summary>
+        public Point[] ToArray()
+        {
+            Point[] pPtArray = null;
+            pPtArray = (Point[])m_pPointCollection.ToArray(typeof(Point));
+            return pPtArray;
         }
 
         /// <summary>
@@ -589,9 +599,9 @@ namespace DordeZa.Data.GeoDataTypes
         /// <returns>True is MultiPoint is disjoined of passed IGeometry, False if MultiPoint is not disjoined.</returns>
         public bool Disjoint(IGeometry pGeometry)
         {
-            // Each relation test passes this MultiPoint to the Module1 helper as the first operand
+            // Each relation test passes this MultiPoint to SpatialOperations as the first operand
             // and the argument as the second.
-            return Module1.iu(this, pGeometry);
+            return SpatialOperations.Disjoint(this, pGeometry);
         }
 
         /// <summary>
@@ -601,7 +611,7 @@ namespace DordeZa.Data.GeoDataTypes
         /// <returns>True is MultiPoint touches passed IGeometry, False if MultiPoint does not touch.</returns>
         public bool Touches(IGeometry pGeometry)
         {
-            return Module1.iv(this, pGeometry);
+            return SpatialOperations.Touches(this, pGeometry);
         }
 
         /// <summary>
@@ -611,7 +621,7 @@ namespace DordeZa.Data.GeoDataTypes
         /// <returns>True is MultiPoint within passed IGeometry, False if MultiPoint is not within IGeometry.</returns>
         public bool Within(IGeometry pGeometry)
         {
-            return Module1.iw(this, pGeometry);
+            return SpatialOperations.Within(this, pGeometry);
         }
 
         /// <summary>
@@ -621,7 +631,7 @@ namespace DordeZa.Data.GeoDataTypes
         /// <returns>True is MultiPoint crosses passed IGeometry, False if MultiPoint does not cross IGeometry.</returns>
         public bool Crosses(IGeometry pGeometry)
         {
-            return Module1.iy(this, pGeometry);
+            return SpatialOperations.Crosses(this, pGeometry);
         }
 
         /// <summary>
@@ -631,7 +641,7 @@ namespace DordeZa.Data.GeoDataTypes
         /// <returns>True is MultiPoint overlaps passed IGeometry, False if MultiPoint does not overlaps IGeometry.</returns>
         public bool Overlaps(IGeometry pGeometry)
         {
-            return Module1.iz(this, pGeometry);
+            return SpatialOperations.Overlaps(this, pGeometry);
         }
 
         /// <summary>
@@ -641,7 +651,7 @@ namespace DordeZa.Data.GeoDataTypes
         /// <returns>True is MultiPoint intersects passed IGeometry, False if MultiPoint does not intersects IGeometry.</returns>
         public bool Intersects(IGeometry pGeometry)
         {
-            return Module1.ja(this, pGeometry);
+            return SpatialOperations.Intersects(this, pGeometry);
         }
 
         #endregion

@@ -557,44 +557,44 @@ namespace DordeZa.Data.GeoDataTypes
         [return: MarshalAs(UnmanagedType.U1)]
         public bool Disjoint(IGeometry pGeometry)
         {
-            // Every relation test goes to ModSpatialIndex with this polygon as the first operand.
-            Boolean _pDisjoint = ModSpatialIndex.Disjoint(this, pGeometry);
+            // Every relation test goes to SpatialOperations with this polygon as the first operand.
+            Boolean _pDisjoint = SpatialOperations.Disjoint(this, pGeometry);
             return _pDisjoint;
         }
         [return: MarshalAs(UnmanagedType.U1)]
         public bool Touches(IGeometry pGeometry)
         {
-            Boolean _pTouches = ModSpatialIndex.Touches(this, pGeometry);
+            Boolean _pTouches = SpatialOperations.Touches(this, pGeometry);
             return _pTouches;
         }
         [return: MarshalAs(UnmanagedType.U1)]
         public bool Within(IGeometry pGeometry)
         {
-            Boolean _pWithin = ModSpatialIndex.Within(this, pGeometry);
+            Boolean _pWithin = SpatialOperations.Within(this, pGeometry);
             return _pWithin;
         }
         [return: MarshalAs(UnmanagedType.U1)]
         public bool Contains(IGeometry pGeometry)
         {
-            Boolean _pContains = ModSpatialIndex.Contains(this, pGeometry);
+            Boolean _pContains = SpatialOperations.Contains(this, pGeometry);
             return _pContains;
         }
         [return: MarshalAs(UnmanagedType.U1)]
         public bool Crosses(IGeometry pGeometry)
         {
-            Boolean _pCrosses = ModSpatialIndex.Crosses(this, pGeometry);
+            Boolean _pCrosses = SpatialOperations.Crosses(this, pGeometry);
             return _pCrosses;
         }
         [return: MarshalAs(UnmanagedType.U1)]
         public bool Overlaps(IGeometry pGeometry)
         {
-            Boolean _pOverlaps = ModSpatialIndex.Overlaps(this, pGeometry);
+            Boolean _pOverlaps = SpatialOperations.Overlaps(this, pGeometry);
             return _pOverlaps;
         }
         [return: MarshalAs(UnmanagedType.U1)]
         public bool Intersects(IGeometry pGeometry)
         {
-            Boolean _pIntersects = ModSpatialIndex.Intersects(this, pGeometry);
+            Boolean _pIntersects = SpatialOperations.Intersects(this, pGeometry);
             return _pIntersects;
         }
 

@@ -450,48 +450,48 @@ namespace DordeZa.Data.GeoDataTypes
         }
 
         /// <summary>
-        /// Each spatial test hands this polyline and the argument to GeometryOperations.
+        /// Each spatial test hands this polyline and the argument to SpatialOperations.
         /// </summary>
         public bool Disjoint(IGeometry pGeometry)
         {
             bool retVal = false;
-            retVal = GeometryOperations.Disjoint(this, pGeometry);
+            retVal = SpatialOperations.Disjoint(this, pGeometry);
             return retVal;
         }
         public bool Touches(IGeometry pGeometry)
         {
             bool retVal = false;
-            retVal = GeometryOperations.Touches(this, pGeometry);
+            retVal = SpatialOperations.Touches(this, pGeometry);
             return retVal;
         }
         public bool Within(IGeometry pGeometry)
         {
             bool retVal = false;
-            retVal = GeometryOperations.Within(this, pGeometry);
+            retVal = SpatialOperations.Within(this, pGeometry);
             return retVal;
         }
         public bool Contains(IGeometry pGeometry)
         {
             bool retVal = false;
-            retVal = GeometryOperations.Contains(this, pGeometry);
+            retVal = SpatialOperations.Contains(this, pGeometry);
             return retVal;
         }
         public bool Crosses(IGeometry pGeometry)
         {
             bool retVal = false;
-            retVal = GeometryOperations.Crosses(this, pGeometry);
+            retVal = SpatialOperations.Crosses(this, pGeometry);
             return retVal;
         }
         public bool Overlaps(IGeometry pGeometry)
         {
             bool retVal = false;
-            retVal = GeometryOperations.Overlaps(this, pGeometry);
+            retVal = SpatialOperations.Overlaps(this, pGeometry);
             return retVal;
         }
         public bool Intersects(IGeometry pGeometry)
         {
             bool retVal = false;
-            retVal = GeometryOperations.Intersects(this, pGeometry);
+            retVal = SpatialOperations.Intersects(this, pGeometry);
             return retVal;
         }
     }

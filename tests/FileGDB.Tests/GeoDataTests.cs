@@ -1,0 +1,132 @@
+using System.Linq;
+using System.Text;
+using System.Xml;
+using DordeZa.Data;
+using DordeZa.Data.GeoDataClient;
+using DordeZa.Data.GeoDataTypes;
+using Proxies;
+using Xunit;
+
+public class GeoDataTests
+{
+    static Point P(double x, double y) => new Point(x, y);
+
+    static Ring R(double x0, double y0, double s)
+    {
+        var r = new Ring();
+        foreach (var p in new[] { P(x0, y0), P(x0, y0 + s), P(x0 + s, y0 + s), P(x0 + s, y0), P(x0, y0) }) r.Add(p);
+        return r;
+    }
+
+    static Polygon Square(double x0, double y0, double s) => new Polygon(new[] { R(x0, y0, s) });
+
+    static Polyline Line(params Point[] pts)
+    {
+        var path = new Path();
+        foreach (var p in pts) path.Add(p);
+        return new Polyline(new[] { path });
+    }
+
+    static MultiPoint Multi(params Point[] pts)
+    {
+        var m = new MultiPoint();
+        foreach (var p in pts) m.AddPoint(p);
+        return m;
+    }
+
+    [Fact]
+    public void RelationsAcrossGeometryTypes()
+    {
+        var env = new Envelope(0, 10, 10, 10); // x 0..10, y 0..10
+        var square = Square(0, 0, 10);
+        var line = Line(P(-5, 5), P(15, 5));
+
+        Assert.True(env.Contains((IGeometry)P(5, 5)));
+        Assert.False(env.Contains((IGeometry)P(20, 5)));
+        Assert.True(env.Disjoint(P(20, 5)));
+        Assert.True(P(5, 5).Within(env));
+        Assert.True(P(0, 5).Touches(env));
+        Assert.True(line.Crosses(square));
+        Assert.True(square.Crosses(line));
+        Assert.False(line.Within(square));
+        Assert.True(Line(P(1, 1), P(2, 2)).Within(env));
+        Assert.True(square.Overlaps(Square(5, 5, 10)));
+        Assert.True(env.Touches(Square(10, 0, 5)));
+        Assert.True(Multi(P(1, 1), P(2, 2)).Within(square));
+        Assert.True(Multi(P(1, 1), P(20, 20)).Intersects(env));
+        Assert.False(Multi(P(1, 1), P(20, 20)).Within(env));
+        Assert.True(new MultiPatch(new[] { R(0, 0, 10) }).Contains(P(5, 5)));
+
+        var holed = new Polygon(new[] { R(0, 0, 10), R(4, 4, 2) });
+        Assert.True(holed.Contains(P(2, 2)));
+        Assert.False(holed.Contains(P(5, 5)));
+    }
+
+    static GeoDataSet CitiesDataSet()
+    {
+        var sr = new GeographicCoordinateSystem { WKID = 4326, WKT = "GEOGCS[\"GCS_WGS_1984\"]" };
+        var fc = new GeoDataFeatureClass("Cities", sr, 0.5);
+        fc.Columns.Add("OBJECTID", typeof(int)).AutoIncrement = true;
+        fc.Columns.Add("NAME", typeof(string));
+        fc.Columns.Add("Shape", typeof(Point));
+        fc.Rows.Add(null, "A", P(1, 1));
+        fc.Rows.Add(null, "B", P(5, 5));
+        var ds = new GeoDataSet("Test");
+        ds.FeatureClasses.Add(fc);
+        fc.Rows.Add(null, "C", P(20, 20));
+        return ds;
+    }
+
+    static GeoDataSpatialParameter InBox(SpatialRelType rel = SpatialRelType.SpatialRelContains) =>
+        new GeoDataSpatialParameter(rel, null, null) { Value = new Envelope(0, 10, 10, 10) };
+
+    static string[] Names(GeoDataFeature[] fs) => fs.Select(f => (string)f["NAME"]).ToArray();
+
+    [Fact]
+    public void SelectFeaturesFiltersBySpaceAndExpression()
+    {
+        var fc = CitiesDataSet().FeatureClasses[0];
+
+        Assert.Equal(new[] { "A", "B" }, Names(fc.SelectFeatures(null, InBox())));
+        Assert.Equal(new[] { "B" }, Names(fc.SelectFeatures("NAME = 'B'", InBox(SpatialRelType.SpatialRelIntersects))));
+
+        // The spatial index follows changed and deleted rows.
+        fc.Rows[2]["Shape"] = P(3, 3);
+        fc.Rows[0].Delete();
+        Assert.Equal(new[] { "B", "C" }, Names(fc.SelectFeatures(null, InBox())));
+    }
+
+    [Fact]
+    public void WriteXmlReadXmlKeepsFeatureClass()
+    {
+        var sb = new StringBuilder();
+        using (var w = XmlWriter.Create(sb)) CitiesDataSet().WriteXml(w);
+
+        var copy = new GeoDataSet("Copy");
+        copy.ReadXml(XmlReader.Create(new System.IO.StringReader(sb.ToString())));
+
+        Assert.Equal(1, copy.FeatureClasses.Count);
+        var fc = copy.FeatureClasses[0];
+        Assert.Equal("Cities", fc.TableName);
+        Assert.Equal(4326, fc.SpatialRef.WKID);
+        Assert.Equal("GEOGCS[\"GCS_WGS_1984\"]", fc.SpatialRef.WKT);
+        Assert.Equal(0.5, fc.GridSize);
+        var shape = (Point)fc.Features[1].Shape;
+        Assert.Equal(5, shape.X);
+        Assert.Equal(5, shape.Y);
+        Assert.Equal(new[] { "A", "B" }, Names(fc.SelectFeatures(null, InBox())));
+    }
+
+    [Fact]
+    public void PointConvertsToSqlTypes()
+    {
+        var p = new Point(-116.5, 33.9) { SpatialRef = new GeographicCoordinateSystem { WKID = 4326 } };
+        var geometry = p.ToSqlGeometry();
+        Assert.Equal(-116.5, geometry.STX.Value);
+        Assert.Equal(33.9, geometry.STY.Value);
+        var geography = p.ToSqlGeography();
+        Assert.Equal(-116.5, geography.Long.Value);
+        Assert.Equal(33.9, geography.Lat.Value);
+        Assert.Equal(4326, geography.STSrid.Value);
+    }
+}
