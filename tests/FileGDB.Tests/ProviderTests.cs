@@ -69,6 +69,21 @@ public class ProviderTests : IDisposable
     }
 
     [Fact]
+    public void NextResultMovesToTheNextSelect()
+    {
+        FileGDBCommand command = new FileGDBCommand("SELECT NAME FROM Cities WHERE TERM = 'Town'; select Pop1996, NAME from Cities where NAME = 'Bathurst'", Open("Querying.gdb"));
+        FileGDBDataReader reader = (FileGDBDataReader)command.ExecuteReader();
+        Assert.True(reader.Read());
+        Assert.Equal("Dieppe", reader.GetString(0));
+        Assert.False(reader.Read());
+        Assert.True(reader.NextResult());
+        Assert.True(reader.Read());
+        Assert.Equal(13815, reader.GetInt32(0));
+        Assert.False(reader.NextResult());
+        reader.Close();
+    }
+
+    [Fact]
     public void SpatialParameterKeepsOnlyTheCitiesInTheBox()
     {
         Envelope box = new Envelope { XMin = -66, YMin = 46, XMax = -64, YMax = 48 };
