@@ -67,7 +67,7 @@ namespace DordeZa.Data.FileGDBClient
 					Module1.Check(pTable->CreateRowObject(out pRow));
 					try
 					{
-						SetValues(pTable, pRow, SplitList(statement.m_pColumns), SplitList(statement.m_pParameters));
+						SetValues(GdbInterop.GetDETable(pTable), pRow, SplitList(statement.m_pColumns), SplitList(statement.m_pParameters));
 						Module1.Check(pTable->Insert(pRow));
 						m_rowsAffected++;
 					}
@@ -111,6 +111,7 @@ namespace DordeZa.Data.FileGDBClient
 			try
 			{
 				Module1.Check(pTable->Search("*", BindParameters(where), false, out pCursor));
+				Proxies.DETable definition = columns == null ? null : GdbInterop.GetDETable(pTable);
 				FileGDBAPI.Row* pRow;
 				while (Module1.Check(pCursor->Next(out pRow)) == 0 && pRow != null)
 				{
@@ -122,7 +123,7 @@ namespace DordeZa.Data.FileGDBClient
 						}
 						else
 						{
-							SetValues(pTable, pRow, columns, values);
+							SetValues(definition, pRow, columns, values);
 							Module1.Check(pTable->Update(pRow));
 						}
 						m_rowsAffected++;
@@ -141,9 +142,8 @@ namespace DordeZa.Data.FileGDBClient
 			}
 		}
 
-		private unsafe void SetValues(FileGDBAPI.Table* pTable, FileGDBAPI.Row* pRow, string[] columns, string[] values)
+		private unsafe void SetValues(Proxies.DETable definition, FileGDBAPI.Row* pRow, string[] columns, string[] values)
 		{
-			Proxies.DETable definition = GdbInterop.GetDETable(pTable);
 			for (int i = 0; i < columns.Length; i++)
 			{
 				Proxies.Field field = GdbInterop.GetField(definition, columns[i]);

@@ -681,13 +681,7 @@ namespace DordeZa.Data.FileGDBClient
 			DataRow[] rows = new DataRow[total];
 			pDRC.CopyTo(rows, 0);
 			for(int i = 0; i < total; ++i) {
-				try {
-
-					dr = rows[i];
-				}
-				catch(Exception) {
-					continue;
-				}
+				dr = rows[i];
 				if(dr.RowState == DataRowState.Unchanged)
 					continue;
 				drs = new System.Data.DataRow[1];

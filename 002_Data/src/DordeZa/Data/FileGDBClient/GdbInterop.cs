@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Xml.Serialization;
 using Proxies;
@@ -48,14 +49,34 @@ namespace DordeZa.Data.FileGDBClient
             namespaces.Add("xsi", "http://www.w3.org/2001/XMLSchema-instance");
             namespaces.Add("xs", "http://www.w3.org/2001/XMLSchema");
             StringWriter writer = new StringWriter();
-            new XmlSerializer(type, new XmlRootAttribute(rootName) { Namespace = EsriNamespace }).Serialize(writer, value, namespaces);
+            GetSerializer(type, rootName).Serialize(writer, value, namespaces);
             return writer.ToString();
         }
 
         internal static object FromXml(string xml, Type type, string rootName)
         {
-            XmlSerializer serializer = new XmlSerializer(type, new XmlRootAttribute(rootName) { Namespace = EsriNamespace });
-            return serializer.Deserialize(new StringReader(xml));
+            return GetSerializer(type, rootName).Deserialize(new StringReader(xml));
+        }
+
+        private static readonly Dictionary<string, XmlSerializer> m_serializers = new Dictionary<string, XmlSerializer>();
+
+        /// <summary>
+        /// One serializer for each type and root: a serializer built with an XmlRootAttribute
+        /// generates a new assembly every time, so they are kept.
+        /// </summary>
+        private static XmlSerializer GetSerializer(Type type, string rootName)
+        {
+            string key = type.FullName + "/" + rootName;
+            lock (m_serializers)
+            {
+                XmlSerializer serializer;
+                if (!m_serializers.TryGetValue(key, out serializer))
+                {
+                    serializer = new XmlSerializer(type, new XmlRootAttribute(rootName) { Namespace = EsriNamespace });
+                    m_serializers.Add(key, serializer);
+                }
+                return serializer;
+            }
         }
     }
 }
