@@ -9,7 +9,6 @@ namespace Proxies
 {
     [GeneratedCode("xsd", "2.0.50727.3038"), Serializable, DesignerCategory("code"), DebuggerStepThrough]
     [XmlType(Namespace="http://www.esri.com/schemas/ArcGIS/10.0")]
-    [XmlInclude(typeof(WorkspaceName))]
     public abstract class Name
     {
     }
@@ -112,9 +111,6 @@ namespace Proxies
         public Indexes Indexes { get; set; }
 
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
-        public string AliasName { get; set; }
-
-        [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public bool HasGlobalID { get; set; }
 
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
@@ -125,9 +121,6 @@ namespace Proxies
 
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public int DefaultSubtypeCode { get; set; }
-
-        [XmlIgnore]
-        public bool DefaultSubtypeCodeSpecified { get; set; }
 
         [XmlArray(Form=XmlSchemaForm.Unqualified)]
         [XmlArrayItem("Subtype", Form=XmlSchemaForm.Unqualified)]
@@ -238,20 +231,11 @@ namespace Proxies
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public bool Required { get; set; }
 
-        [XmlIgnore]
-        public bool RequiredSpecified { get; set; }
-
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public bool Editable { get; set; }
 
-        [XmlIgnore]
-        public bool EditableSpecified { get; set; }
-
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public bool DomainFixed { get; set; }
-
-        [XmlIgnore]
-        public bool DomainFixedSpecified { get; set; }
 
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public GeometryDef GeometryDef { get; set; }
@@ -264,9 +248,6 @@ namespace Proxies
 
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public object DefaultValue { get; set; }
-
-        [XmlElement(Form=XmlSchemaForm.Unqualified)]
-        public Domain Domain { get; set; }
     }
 
     [GeneratedCode("xsd", "2.0.50727.3038"), Serializable, DesignerCategory("code"), DebuggerStepThrough]
@@ -364,9 +345,6 @@ namespace Proxies
 
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public string Description { get; set; }
-
-        [XmlElement(Form=XmlSchemaForm.Unqualified)]
-        public string Owner { get; set; }
     }
 
     [GeneratedCode("xsd", "2.0.50727.3038"), Serializable, DesignerCategory("code"), DebuggerStepThrough]

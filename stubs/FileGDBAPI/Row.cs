@@ -37,13 +37,6 @@ namespace FileGDBAPI
             return hr;
         }
 
-        public int IsNull(string field, out bool isNull)
-        {
-            DataColumn c = Column(field, out RowState s, out int hr);
-            isNull = hr != Hr.OK || s.Data.IsNull(c);
-            return hr;
-        }
-
         public int GetValue(string field, out object value)
         {
             DataColumn c = Column(field, out RowState s, out int hr);

@@ -129,4 +129,44 @@ public class GeoDataTests
         Assert.Equal(33.9, geography.Lat.Value);
         Assert.Equal(4326, geography.STSrid.Value);
     }
+
+    static void AssertSameBox(Envelope e, double xMin, double yMin, double xMax, double yMax)
+    {
+        Assert.Equal(new[] { xMin, yMin, xMax, yMax }, new[] { e.XMin, e.YMin, e.XMax, e.YMax });
+    }
+
+    [Fact]
+    public void EnvelopeSettersMoveOnlyTheirEdge()
+    {
+        AssertSameBox(new Envelope { XMin = -5, YMin = -5, XMax = 5, YMax = 5 }, -5, -5, 5, 5);
+        AssertSameBox(new Envelope { YMax = 9, XMax = 5, YMin = -2, XMin = -1 }, -1, -2, 5, 9);
+    }
+
+    static double[][] Coordinates(PointCollection points) =>
+        Enumerable.Range(0, points.Count).Select(i => new[] { points[i].X, points[i].Y, points[i].M, points[i].Z }).ToArray();
+
+    [Fact]
+    public void LinesAndPolygonsReadBackTheirOwnText()
+    {
+        var sr = new GeographicCoordinateSystem { WKID = 4326 };
+        Path first = new Path(), second = new Path();
+        first.Add(new Point(0, 1, 2, 3));
+        first.Add(new Point(4, 5, 6, 7));
+        second.Add(new Point(8, 9, 10, 11));
+        second.Add(new Point(12, 13, 14, 15));
+        var line = new Polyline(new[] { first, second }) { SpatialRef = sr };
+        var lineCopy = new Polyline(line.ToString());
+        Assert.Equal(2, lineCopy.Paths.Length);
+        for (int i = 0; i < 2; i++)
+            Assert.Equal(Coordinates(line.Paths[i].Points), Coordinates(lineCopy.Paths[i].Points));
+
+        var polygon = new Polygon(new[] { R(0, 0, 10), R(4, 4, 2) }) { SpatialRef = sr };
+        var polygonCopy = new Polygon(polygon.ToString());
+        Assert.Equal(2, polygonCopy.Rings.Length);
+        for (int i = 0; i < 2; i++)
+            Assert.Equal(Coordinates(polygon.Rings[i].Points), Coordinates(polygonCopy.Rings[i].Points));
+
+        var patch = new MultiPatch(new[] { R(0, 0, 10), R(4, 4, 2) }) { SpatialRef = sr };
+        Assert.Equal(2, new MultiPatch(patch.ToString()).Rings.Length);
+    }
 }

@@ -169,7 +169,7 @@ namespace DordeZa.Data.FileGDBClient
 		/// </summary>
 		private object GetValue(string token)
 		{
-			DbParameter parameter = FindParameter(token);
+			DbParameter parameter = m_parameters[token];
 			if (parameter != null)
 				return parameter.Value;
 			if (token.StartsWith("'"))
@@ -182,16 +182,6 @@ namespace DordeZa.Data.FileGDBClient
 			return double.Parse(token, CultureInfo.InvariantCulture);
 		}
 
-		private DbParameter FindParameter(string name)
-		{
-			foreach (DbParameter parameter in m_parameters)
-			{
-				if (string.Compare(parameter.ParameterName, name, true) == 0)
-					return parameter;
-			}
-			return null;
-		}
-
 		/// <summary>
 		/// Writes the values of the parameters named in a where clause into it as literals.
 		/// </summary>
@@ -199,7 +189,7 @@ namespace DordeZa.Data.FileGDBClient
 		{
 			return Regex.Replace(where, @"'(?:[^']|'')*'|@?\w+", delegate(Match match)
 			{
-				DbParameter parameter = match.Value.StartsWith("'") ? null : FindParameter(match.Value);
+				DbParameter parameter = match.Value.StartsWith("'") ? null : m_parameters[match.Value];
 				return parameter == null ? match.Value : ToLiteral(parameter.Value);
 			});
 		}

@@ -208,8 +208,9 @@ namespace DordeZa.Data.GeoDataTypes
             }
             set
             {
+                // The right edge stays put, so the width takes up the move of the left edge.
+                this.m_width = this.XMax - value;
                 this.m_location.X = value;
-                this.m_width = this.XMax - this.XMin;
             }
         }
         /// <summary>Gets or sets the y-coordinate of the top edge of the Envelope structure.</summary>
@@ -225,8 +226,9 @@ namespace DordeZa.Data.GeoDataTypes
             }
             set
             {
+                // The bottom edge stays put, so the height takes up the move of the top edge.
+                this.m_height = value - this.YMin;
                 this.m_location.Y = value;
-                this.m_height = value - this.m_height;
             }
         }
         /// <summary>Gets or sets the x-coordinate of the right edge of the Envelope structure.</summary>
@@ -257,16 +259,9 @@ namespace DordeZa.Data.GeoDataTypes
             }
             set
             {
-                // Both branches leave the height non-negative. The top edge never moves, so
-                // setting YMin above the top still yields a positive height below it.
-                if ((this.m_location.Y < value))
-                {
-                    this.m_height = (System.Math.Abs((this.m_location.Y - value)));
-                }
-                else
-                {
-                    this.m_height = (this.m_location.Y - value);
-                }
+                // Only the height changes, and the top edge stays put. A value above the top
+                // gives a negative height.
+                this.m_height = (this.m_location.Y - value);
             }
         }
         /// <summary>Gets or sets the SpatialReference for the current Envelope.</summary>

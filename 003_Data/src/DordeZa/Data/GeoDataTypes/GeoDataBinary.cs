@@ -15,8 +15,8 @@ namespace DordeZa.Data.GeoDataTypes
     public struct GeoDataBinary : IComparable, IXmlSerializable
     {
         /// <summary>
-        /// The array may be null: in a default instance, or when built or converted from a null
-        /// array. The indexer, Length, GetHashCode and ToString then throw NullReferenceException.
+        /// The array may be null: in a default instance, or when built from a null array.
+        /// GetHashCode and ToString then throw NullReferenceException.
         /// The array is kept as given, not copied.
         /// </summary>
         byte[] m_gdbBinary;
@@ -31,33 +31,6 @@ namespace DordeZa.Data.GeoDataTypes
         public GeoDataBinary(byte[] data)
         {
             m_gdbBinary = data;
-        }
-
-        //
-        //Summary
-        //  Gets the byte at the given position.
-        //
-        //Parameters
-        //  index  The byte position to seek into the array.
-        //
-        public byte this[int index]
-        {
-            get
-            {
-                return m_gdbBinary[index];
-            }
-        }
-
-        //
-        //Summary
-        //  Retrieves the number of bytes in an instance of GeoDataBinary.
-        //
-        public int Length
-        {
-            get
-            {
-                return m_gdbBinary.Length;
-            }
         }
 
         //
@@ -136,15 +109,6 @@ namespace DordeZa.Data.GeoDataTypes
 
         //
         //Summary
-        //  Returns a value that represents whether two instances hold the same bytes.
-        //
-        public static bool Equals(GeoDataBinary x, GeoDataBinary y)
-        {
-            return (x == y);
-        }
-
-        //
-        //Summary
         //  Determines whether the object is a GeoDataBinary with the same bytes.
         //
         public override bool Equals(object value)
@@ -181,20 +145,6 @@ namespace DordeZa.Data.GeoDataTypes
 
         //
         //Summary
-        //  Concatenates two binaries and returns a new GeoDataBinary; a null side counts as empty.
-        //
-        public static GeoDataBinary operator +(GeoDataBinary x, GeoDataBinary y)
-        {
-            byte[] pX = x.m_gdbBinary ?? new byte[0];
-            byte[] pY = y.m_gdbBinary ?? new byte[0];
-            byte[] pResult = new byte[pX.Length + pY.Length];
-            Array.Copy(pX, 0, pResult, 0, pX.Length);
-            Array.Copy(pY, 0, pResult, pX.Length, pY.Length);
-            return new GeoDataBinary(pResult);
-        }
-
-        //
-        //Summary
         //  Compares two binaries byte by byte. Two null values are equal.
         //
         public static bool operator ==(GeoDataBinary x, GeoDataBinary y)
@@ -212,44 +162,6 @@ namespace DordeZa.Data.GeoDataTypes
         //  Ordering compares the first differing byte; when one array is a prefix of the other,
         //  the shorter one is smaller. Null is smaller than any array.
         //
-        public static bool operator >(GeoDataBinary x, GeoDataBinary y)
-        {
-            return (Compare(x.m_gdbBinary, y.m_gdbBinary) > 0);
-        }
-
-        public static bool operator >=(GeoDataBinary x, GeoDataBinary y)
-        {
-            return (Compare(x.m_gdbBinary, y.m_gdbBinary) >= 0);
-        }
-
-        public static bool operator <(GeoDataBinary x, GeoDataBinary y)
-        {
-            return (Compare(x.m_gdbBinary, y.m_gdbBinary) < 0);
-        }
-
-        public static bool operator <=(GeoDataBinary x, GeoDataBinary y)
-        {
-            return (Compare(x.m_gdbBinary, y.m_gdbBinary) <= 0);
-        }
-
-        //
-        //Summary
-        //  Provides an explicit conversion operator to convert a GeoDataBinary into a byte array.
-        //
-        public static explicit operator byte[](GeoDataBinary x)
-        {
-            return x.m_gdbBinary;
-        }
-
-        //
-        //Summary
-        //  Provides an implicit conversion operator to convert a byte array into a GeoDataBinary.
-        //
-        public static implicit operator GeoDataBinary(byte[] x)
-        {
-            return (new GeoDataBinary(x));
-        }
-
         private static int Compare(byte[] x, byte[] y)
         {
             int i;

@@ -62,6 +62,12 @@ namespace DordeZa.Data.GeoDataTypes
                 {
                     case XmlNodeType.Element:
                         name = pXmlRdr.Name;
+                        // Each Ring element starts a new ring, added to the shape at once.
+                        if (String.Compare(name, "Ring", true) == 0)
+                        {
+                            ring = new Ring();
+                            this.Add(ring);
+                        }
                         break;
                     case XmlNodeType.Text:
                         // A SpatialReference text always becomes a GeographicCoordinateSystem
@@ -70,11 +76,6 @@ namespace DordeZa.Data.GeoDataTypes
                         {
                             this.m_sr = new Proxies.GeographicCoordinateSystem();
                             this.m_sr.WKT = pXmlRdr.Value;
-                        }
-                        else if (String.Compare(name, "Ring", true) == 0)
-                        {
-                            this.Add(ring);
-                            ring = new Ring();
                         }
                         else if (String.Compare(name, "X", true) == 0)
                         {
@@ -86,13 +87,14 @@ namespace DordeZa.Data.GeoDataTypes
                         {
                             y = Double.Parse(pXmlRdr.Value);
                         }
-                        else if (String.Compare(name, "Z", true) == 0)
-                        {
-                            z = Double.Parse(pXmlRdr.Value);
-                        }
                         else if (String.Compare(name, "M", true) == 0)
                         {
                             M = Double.Parse(pXmlRdr.Value);
+                        }
+                        else if (String.Compare(name, "Z", true) == 0)
+                        {
+                            // Z is written last, so the point is complete once it is read.
+                            z = Double.Parse(pXmlRdr.Value);
                             pPoint = new Point(x, y, M, z);
                             pPoint.SpatialRef = this.m_sr;
                             ring.Add(pPoint);
@@ -555,16 +557,16 @@ namespace DordeZa.Data.GeoDataTypes
                 builder.BeginGeometry(Microsoft.SqlServer.Types.OpenGisGeometryType.Polygon);
                 pPoint = ring.Points[0];
                 if ((double.IsNaN(pPoint.Z) == false) && (double.IsNaN(pPoint.M) == false))
-                    builder.BeginFigure(pPoint.Y, pPoint.X, (double)pPoint.Z, (double)pPoint.M);
+                    builder.BeginFigure(pPoint.X, pPoint.Y, (double)pPoint.Z, (double)pPoint.M);
                 else
-                    builder.BeginFigure(pPoint.Y, pPoint.X);
+                    builder.BeginFigure(pPoint.X, pPoint.Y);
                 for (j = 1; j < pCount; j++)
                 {
                     p = ring.Points[j];
                     if ((double.IsNaN(p.Z) == false) && (double.IsNaN(p.M) == false))
-                        builder.AddLine(p.Y, p.X, (double)p.Z, (double)p.M);
+                        builder.AddLine(p.X, p.Y, (double)p.Z, (double)p.M);
                     else
-                        builder.AddLine(p.Y, p.X);
+                        builder.AddLine(p.X, p.Y);
                 }
                 builder.EndFigure();
                 builder.EndGeometry();

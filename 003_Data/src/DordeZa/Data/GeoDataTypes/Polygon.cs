@@ -27,14 +27,13 @@ namespace DordeZa.Data.GeoDataTypes
         /// </summary>
         public Polygon(string pStr)
         {
-            double z = 0, y = 0, x = 0;
+            double m = 0, y = 0, x = 0;
             this.m_hasZ = false;
             this.m_hasM = false;
             this.m_hasIDs = false;
             this.m_pRings = new List<Ring>();
             XmlTextReader _reader = null;
             string _element = null;
-            int _ringcounter = 0;
             Ring _ring = null;
             //Convert the string to a XmlReader to simplify reading
             TextReader tr = null;
@@ -46,6 +45,12 @@ namespace DordeZa.Data.GeoDataTypes
                 {
                     case XmlNodeType.Element:
                         _element = _reader.Name;
+                        // Each Ring element starts a new ring, added to the polygon at once.
+                        if (string.Compare(_element, "Ring", true) == 0)
+                        {
+                            _ring = new Ring();
+                            this.Add(_ring);
+                        }
                         break;
                     case XmlNodeType.Text:
                         if (string.Compare(_element, "SpatialReference", true) == 0)
@@ -53,36 +58,26 @@ namespace DordeZa.Data.GeoDataTypes
                             this.m_sr = new Proxies.GeographicCoordinateSystem();
                             this.m_sr.WKT = _reader.Value;
                         }
-                        else if (string.Compare(_element, "Ring", true) == 0)
-                        {
-                            // A ring is added only when the next Ring element starts, so the last
-                            // ring parsed is never added by this loop.
-                            if ((_ringcounter != 0))
-                            {
-                                this.Add(_ring);
-                            }
-                            _ring = new Ring();
-                            _ringcounter += 1;
-                        }
                         else if (string.Compare(_element, "X", true) == 0)
                         {
-                            // X, Y and Z are remembered until an M value arrives; a point is only
-                            // created on M, so a point without an M element is dropped.
+                            // X, Y and M are remembered until the Z value, written last, arrives;
+                            // a point is only created on Z, so a point without a Z element is
+                            // dropped.
                             x = double.Parse(_reader.Value);
                         }
                         else if (string.Compare(_element, "Y", true) == 0)
                         {
                             y = double.Parse(_reader.Value);
                         }
-                        else if (string.Compare(_element, "Z", true) == 0)
-                        {
-                            z = double.Parse(_reader.Value);
-                        }
                         else if (string.Compare(_element, "M", true) == 0)
                         {
-                            var m = double.Parse(_reader.Value);
-                            // Values parsed earlier carry over, so a point missing Z reuses the
-                            // previous point's Z.
+                            m = double.Parse(_reader.Value);
+                        }
+                        else if (string.Compare(_element, "Z", true) == 0)
+                        {
+                            var z = double.Parse(_reader.Value);
+                            // Values parsed earlier carry over, so a point missing M reuses the
+                            // previous point's M.
                             Point p = new Point(x, y, m, z);
                             // Points share the spatial reference read so far, so SpatialReference
                             // must come before the rings to be attached to them.

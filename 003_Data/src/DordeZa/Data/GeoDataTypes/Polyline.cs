@@ -19,8 +19,8 @@ namespace DordeZa.Data.GeoDataTypes
         private List<Path> m_pPaths;
 
         /// <summary>
-        /// Parses the XML written by ToString. A point is added only when its M text is read, so X,
-        /// Y and Z must come before M.
+        /// Parses the XML written by ToString. A point is added when its Z text, written last, is
+        /// read, so X, Y and M must come before Z.
         /// </summary>
         public Polyline(string pStr)
         {
@@ -28,9 +28,9 @@ namespace DordeZa.Data.GeoDataTypes
             string pElementName = null;
             TextReader src = null;
             Path path = null;
-            // Z, X and Y keep their last values between points, so a point with an element missing
+            // X, Y and M keep their last values between points, so a point with an element missing
             // takes that value from the previous point.
-            double z = 0;
+            double z = 0, m = 0;
             path = null;
             src = new StringReader(pStr);
             pTextReader = new XmlTextReader(src);
@@ -47,6 +47,12 @@ namespace DordeZa.Data.GeoDataTypes
                     case System.Xml.XmlNodeType.Element:
                         { 
                             pElementName = pTextReader.Name;
+                            // Each Path element starts a new path, added to the polyline at once.
+                            if (string.Compare(pElementName, "Path", true) == 0)
+                            {
+                                path = new Path();
+                                this.Add(path);
+                            }
                             continue;
                         }
                     case System.Xml.XmlNodeType.Text:
@@ -57,24 +63,15 @@ namespace DordeZa.Data.GeoDataTypes
                                 m_sr = new GeographicCoordinateSystem();
                                 m_sr.WKT = pTextReader.Value;
                             }
-                            else if (string.Compare(pElementName,"Path",true)==0)
-                            {
-                                // A Path element's text adds the current path and then starts a
-                                // new one, so points are collected into a path only after a Path
-                                // element that holds text.
-                                this.Add(path);
-                                path = new Path();
-                            }
                             else if (string.Compare(pElementName,"X",true)==0)
                                 x = double.Parse(pTextReader.Value);
                             else if (string.Compare(pElementName, "Y", true) == 0)
                                 y = double.Parse(pTextReader.Value);
-                            else if (string.Compare(pElementName, "Z", true) == 0)
-                                z = double.Parse(pTextReader.Value);
                             else if (string.Compare(pElementName, "M", true) == 0)
-                            {
-                                double m;
                                 m = double.Parse(pTextReader.Value);
+                            else if (string.Compare(pElementName, "Z", true) == 0)
+                            {
+                                z = double.Parse(pTextReader.Value);
                                 Point p;
                                 // The constructor takes M before Z.
                                 p = new Point(x, y, m, z);
@@ -411,8 +408,7 @@ namespace DordeZa.Data.GeoDataTypes
         }
 
         /// <summary>
-        /// Same order of steps as ToSqlGeography, but builds planar geometry, still passing Y
-        /// before X.
+        /// Same order of steps as ToSqlGeography, but builds planar geometry, passing X before Y.
         /// </summary>
         public SqlGeometry ToSqlGeometry()
         {
@@ -431,16 +427,16 @@ namespace DordeZa.Data.GeoDataTypes
                 b.BeginGeometry(OpenGisGeometryType.LineString);
                 Point lastPont = path.Points[0];
                 if (!double.IsNaN(lastPont.Z) && !double.IsNaN(lastPont.M))
-                    b.BeginFigure(lastPont.Y, lastPont.X, (double?)lastPont.Z, (double?)lastPont.M);
+                    b.BeginFigure(lastPont.X, lastPont.Y, (double?)lastPont.Z, (double?)lastPont.M);
                 else
-                    b.BeginFigure(lastPont.Y, lastPont.X);
+                    b.BeginFigure(lastPont.X, lastPont.Y);
                 for (i = 1; i < pointCount; i++)
                 {
                     Point nextPoint = path.Points[i];
                     if (!double.IsNaN(nextPoint.Z) && !double.IsNaN(nextPoint.M))
-                        b.AddLine(nextPoint.Y, nextPoint.X, (double?)nextPoint.Z, (double?)nextPoint.M);
+                        b.AddLine(nextPoint.X, nextPoint.Y, (double?)nextPoint.Z, (double?)nextPoint.M);
                     else
-                        b.AddLine(nextPoint.Y, nextPoint.X);
+                        b.AddLine(nextPoint.X, nextPoint.Y);
                 }
                 b.EndFigure();
                 b.EndGeometry();
