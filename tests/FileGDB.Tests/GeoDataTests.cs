@@ -89,11 +89,14 @@ public class GeoDataTests
 
         Assert.Equal(new[] { "A", "B" }, Names(fc.SelectFeatures(null, InBox())));
         Assert.Equal(new[] { "B" }, Names(fc.SelectFeatures("NAME = 'B'", InBox(SpatialRelType.SpatialRelIntersects))));
+        Assert.Equal(new[] { "B", "A" }, Names(fc.SelectFeatures("", InBox(), "NAME DESC")));
+        AssertSameBox(fc.Extent, 1, 1, 20, 20);
 
-        // The spatial index follows changed and deleted rows.
+        // The spatial index and the extent follow changed and deleted rows.
         fc.Rows[2]["Shape"] = P(3, 3);
         fc.Rows[0].Delete();
         Assert.Equal(new[] { "B", "C" }, Names(fc.SelectFeatures(null, InBox())));
+        AssertSameBox(fc.Extent, 3, 3, 5, 5);
     }
 
     [Fact]

@@ -239,14 +239,21 @@ namespace DordeZa.Data
         }
 
         /// <value>Gets the extent of the geometry in the GeoDataFeatureClass</value>
-        public Envelope Extent
+        public unsafe Envelope Extent
         {
             get
             {
-                // The spatial reference is applied again on each read so the extent always reports
-                // the class's reference.
+                double xMin, yMin, xMax, yMax;
+                // The box is built again on each read from the shapes of the current rows, in the
+                // class's spatial reference.
+                m_extent = Envelope.Empty;
                 m_extent.SpatialRef = this.m_spatialReference;
-
+                foreach (DataRow pRow in Rows)
+                {
+                    if (ShapeFieldIndex < 0 || pRow.RowState == DataRowState.Deleted || pRow.IsNull(ShapeFieldIndex)) continue;
+                    ((IGeometry)pRow[ShapeFieldIndex]).GetExtent(&xMin, &yMin, &xMax, &yMax);
+                    m_extent = Envelope.Union(m_extent, new Envelope(xMin, yMax, xMax - xMin, yMax - yMin));
+                }
                 return m_extent;
             }
         }
@@ -338,7 +345,8 @@ namespace DordeZa.Data
             }
             else
             {
-                results = null;
+                // GetFilteredRows keeps the sorted order of the rows it is given.
+                results = GetFilteredRows(Select(pFilterExpression, sort, recordStates), pSpatialFilter);
             }
             return results;
         }
@@ -362,7 +370,7 @@ namespace DordeZa.Data
             }
             else
             {
-                results = null;
+                results = GetFilteredRows(Select(pFilterExpression, sort), pSpatialFilter);
             }
 
             return results;
