@@ -244,14 +244,15 @@ namespace DordeZa.Data
             get
             {
                 double xMin, yMin, xMax, yMax;
+                int shapeIndex = ShapeFieldIndex;
                 // The box is built again on each read from the shapes of the current rows, in the
                 // class's spatial reference.
                 m_extent = Envelope.Empty;
                 m_extent.SpatialRef = this.m_spatialReference;
                 foreach (DataRow pRow in Rows)
                 {
-                    if (ShapeFieldIndex < 0 || pRow.RowState == DataRowState.Deleted || pRow.IsNull(ShapeFieldIndex)) continue;
-                    ((IGeometry)pRow[ShapeFieldIndex]).GetExtent(&xMin, &yMin, &xMax, &yMax);
+                    if (shapeIndex < 0 || pRow.RowState == DataRowState.Deleted || pRow.IsNull(shapeIndex)) continue;
+                    ((IGeometry)pRow[shapeIndex]).GetExtent(&xMin, &yMin, &xMax, &yMax);
                     m_extent = Envelope.Union(m_extent, new Envelope(xMin, yMax, xMax - xMin, yMax - yMin));
                 }
                 return m_extent;
