@@ -117,6 +117,7 @@ namespace FileGDBProviderTest
         newFeature.Delete();
       }
       fileGDBDataAdapter.Update(geoDataFeatureClass3);
+      fileGDBConnection.Close();
       return true;
     }
 

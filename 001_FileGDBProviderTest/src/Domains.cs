@@ -76,7 +76,13 @@ namespace FileGDBProviderTest
         {
           String errorMessage = error.Message;
           int errorCode = error.ErrorCode;
+          Console.WriteLine(errorMessage + errorCode);
         }
+        return false;
+      }
+      finally
+      {
+        fileGDBConnection.Close();
       }
       return true;
     }

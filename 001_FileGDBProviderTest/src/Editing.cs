@@ -33,9 +33,8 @@ namespace FileGDBProviderTest
       geoDataFeature1["POP2000"] = 2939;
       Point point1 = new Point();
       point1.X = -116.78443;
-      // point1 is never assigned to Shape, so the inserted row's shape comes only from the table's
-      // defaults.
       point1.Y = 33.919902;
+      geoDataFeature1["Shape"] = point1;
       geoDataFeatureClass1.Features.Add(geoDataFeature1);
 
       //Test Insert
@@ -83,6 +82,7 @@ namespace FileGDBProviderTest
       }
       // Writes all rows marked deleted in one pass.
       fileGDBDataAdapter.Update(geoDataFeatureClass);
+      fileGDBConnection.Close();
       return true;
     }
   }

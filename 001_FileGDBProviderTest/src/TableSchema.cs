@@ -80,11 +80,19 @@ namespace FileGDBProviderTest
         Subtype trunkHighwaySubtype = CreateSubtypeDefinition();
         // Subtypes are keyed on the StreetType field added above.
         fileGDBReader.EnableSubtypes("StreetType", trunkHighwaySubtype);
-
+        fileGDBReader.Close();
       }
       catch (FileGDBException fileGDBException)
       {
-
+        foreach (FileGDBError error in fileGDBException.Errors)
+        {
+          Console.WriteLine(error.Message + error.ErrorCode);
+        }
+        return false;
+      }
+      finally
+      {
+        fileGDBConnection.Close();
       }
       return true;
     }

@@ -37,6 +37,8 @@ public class ProgramTests
         editing.Open();
         Assert.Equal("city", new FileGDBCommand("Select CLASS from cities where AREANAME = 'Cabazonkh'", editing).ExecuteScalar().ToString());
         Assert.Equal("town", new FileGDBCommand("Select CLASS from cities where AREANAME = 'Cabazon'", editing).ExecuteScalar().ToString());
+        DordeZa.Data.GeoDataTypes.Point cabazon = (DordeZa.Data.GeoDataTypes.Point)new FileGDBCommand("Select Shape from cities where AREANAME = 'Cabazon'", editing).ExecuteScalar();
+        Assert.Equal(new[] { -116.78443, 33.919902 }, new[] { cabazon.X, cabazon.Y });
         Assert.Equal("city", new FileGDBCommand("Select CLASS from cities where AREANAME = 'Apple Valley'", editing).ExecuteScalar().ToString());
         Assert.Null(new FileGDBCommand("Select AREANAME from cities where AREANAME IN ('Hemet', 'San Jacinto', 'Perris', 'Lake Elsinore')", editing).ExecuteScalar());
         editing.Close();
