@@ -172,4 +172,55 @@ public class GeoDataTests
         var patch = new MultiPatch(new[] { R(0, 0, 10), R(4, 4, 2) }) { SpatialRef = sr };
         Assert.Equal(2, new MultiPatch(patch.ToString()).Rings.Length);
     }
+
+    [Fact]
+    public void WriteXmlWritesTheCurrentSpatialReferenceAndLeavesNoTempFiles()
+    {
+        var started = System.DateTime.UtcNow.AddSeconds(-1);
+        var ds = CitiesDataSet();
+        string wkt = System.Guid.NewGuid().ToString("N");
+        var sb = new StringBuilder();
+        using (var w = XmlWriter.Create(sb)) ds.WriteXml(w);
+        ds.FeatureClasses[0].SpatialRef.WKID = 4269;
+        ds.FeatureClasses[0].SpatialRef.WKT = wkt;
+        sb.Clear();
+        using (var w = XmlWriter.Create(sb)) ds.WriteXml(w);
+
+        var copy = new GeoDataSet("Copy");
+        copy.ReadXml(XmlReader.Create(new System.IO.StringReader(sb.ToString())));
+        Assert.Equal(4269, copy.FeatureClasses[0].SpatialRef.WKID);
+        Assert.Equal(wkt, copy.FeatureClasses[0].SpatialRef.WKT);
+
+        // Neither writing nor reading the class info leaves a temp file behind.
+        var dir = new System.IO.DirectoryInfo(System.IO.Path.GetTempPath());
+        Assert.DoesNotContain(dir.GetFiles("tmp*").Where(f => f.LastWriteTimeUtc >= started),
+            f => { try { return System.IO.File.ReadAllText(f.FullName).Contains(wkt); } catch (System.Exception) { return false; } });
+    }
+
+    [Fact]
+    public void DropSpatialIndexKeepsPendingEdits()
+    {
+        var ds = CitiesDataSet();
+        var fc = ds.FeatureClasses[0];
+        fc.DropSpatialIndex();
+        Assert.False(ds.Tables.Contains("Cities_SHAPE_Index"));
+        Assert.True(ds.HasChanges());
+        Assert.Equal(System.Data.DataRowState.Added, fc.Rows[0].RowState);
+    }
+
+    [Fact]
+    public void FeaturesAreFoundInAList()
+    {
+        var features = CitiesDataSet().FeatureClasses[0].Features;
+        Assert.True(new System.Collections.Generic.List<GeoDataFeatureCollection> { features }.Remove(features));
+    }
+
+    [Fact]
+    public void ColumnAndUnnamedParameterFormatAsText()
+    {
+        var doc = new XmlDocument();
+        doc.LoadXml(new GeoDataColumn { ColumnName = "Shape" }.ToString());
+        Assert.Equal("Shape", doc.DocumentElement.InnerText);
+        Assert.Equal("", new GeoDataParameter().ToString());
+    }
 }

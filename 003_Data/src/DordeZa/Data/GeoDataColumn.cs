@@ -11,7 +11,6 @@ namespace DordeZa.Data
 {
     /// <summary>Represents the schema of a column in a System.Data.DataTable.</summary>
     /// <filterpriority>2</filterpriority>
-    [XmlType("GeoDataColumn")]
     [XmlRoot("GeoDataColumn")]
     [System.Reflection.DefaultMember("Item")]
     public class GeoDataColumn : DataColumn, IXmlSerializable
@@ -41,7 +40,8 @@ namespace DordeZa.Data
         public virtual void WriteXml(XmlWriter writer)
         {
             writer.WriteStartElement("X");
-            
+            writer.WriteString(this.ColumnName);
+            writer.WriteEndElement();
         }
         /// <summary>
         /// Serializes with the runtime type, so a derived column is written with its own

@@ -320,10 +320,9 @@ namespace DordeZa.Data
 
             if (!pDSTables.Contains(spTableName)) return;
 
+            // Removing the table leaves the pending edits of the DataSet's rows as they are, for a
+            // later Update to send.
             pDSTables.Remove(spTableName);
-            // AcceptChanges commits every pending change in the whole DataSet, not only the
-            // removal of the index table.
-            pDS.AcceptChanges();
         }
 
 		/// <summary>

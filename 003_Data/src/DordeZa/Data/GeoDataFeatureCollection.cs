@@ -42,12 +42,12 @@ namespace DordeZa.Data
         }
 
         /// <summary>
-        /// Equality is decided by the wrapped row collection, so a wrapper is not equal to another
-        /// wrapper over the same rows.
+        /// A wrapper equals itself; otherwise equality is decided by the wrapped row collection, so
+        /// a wrapper is not equal to another wrapper over the same rows.
         /// </summary>
         public override bool Equals(object obj)
         {
-            return this.m_pDataRowCollection.Equals(obj);
+            return object.ReferenceEquals(this, obj) || this.m_pDataRowCollection.Equals(obj);
         }
         public virtual IEnumerator GetEnumerator()
         {

@@ -252,12 +252,9 @@ namespace DordeZa.Data
 
                 pSR_Txt = ToXML(tmp_cls);
 
-                //only add the property once
-                if (this.ExtendedProperties.Contains(pFC.TableName)) { continue; }
-                // An existing entry under this table name is kept as is. A later change to the
-                // spatial reference or grid size of a feature class with the same name is
-                // therefore not written.
-                this.ExtendedProperties.Add(pFC.TableName, pSR_Txt);
+                //only one property per feature class: an entry from an earlier call is replaced,
+                //so a later change to the spatial reference or grid size is written.
+                this.ExtendedProperties[pFC.TableName] = pSR_Txt;
             }
 
             base.WriteXml(writer, XmlWriteMode.WriteSchema);
@@ -349,10 +346,9 @@ namespace DordeZa.Data
                     {
                         extProperties = column.ExtendedProperties;
                         wkt = extProperties["SpatialReference"] as string;
-                        // double.Parse uses the current culture, so a grid size written under a
-                        // culture with a different decimal separator reads wrongly or throws. A
-                        // missing "GridSize" entry makes it throw.
-                        gridSize = double.Parse(extProperties["GridSize"] as string);
+                        // The DataSet writes extended properties in the invariant culture, so the
+                        // grid size is read back in it. A missing "GridSize" entry makes it throw.
+                        gridSize = double.Parse(extProperties["GridSize"] as string, System.Globalization.CultureInfo.InvariantCulture);
                         // The coordinate system is always built as GeographicCoordinateSystem,
                         // whatever the WKT describes.
                         pSR = new GeographicCoordinateSystem();
@@ -409,12 +405,16 @@ namespace DordeZa.Data
             // expects only when a ClassInfo is passed.
             pSerializer = new System.Xml.Serialization.XmlSerializer(obj.GetType());
             tmpFileName = System.IO.Path.GetTempFileName();
-            tw = new System.IO.StreamWriter(tmpFileName);
-            pSerializer.Serialize(tw, obj);
-            tw.Close();
-            tr = new System.IO.StreamReader(tmpFileName);
-            xmlTxt = tr.ReadToEnd();
-            tr.Close();
+            // The temp file is closed and deleted whether or not serializing succeeds.
+            try
+            {
+                using (tw = new System.IO.StreamWriter(tmpFileName)) pSerializer.Serialize(tw, obj);
+                using (tr = new System.IO.StreamReader(tmpFileName)) xmlTxt = tr.ReadToEnd();
+            }
+            finally
+            {
+                System.IO.File.Delete(tmpFileName);
+            }
 
             return xmlTxt;
         }
@@ -435,16 +435,19 @@ namespace DordeZa.Data
                 System.Type t = typeof(ClassInfo);
                 pSerializer = new System.Xml.Serialization.XmlSerializer(t);
                 object pObj = null;
-                tr = new System.IO.StreamReader(tmpFileName);
-                pObj = pSerializer.Deserialize(tr);
+                using (tr = new System.IO.StreamReader(tmpFileName)) pObj = pSerializer.Deserialize(tr);
                 ClassInfo pInfo = (ClassInfo)pObj;
-                tr.Close();
                 return pInfo;
             }
             catch (Exception pException) {
                 // Any failure, including malformed XML, is rethrown as one exception type. The
                 // caller in ReadXml swallows it.
                 throw new Exception("Error parsing xml document.", pException);
+            }
+            finally
+            {
+                // The temp file is deleted whether or not the text parses.
+                if (tmpFileName != null) System.IO.File.Delete(tmpFileName);
             }
         }
 

@@ -12,11 +12,11 @@ namespace DordeZa.Data.GeoDataClient
     {
         #region Private members
         /// <summary>
-        /// Each constructor sets only the fields it names. The rest keep their CLR defaults: size
-        /// 0, null value, null source column and false flags.
+        /// Each constructor sets only the fields it names. The rest keep their defaults: an input
+        /// direction, size 0, null value, null source column and false flags.
         /// </summary>
         private System.Data.DbType m_dbType;
-        private System.Data.ParameterDirection m_direction;
+        private System.Data.ParameterDirection m_direction = System.Data.ParameterDirection.Input;
         private bool m_isNullable;
         private int m_offset;
         private String m_pParameterName;
@@ -358,9 +358,8 @@ namespace DordeZa.Data.GeoDataClient
         public override string ToString()
         {
             string returnVal;
-            // The parameter name must be set. With the parameterless constructor it is null and
-            // this call throws.
-            returnVal = this.m_pParameterName.ToString();
+            // With the parameterless constructor the name is null, and an empty string is returned.
+            returnVal = this.m_pParameterName == null ? string.Empty : this.m_pParameterName.ToString();
             return returnVal;
         } 
         #endregion
