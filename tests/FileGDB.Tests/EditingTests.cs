@@ -126,4 +126,20 @@ public class EditingTests : IDisposable
         new FileGDBCommandBuilder(noOid);
         Assert.Throws<InvalidOperationException>(() => noOid.Update(cities));
     }
+
+    [Fact]
+    public void BuilderCommandsHoldWhenTheOidColumnComesLast()
+    {
+        FileGDBDataAdapter adapter = new FileGDBDataAdapter(new FileGDBCommand("Select AREANAME, CLASS, POP2000, OBJECTID from cities", m_connection));
+        GeoDataSet dataSet = new GeoDataSet();
+        adapter.Fill(dataSet);
+        GeoDataFeatureClass cities = dataSet.FeatureClasses[0];
+        FileGDBCommandBuilder builder = new FileGDBCommandBuilder(adapter);
+        Assert.DoesNotContain(",)", builder.GetInsertCommand().CommandText.Replace(" ", ""));
+        foreach (DataRow row in cities.Rows)
+            if (row["AREANAME"].ToString() == "Apple Valley")
+                row["CLASS"] = new GeoDataString("city");
+        adapter.Update(cities);
+        Assert.Equal("city", Scalar("Select CLASS from cities where AREANAME = 'Apple Valley'").ToString());
+    }
 }

@@ -239,4 +239,33 @@ public class ProviderTests : IDisposable
         Assert.Throws<FileGDBException>(() => new FileGDBCommand("Select * from Cities where NOSUCH = 1", connection).ExecuteReader());
         Assert.ThrowsAny<Exception>(() => new FileGDBConnection("Database"));
     }
+
+    [Fact]
+    public void InsertUpdateAndDeleteInTheirOrdinaryFormsChangeTheRowsTheyName()
+    {
+        FileGDBConnection connection = Open("Querying.gdb");
+        int all = Names(connection, "select OBJECTID, NAME from Cities").Count;
+        FileGDBCommand insert = new FileGDBCommand("INSERT INTO Cities VALUES (@shape, 'Sackville (NB)', 5000, 'Town')", connection);
+        insert.Parameters.Add(new GeoDataParameter("@shape", new Point(-64.37, 45.90)));
+        Assert.Equal(1, insert.ExecuteNonQuery());
+        Assert.Equal("Town", new FileGDBCommand("Select TERM from Cities where NAME = 'Sackville (NB)'", connection).ExecuteScalar().ToString());
+
+        Assert.Equal(1, new FileGDBCommand("UPDATE Cities SET NAME = 'Saint John, NB', Pop1996 = 1 WHERE NAME = 'Saint John'", connection).ExecuteNonQuery());
+        Assert.Equal(1, new FileGDBCommand("Select Pop1996 from Cities where NAME = 'Saint John, NB'", connection).ExecuteScalar());
+        Assert.Equal(1, new FileGDBCommand("DELETE FROM Cities WHERE NAME = 'Moncton'", connection).ExecuteNonQuery());
+        Assert.DoesNotContain("Moncton", Names(connection, "select OBJECTID, NAME from Cities"));
+        Assert.Equal(all, new FileGDBCommand("UPDATE Cities SET TERM = 'Place'", connection).ExecuteNonQuery());
+        Assert.Equal(all, Names(connection, "select OBJECTID, NAME from Cities where TERM = 'Place'").Count);
+    }
+
+    [Fact]
+    public void CommandFromAContainerTakesParameters()
+    {
+        FileGDBCommand command = new FileGDBCommand(new System.ComponentModel.Container());
+        command.Connection = Open("Querying.gdb");
+        command.CommandText = "Select NAME from Cities";
+        command.Parameters.Add(new GeoDataParameter { SourceColumn = "NAME", GeoDataType = GeoDataType.String, Value = "Bathurst" });
+        Assert.Equal("Bathurst", command.ExecuteScalar().ToString());
+        Assert.Equal(CommandType.Text, command.CommandType);
+    }
 }

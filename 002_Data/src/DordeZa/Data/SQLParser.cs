@@ -167,8 +167,7 @@ namespace DordeZa.Data
             {
                 statement = m_deleteList[index] as SQLStatement;
             }
-            // An insert without a column list stores a trimmed null, so it throws at parse time
-            // and never reaches this point.
+            // An insert without a column list stores null, which throws here.
             string str = new string(statement.m_pColumns.ToCharArray());
             return str;
         }
@@ -193,8 +192,8 @@ namespace DordeZa.Data
                 statement = m_deleteList[index] as SQLStatement;
             }
             string str;
-            // Only select and update statements set a where clause; for the other types this returns
-            // null.
+            // Select, update and delete statements set a where clause; for inserts, and for statements
+            // without one, this returns null.
             if (statement.m_pWhereClause != null)
             {
                 str = new string(statement.m_pWhereClause.ToCharArray());
@@ -328,19 +327,19 @@ namespace DordeZa.Data
             nEnd = -1;
             pColumns = null;
             // A column list is read only when '(' comes before VALUES. Without one, pColumns stays
-            // null and the Trim on it below throws.
+            // null and the values fill the table's fields in order.
             if (nValue != nValuesPos)
             {
                 nEnd = pInsertCmd.IndexOf(")", nTempChars);
                 pColumns = pInsertCmd.Substring(nTempChars + 1, (nEnd - nTempChars) - 1);
             }
-            // The value list is the first "(...)" after VALUES. A ')' inside a value cuts the list
-            // short.
+            // The value list runs from the first '(' after VALUES to the last ')', so a ')' inside a
+            // value stays in it.
             nTempChars = pInsertCmd.IndexOf("(", nValuesPos);
-            nEnd = pInsertCmd.IndexOf(")", nTempChars);
+            nEnd = pInsertCmd.LastIndexOf(")");
             pParameters = pInsertCmd.Substring(nTempChars + 1, (nEnd - nTempChars) - 1);
             pSQL = new SQLStatement();
-            pSQL.m_pColumns = pColumns.Trim();
+            pSQL.m_pColumns = pColumns == null ? null : pColumns.Trim();
             pSQL.m_pTables = pTables.Trim();
             pSQL.m_type = StatementType.Insert;
             pSQL.m_pParameters = pParameters.Trim();
@@ -378,11 +377,13 @@ namespace DordeZa.Data
             // strlen of 'UPDATE ' 
             nStart = nStart + 7;//the 7 being the length of update
 
-            // Both " SET " and " WHERE " need a space on each side and are case-sensitive. Without
-            // a WHERE, nEnd is -1 and the Substring below throws.
+            // " SET " needs a space on each side and is case-sensitive. WHERE is found in any case
+            // outside quoted text; without one the assignments run up to the ending ';' and the
+            // where clause is empty, so every row is updated.
             nSetPos = pUpdateCmd.IndexOf(" SET ");//posn of SET
 
-            nEnd = pUpdateCmd.IndexOf(" WHERE ");//posn of where
+            System.Text.RegularExpressions.Match pWhere = System.Text.RegularExpressions.Regex.Match(pUpdateCmd, @"\sWHERE\s(?=(?:[^']*'[^']*')*[^']*$)", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+            nEnd = pWhere.Success ? pWhere.Index : pUpdateCmd.IndexOf(";");//posn of where
             // 5 is the length of " SET ".
             nParamPos = nSetPos + 5;
 
@@ -390,8 +391,8 @@ namespace DordeZa.Data
 
             pFieldtext = pUpdateCmd.Substring(nParamPos, nEnd - nParamPos);//the param text
             pSeparator = ",";
-            // A plain comma split breaks any value that itself contains a comma, such as 'a,b'.
-            pSetCommands = pFieldtext.Split(pSeparator.ToCharArray());//split up the commands
+            // Only commas outside quoted text split, so a value such as 'a,b' stays whole.
+            pSetCommands = System.Text.RegularExpressions.Regex.Split(pFieldtext, pSeparator + "(?=(?:[^']*'[^']*')*[^']*$)");//split up the commands
 
             nCount = pSetCommands.Length;
             pTemp = null;
@@ -428,7 +429,7 @@ namespace DordeZa.Data
             nWhereClausePos = pUpdateCmd.IndexOf(";");
             // 7 is the length of " WHERE ". The clause runs up to the first ';', so a ';' inside
             // the clause cuts it short.
-            pWhereClause = pUpdateCmd.Substring(nEnd + 7, nWhereClausePos - (nEnd + 7));
+            pWhereClause = pWhere.Success ? pUpdateCmd.Substring(nEnd + 7, nWhereClausePos - (nEnd + 7)) : "";
 
             pSQL = new SQLStatement();
             pSQL.m_pColumns = pColumns.ToString().Trim();
@@ -455,23 +456,25 @@ namespace DordeZa.Data
             pSQL = null;
 
             nStart = pDeleteCmd.IndexOf("DELETE ");
-            // The text between "DELETE " and "FROM" must hold a name=value pair; an ordinary
-            // "DELETE FROM T" has no '=' there and throws at the Substring below.
+            // The text between "DELETE " and "FROM" may hold a name=value pair, as in "DELETE
+            // OBJECTID=1 FROM T"; in an ordinary "DELETE FROM T WHERE ..." it is empty.
             nStart = nStart + 7;
             nEnd = pDeleteCmd.IndexOf("FROM");
             int nSemicolon = pDeleteCmd.IndexOf(";");
-            // The text after "FROM " up to the first ';' is what this method later stores as the
-            // table.
+            // The text after "FROM " up to the first ';' is the table, then any WHERE and its
+            // clause, found as in ParseUpdate.
             pWhereClause = pDeleteCmd.Substring(nEnd + 5, (nSemicolon - (nEnd + 5)));
             pWhereClause = pWhereClause.Trim();
             pParamClause = pDeleteCmd.Substring(nStart, nEnd - nStart);
+            System.Text.RegularExpressions.Match pWhere = System.Text.RegularExpressions.Regex.Match(pWhereClause, @"\sWHERE\s(?=(?:[^']*'[^']*')*[^']*$)", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
 
             int nValue = pParamClause.IndexOf("=");
-            string pColumns = pParamClause.Substring(0, nValue);
-            string pParameters = pParamClause.Substring(nValue + 1);
+            string pColumns = nValue < 0 ? "" : pParamClause.Substring(0, nValue);
+            string pParameters = nValue < 0 ? "" : pParamClause.Substring(nValue + 1);
             pSQL = new SQLStatement();
             pSQL.m_pColumns = pColumns.Trim();
-            pSQL.m_pTables = pWhereClause.Trim();
+            pSQL.m_pTables = (pWhere.Success ? pWhereClause.Substring(0, pWhere.Index) : pWhereClause).Trim();
+            pSQL.m_pWhereClause = pWhere.Success ? pWhereClause.Substring(pWhere.Index + 7).Trim() : null;
             pSQL.m_type = StatementType.Delete;
             pSQL.m_pParameters = pParameters.Trim();
             m_deleteList.Add(pSQL);

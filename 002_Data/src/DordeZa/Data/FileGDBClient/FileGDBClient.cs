@@ -558,6 +558,13 @@ public sealed class FileGDBCommandBuilder : System.Data.Common.DbCommandBuilder
 		      // part of the sql. Note that there is no comma after
 		     // the last column / property
 
+		    // only need commas in between items, not after the last one.
+		    if (pParameters.Count > 0)
+		    {
+		         pBuffer.Append(",");
+		         valuesSB.Append(",");
+		    }
+
 		     pBuffer.Append(columnName);
 
 		     // build an unique parameter marker for each column / property 
@@ -568,13 +575,6 @@ public sealed class FileGDBCommandBuilder : System.Data.Common.DbCommandBuilder
 		    paramSB.Append(Convert.ToString(i));
 		    paramName = paramSB.ToString();
 		    valuesSB.Append(paramName);
-
-		    // only need commas in between items, not after the last one.
-		    if (i < numProps - 1)
-		    {
-		         pBuffer.Append(",");
-		         valuesSB.Append(",");
-		    }
 
             // create a FileGDBParameter for this sql parameter. That means 
 		    // mapping logic / property type information to FileGDB types.
@@ -656,6 +656,10 @@ public sealed class FileGDBCommandBuilder : System.Data.Common.DbCommandBuilder
 				continue;
 			}
 			currentColumn = column.ColumnName;
+			if (pParameters.Count > 0)
+			{
+				pBuffer.Append (", ");
+			}
 			pBuffer.Append(currentColumn);
 			pBuffer.Append(" = ");
 			
@@ -671,11 +675,6 @@ public sealed class FileGDBCommandBuilder : System.Data.Common.DbCommandBuilder
 			// "Parameter", "Parameter2" and "Parameter3", which differ from the insert names
 			// "Parameter0"... for the same columns.
 			pBuffer.Append(paramWMarks);
-			
-			if (i < com - 1)
-			{
-				pBuffer.Append (", ");
-			}
             FGDBType = column.DataType;
             parameterType = GetFileGDBType (FGDBType);
             maxLength = column.MaxLength;
@@ -830,6 +829,7 @@ public sealed class FileGDBCommandBuilder : System.Data.Common.DbCommandBuilder
         uniquePropName = "IsUnique";
         autoIncrementPropName = "IsAutoIncrement";
         this.m_pSchemaTable = reader.GetSchemaTable();
+        reader.Close();
         // A new DataTable is built on every call, so RefreshSchema replaces the columns from any
         // earlier build.
         this.m_pSourceTable = new DataTable();

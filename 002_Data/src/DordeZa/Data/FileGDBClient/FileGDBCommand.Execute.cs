@@ -67,7 +67,8 @@ namespace DordeZa.Data.FileGDBClient
 					Module1.Check(pTable->CreateRowObject(out pRow));
 					try
 					{
-						SetValues(GdbInterop.GetDETable(pTable), pRow, SplitList(statement.m_pColumns), SplitList(statement.m_pParameters));
+						Proxies.DETable definition = GdbInterop.GetDETable(pTable);
+						SetValues(definition, pRow, statement.m_pColumns == null ? FieldNames(definition) : SplitList(statement.m_pColumns), SplitList(statement.m_pParameters));
 						Module1.Check(pTable->Insert(pRow));
 						m_rowsAffected++;
 					}
@@ -95,7 +96,12 @@ namespace DordeZa.Data.FileGDBClient
 		{
 			foreach (SQLStatement statement in pAL)
 			{
-				ChangeRows(wsPtr, statement.m_pTables, statement.m_pColumns + " = " + statement.m_pParameters, null, null);
+				// The name = value pair before FROM and the clause after WHERE, either or both; with
+				// neither, every row is deleted.
+				string where = statement.m_pColumns.Length == 0 ? "" : statement.m_pColumns + " = " + statement.m_pParameters;
+				if (statement.m_pWhereClause != null)
+					where = where.Length == 0 ? statement.m_pWhereClause : where + " AND (" + statement.m_pWhereClause + ")";
+				ChangeRows(wsPtr, statement.m_pTables, where, null, null);
 			}
 		}
 
@@ -161,6 +167,19 @@ namespace DordeZa.Data.FileGDBClient
 			for (int i = 0; i < items.Count; i++)
 				result[i] = items[i].Value.Trim();
 			return result;
+		}
+
+		/// <summary>
+		/// The names of the table's fields in order, all but the OID, for an insert without a
+		/// column list.
+		/// </summary>
+		private static string[] FieldNames(Proxies.DETable definition)
+		{
+			ArrayList names = new ArrayList();
+			foreach (Proxies.Field field in definition.Fields.FieldArray)
+				if (field.Type != Proxies.esriFieldType.esriFieldTypeOID)
+					names.Add(field.Name);
+			return (string[])names.ToArray(typeof(string));
 		}
 
 		/// <summary>

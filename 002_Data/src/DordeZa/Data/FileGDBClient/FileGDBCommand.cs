@@ -24,14 +24,18 @@ namespace DordeZa.Data.FileGDBClient
 		internal bool m_designTimeVisible;
 
 		/// <summary>
-		/// Adds the command to the container and disposes it if Add throws. This constructor sets
-		/// no timeout, command type or parameter collection.
+		/// Adds the command to the container and disposes it if Add throws. Timeout, command type
+		/// and parameter collection are set as in the other constructors.
 		/// </summary>
 		public FileGDBCommand(IContainer pCont)
 		{
+			m_commandTimeout = 30;
+			m_commandType = CommandType.Text;
+			m_designTimeVisible = true;
 			bool bdone =false;
 			try
 			{
+				m_parameters = new GeoDataParameterCollection();
 				pCont.Add(this);
 				bdone = true;
 			}
@@ -420,8 +424,15 @@ namespace DordeZa.Data.FileGDBClient
 					sb.Append(Convert.ToBoolean(sqlVal, CultureInfo.InvariantCulture).ToString());
 					break;
 
-				case GeoDataType.Char:
 				case GeoDataType.Date:
+					sb.Append(pColumn);
+					sb.Append(" = ");
+					// A date literal in the invariant form the where clauses take, whatever the
+					// machine's culture.
+					sb.Append(ToLiteral(Convert.ToDateTime(sqlVal, CultureInfo.InvariantCulture)));
+					break;
+
+				case GeoDataType.Char:
 				case GeoDataType.String:
 					sb.Append(pColumn);
 					sb.Append(" = ");
