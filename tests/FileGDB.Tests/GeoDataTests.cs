@@ -223,4 +223,63 @@ public class GeoDataTests
         Assert.Equal("Shape", doc.DocumentElement.InnerText);
         Assert.Equal("", new GeoDataParameter().ToString());
     }
+
+    [Fact]
+    public void EqualPointsAndCollectionsCompareEqual()
+    {
+        Assert.True(P(1, 2) == P(1, 2));
+        Assert.False(P(1, 2) != P(1, 2));
+        Assert.True(Point.Empty == Point.Empty);
+        Assert.False(P(1, 2) == P(1, 3));
+
+        Path first = Line(P(0, 0), P(1, 1)).Paths[0], second = Line(P(0, 0), P(1, 1)).Paths[0];
+        Assert.True(first.Points.Equals(second.Points));
+        Assert.False(first.Equals(Line(P(0, 0), P(1, 2)).Paths[0]));
+
+        var multi = Multi(P(1, 1), P(2, 2));
+        Assert.True(multi.Equals(multi));
+        Assert.True(multi.Equals(Multi(P(1, 1), P(2, 2))));
+        Assert.False(multi.Equals(Multi(P(1, 1), P(2, 3))));
+    }
+
+    [Fact]
+    public unsafe void MultiPointMAndZExtentsSpanOnlyThePoints()
+    {
+        double min, max;
+        var multi = Multi(new Point(0, 0, 5, -4), new Point(1, 1, 8, -2));
+        multi.GetMExtent(&min, &max);
+        Assert.Equal(new[] { 5.0, 8.0 }, new[] { min, max });
+        multi.GetZExtent(&min, &max);
+        Assert.Equal(new[] { -4.0, -2.0 }, new[] { min, max });
+        new MultiPoint().GetMExtent(&min, &max);
+        Assert.Equal(new[] { double.NaN, double.NaN }, new[] { min, max });
+    }
+
+    [Fact]
+    public void EmptyEnvelopesAreEqual()
+    {
+        Assert.True(Envelope.Empty == Envelope.Empty);
+        Assert.False(Envelope.Empty != new Envelope { UpperLeft = Point.Empty });
+    }
+
+    public class Holder
+    {
+        public GeoDataString Name;
+        public GeoDataGuid Id;
+        public int Count;
+    }
+
+    [Fact]
+    public void StringAndGuidValuesLeaveTheFollowingMembersToBeRead()
+    {
+        var serializer = new System.Xml.Serialization.XmlSerializer(typeof(Holder));
+        var guid = System.Guid.NewGuid();
+        var text = new System.IO.StringWriter();
+        serializer.Serialize(text, new Holder { Name = new GeoDataString("Moncton"), Id = new GeoDataGuid(guid), Count = 3 });
+
+        var copy = (Holder)serializer.Deserialize(new System.IO.StringReader(text.ToString()));
+        Assert.Equal("Moncton", copy.Name.Value);
+        Assert.Equal(guid, copy.Id.Value);
+        Assert.Equal(3, copy.Count);
+    }
 }

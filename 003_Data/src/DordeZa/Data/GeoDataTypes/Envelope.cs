@@ -412,9 +412,8 @@ namespace DordeZa.Data.GeoDataTypes
             Proxies.GeographicCoordinateSystem pGeoSystem = null;
 
             // The method is chosen by this envelope's reference type. A GeographicCoordinateSystem
-            // uses geography STIntersects, so a boundary point counts as contained. Any other
-            // reference uses geometry STContains, where boundary points do not count. .Value
-            // throws if the SQL result is null.
+            // uses geography STContains, any other reference geometry STContains. .Value throws if
+            // the SQL result is null.
             pGeoSystem = this.m_sr as Proxies.GeographicCoordinateSystem;
             if (pGeoSystem != null)
             {
@@ -423,7 +422,7 @@ namespace DordeZa.Data.GeoDataTypes
                 pGeography = null;
                 pAGeography = env.ToSqlGeography();
                 pGeography = this.ToSqlGeography();
-                returnVal = pGeography.STIntersects(pAGeography).Value;
+                returnVal = pGeography.STContains(pAGeography).Value;
             }
             else
             {
@@ -599,7 +598,7 @@ namespace DordeZa.Data.GeoDataTypes
             // Convert.ToString on the Point uses its XML ToString, so the text starts with the
             // corner's XML.
             returnVal = Convert.ToString(m_location) + ",";
-            string toReturn = returnVal + m_size.ToString();
+            string toReturn = returnVal + new SizeF((float)this.m_width, (float)this.m_height).ToString();
             returnVal = toReturn;
             return returnVal;
         }
@@ -670,6 +669,9 @@ namespace DordeZa.Data.GeoDataTypes
             Microsoft.SqlServer.Types.SqlGeography pGeography = null;
             Proxies.GeographicCoordinateSystem pGeoSystem = null;
 
+            // Empty envelopes map to SQL null, which equals nothing, so they are matched here.
+            if (left.IsEmpty || right.IsEmpty)
+                return left.IsEmpty && right.IsEmpty;
             // The left operand's spatial reference chooses geography or geometry for both sides.
             pGeoSystem = left.m_sr as Proxies.GeographicCoordinateSystem;
             if (pGeoSystem != null)

@@ -121,6 +121,8 @@ namespace DordeZa.Data.GeoDataTypes
             // constructor, so reading accepts exactly what that constructor accepts.
             GeoDataGuid pdata = new GeoDataGuid(reader.ReadElementString());
             m_guid = pdata.m_guid;
+            // The outer end tag is read too, so the caller goes on with the next node.
+            reader.ReadEndElement();
         }
 
         //

@@ -132,8 +132,9 @@ namespace DordeZa.Data.GeoDataTypes
 
             strName = reader.LocalName;
             // The text of the value element is stored as read, with its whitespace kept. The
-            // reader ends just past that element's end tag.
+            // outer end tag is read too, so the caller goes on with the next node.
             m_gdbString = reader.ReadElementString();
+            reader.ReadEndElement();
         }
 
         //

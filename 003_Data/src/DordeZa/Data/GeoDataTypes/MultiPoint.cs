@@ -236,8 +236,9 @@ namespace DordeZa.Data.GeoDataTypes
             (*pMax) = double.NaN;
             (*pMin) = double.NaN;
 
-            minM =0.0;
-            maxM = 0.0;
+            // NaN until a point with a value is found, so an empty range stays NaN.
+            minM = double.NaN;
+            maxM = double.NaN;
 
             points = ToArray();
 
@@ -245,10 +246,10 @@ namespace DordeZa.Data.GeoDataTypes
             {
                 tempM = points[i].M;
 
-                if (tempM == double.NaN) continue;
+                if (double.IsNaN(tempM)) continue;
 
-                if (tempM < minM) minM = tempM;
-                if (tempM > maxM) maxM = tempM;
+                if (double.IsNaN(minM) || tempM < minM) minM = tempM;
+                if (double.IsNaN(maxM) || tempM > maxM) maxM = tempM;
             }
 
             (*pMin) = minM;
@@ -272,8 +273,9 @@ namespace DordeZa.Data.GeoDataTypes
             (*pMax) = double.NaN;
             (*pMin) = double.NaN;
 
-            minZ = 0.0;
-            maxZ = 0.0;
+            // NaN until a point with a value is found, so an empty range stays NaN.
+            minZ = double.NaN;
+            maxZ = double.NaN;
 
             points = ToArray();
 
@@ -281,10 +283,10 @@ namespace DordeZa.Data.GeoDataTypes
             {
                 tempZ = points[i].Z;
 
-                if (tempZ == double.NaN) continue;
+                if (double.IsNaN(tempZ)) continue;
 
-                if (tempZ < minZ) minZ = tempZ;
-                if (tempZ > maxZ) maxZ = tempZ;
+                if (double.IsNaN(minZ) || tempZ < minZ) minZ = tempZ;
+                if (double.IsNaN(maxZ) || tempZ > maxZ) maxZ = tempZ;
             }
 
             (*pMin) = minZ;
@@ -424,12 +426,15 @@ namespace DordeZa.Data.GeoDataTypes
 
         public override sealed bool Equals(Object pObj)
         {
-            return m_pPointCollection.Equals(pObj);
+            // Equal when the other MultiPoint holds equal points in the same order.
+            MultiPoint pOther = pObj as MultiPoint;
+            return pOther != null && System.Linq.Enumerable.SequenceEqual(ToArray(), pOther.ToArray());
         }
 
         public override sealed int GetHashCode()
         {
-            return m_pPointCollection.GetHashCode();
+            // Built from the points' text, so equal MultiPoints share it.
+            return ToString().GetHashCode();
         }
 
         public ArrayList GetPoints(int index, int count)

@@ -60,6 +60,11 @@ namespace DordeZa.Data.GeoDataTypes
             return retVal;
         }
 
+        public override int GetHashCode()
+        {
+            return this.m_pCollection.GetHashCode();
+        }
+
         /// <summary>
         /// Shallow clone: the new path gets its own collection, but the Point values are added as
         /// they are.

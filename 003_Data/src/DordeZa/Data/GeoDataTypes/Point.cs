@@ -490,10 +490,9 @@ namespace DordeZa.Data.GeoDataTypes
         [return: MarshalAs(UnmanagedType.U1)]
         public static bool operator ==(Point left, Point right)
         {
-            // All four coordinates and the spatial reference must match. NaN never equals NaN, so
-            // any point with a NaN coordinate, including Point.Empty, is never equal to itself
-            // here.
-            return (left.X == right.X && left.Y == right.Y && left.M == right.M && left.Z == right.Z && (left.SpatialRef == right.SpatialRef));
+            // All four coordinates and the spatial reference must match. double.Equals takes NaN
+            // as equal to NaN, so a point without M and Z, or Point.Empty, equals itself.
+            return (left.X.Equals(right.X) && left.Y.Equals(right.Y) && left.M.Equals(right.M) && left.Z.Equals(right.Z) && (left.SpatialRef == right.SpatialRef));
         }
         /// <summary>Checks for inequality of two geometry points.</summary>
         [return: MarshalAs(UnmanagedType.U1)]

@@ -50,9 +50,19 @@ namespace DordeZa.Data.GeoDataTypes
             if (pts == null)
                 return false;
 
-            // List<T> does not override Equals, so two collections are equal only when they share
-            // the same list instance; equal contents in separate lists compare false.
-            return m_points.Equals(pts.m_points);
+            // Two collections are equal when they hold equal points in the same order.
+            return m_points.SequenceEqual(pts.m_points);
+        }
+
+        /// <summary>
+        /// Hash code built from the points, so equal collections share it
+        /// </summary>
+        public override int GetHashCode()
+        {
+            int hashCode = 0;
+            foreach (Point pt in m_points)
+                hashCode = hashCode * 31 + pt.GetHashCode();
+            return hashCode;
         }
         #endregion
 
