@@ -282,4 +282,90 @@ public class GeoDataTests
         Assert.Equal(guid, copy.Id.Value);
         Assert.Equal(3, copy.Count);
     }
+
+    static unsafe double[] MZExtents(IGeometry g)
+    {
+        double mMin, mMax, zMin, zMax;
+        g.GetMExtent(&mMin, &mMax);
+        g.GetZExtent(&zMin, &zMax);
+        return new[] { mMin, mMax, zMin, zMax };
+    }
+
+    [Fact]
+    public void MAndZExtentsSpanOnlyTheValuesSeen()
+    {
+        Path path = new Path();
+        Ring ring = new Ring();
+        foreach (var p in new[] { new Point(0, 0, 5, -2), new Point(1, 1, 8, -5) })
+        {
+            path.Add(p);
+            ring.Add(p);
+        }
+        var expected = new[] { 5.0, 8, -5, -2 };
+        Assert.Equal(expected, MZExtents(new Polyline(new[] { path })));
+        Assert.Equal(expected, MZExtents(new Polygon(new[] { ring })));
+        Assert.Equal(expected, MZExtents(new MultiPatch(new[] { ring })));
+        Assert.All(MZExtents(new Polygon()), v => Assert.True(double.IsNaN(v)));
+    }
+
+    [Fact]
+    public void ShapesWithMorePartsAreNotEqual()
+    {
+        var sr = new GeographicCoordinateSystem { WKID = 4326 };
+        Ring r1 = R(0, 0, 10), r2 = R(4, 4, 2);
+        Path p1 = new Path(), p2 = new Path();
+        var polygons = new[] { new Polygon(new[] { r1 }) { SpatialRef = sr }, new Polygon(new[] { r1, r2 }) { SpatialRef = sr } };
+        var patches = new[] { new MultiPatch(new[] { r1 }) { SpatialRef = sr }, new MultiPatch(new[] { r1, r2 }) { SpatialRef = sr } };
+        var lines = new[] { new Polyline(new[] { p1 }) { SpatialRef = sr }, new Polyline(new[] { p1, p2 }) { SpatialRef = sr } };
+        foreach (var pair in new object[][] { polygons, patches, lines })
+        {
+            Assert.True(pair[0].Equals(pair[0]));
+            Assert.False(pair[0].Equals(pair[1]));
+            Assert.False(pair[1].Equals(pair[0]));
+        }
+    }
+
+    static void AssertSameClone(IGeometry shape, IGeometry clone)
+    {
+        Assert.Same(shape.SpatialRef, clone.SpatialRef);
+        Assert.Equal(shape.ToString(), clone.ToString());
+        Assert.Equal(shape.GetHashCode(), clone.GetHashCode());
+    }
+
+    [Fact]
+    public void ClonesKeepSpatialReferenceAndFlags()
+    {
+        var sr = new GeographicCoordinateSystem { WKID = 4326, WKT = "GEOGCS[\"GCS_WGS_1984\"]" };
+        var line = Line(P(0, 0), P(1, 1));
+        line.SpatialRef = sr;
+        line.HasZ = true;
+        var polygon = new Polygon(new[] { R(0, 0, 10) }) { SpatialRef = sr, HasZ = true };
+        var patch = new MultiPatch(new[] { R(0, 0, 10) }) { SpatialRef = sr, HasZ = true };
+
+        var lineClone = (Polyline)line.Clone();
+        var polygonClone = (Polygon)polygon.Clone();
+        var patchClone = (MultiPatch)patch.Clone();
+        AssertSameClone(line, lineClone);
+        AssertSameClone(polygon, polygonClone);
+        AssertSameClone(patch, patchClone);
+        Assert.True(lineClone.HasZ && polygonClone.HasZ && patchClone.HasZ);
+    }
+
+    [Fact]
+    public void ShapesWithoutSpatialReferenceHashAndKeepTheirWkt()
+    {
+        var set = new System.Collections.Generic.HashSet<object>();
+        var polygon = Square(0, 0, 10);
+        var line = Line(P(0, 0), P(1, 1));
+        var patch = new MultiPatch(new[] { R(0, 0, 10) });
+        foreach (var shape in new object[] { polygon, line, patch, polygon, line, patch })
+            set.Add(shape);
+        Assert.Equal(3, set.Count);
+
+        var sr = new GeographicCoordinateSystem { WKID = 4326, WKT = "GEOGCS[\"GCS_WGS_1984\"]" };
+        polygon.SpatialRef = line.SpatialRef = patch.SpatialRef = sr;
+        Assert.Equal(sr.WKT, new Polygon(polygon.ToString()).SpatialRef.WKT);
+        Assert.Equal(sr.WKT, new Polyline(line.ToString()).SpatialRef.WKT);
+        Assert.Equal(sr.WKT, new MultiPatch(patch.ToString()).SpatialRef.WKT);
+    }
 }

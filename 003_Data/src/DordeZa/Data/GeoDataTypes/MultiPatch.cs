@@ -129,9 +129,9 @@ namespace DordeZa.Data.GeoDataTypes
 
         #region Methods
         /// <summary>
-        /// Writes a "Polygon" root holding the spatial reference and one Ring element per ring.
-        /// m_sr must be set. Its text and each point's text are written raw, without escaping, so
-        /// they must already be valid XML.
+        /// Writes a "Polygon" root holding the spatial reference's WKT (nothing when m_sr is not
+        /// set) and one Ring element per ring. The WKT and each point's text are written raw,
+        /// without escaping, so they must already be valid XML.
         /// </summary>
         public override string ToString()
         {
@@ -154,7 +154,7 @@ namespace DordeZa.Data.GeoDataTypes
             pXml.WriteStartElement("Polygon");
             {
                 pXml.WriteStartElement("SpatialReference");
-                pXml.WriteRaw(this.m_sr.ToString());
+                pXml.WriteRaw(this.m_sr?.WKT);
                 pXml.WriteEndElement();
 
                 for (i = 0; i < this.m_pRings.Count; i++)
@@ -263,9 +263,8 @@ namespace DordeZa.Data.GeoDataTypes
         }
 
         /// <summary>
-        /// min and max start at 0 rather than at the first value, so 0 is always inside the range.
-        /// For example, M values 5 and 9 give 0..9. NaN values are skipped. With no points, or only
-        /// NaN values, the result is 0..0, not NaN.
+        /// min and max start as NaN and take the first value seen, so M values 5 and 9 give 5..9.
+        /// NaN values are skipped. With no points, or only NaN values, the result is NaN..NaN.
         /// </summary>
         public unsafe void GetMExtent(double* pMMin, double* pMMax)
         {
@@ -280,8 +279,8 @@ namespace DordeZa.Data.GeoDataTypes
             *pMMax = Double.NaN;
             *pMMin = Double.NaN;
 
-            min = 0;
-            max = 0;
+            min = Double.NaN;
+            max = Double.NaN;
             points = Points;
 
             for (i = 0; i < points.Length; i++)
@@ -291,10 +290,10 @@ namespace DordeZa.Data.GeoDataTypes
                 if (Double.IsNaN(M))
                     continue;
 
-                if (M < min)
+                if (M < min || Double.IsNaN(min))
                     min = M;
 
-                if (M > max)
+                if (M > max || Double.IsNaN(max))
                     max = M;
             }
 
@@ -303,7 +302,7 @@ namespace DordeZa.Data.GeoDataTypes
         }
 
         /// <summary>
-        /// Same rules as GetMExtent, applied to Z. For example, Z values -3 and -1 give -3..0.
+        /// Same rules as GetMExtent, applied to Z. For example, Z values -3 and -1 give -3..-1.
         /// </summary>
         public unsafe void GetZExtent(double* pZMin, double* pZMax)
         {
@@ -319,8 +318,8 @@ namespace DordeZa.Data.GeoDataTypes
             *pZMax = Double.NaN;
             *pZMin = Double.NaN;
 
-            min = 0;
-            max = 0;
+            min = Double.NaN;
+            max = Double.NaN;
             points = Points;
 
             for (i = 0; i < points.Length; i++)
@@ -330,10 +329,10 @@ namespace DordeZa.Data.GeoDataTypes
                 if (Double.IsNaN(Z))
                     continue;
 
-                if (Z < min)
+                if (Z < min || Double.IsNaN(min))
                     min = Z;
 
-                if (Z > max)
+                if (Z > max || Double.IsNaN(max))
                     max = Z;
             }
 
@@ -395,8 +394,8 @@ namespace DordeZa.Data.GeoDataTypes
         #region ICloneable Members
 
         /// <summary>
-        /// Each ring is copied through its own Clone. The clone gets no spatial reference, and its
-        /// HasZ, HasM and HasIDs flags are false.
+        /// Each ring is copied through its own Clone. The clone shares the spatial reference and
+        /// copies the HasZ, HasM and HasIDs flags.
         /// </summary>
         public object Clone()
         {
@@ -415,6 +414,10 @@ namespace DordeZa.Data.GeoDataTypes
             }
 
             pClone = new MultiPatch(pRings.ToArray());
+            pClone.m_sr = this.m_sr;
+            pClone.m_hasZ = this.m_hasZ;
+            pClone.m_hasM = this.m_hasM;
+            pClone.m_hasIDs = this.m_hasIDs;
             
             return pClone;
         }
@@ -438,8 +441,7 @@ namespace DordeZa.Data.GeoDataTypes
 
         /// <summary>
         /// Rings are compared pairwise by index, then the spatial references. obj must be non-null.
-        /// The other shape must have at least as many rings as this one, and any extra rings it has
-        /// are not compared.
+        /// Shapes with different numbers of rings are not equal.
         /// </summary>
         public override bool Equals(object obj)
         {
@@ -455,9 +457,9 @@ namespace DordeZa.Data.GeoDataTypes
             {
                 pPoly = obj as MultiPatch;
                 pRings = pPoly.Rings;
-                retVal = true;
+                retVal = pRings.Length == this.m_pRings.Count;
 
-                for (i = 0; i < this.m_pRings.Count; i++)
+                for (i = 0; retVal && i < this.m_pRings.Count; i++)
                 {
                     if (this.Rings[i].Equals(pRings[i]) == false)
                     {
@@ -466,8 +468,7 @@ namespace DordeZa.Data.GeoDataTypes
                     }
                 }
 
-                // Both shapes need a spatial reference set; this one's is called directly.
-                if (retVal && this.SpatialRef.Equals(pPoly.SpatialRef) == false)
+                if (retVal && object.Equals(this.SpatialRef, pPoly.SpatialRef) == false)
                     retVal = false;
             }
 
@@ -476,8 +477,7 @@ namespace DordeZa.Data.GeoDataTypes
 
         public override int GetHashCode()
         {
-            // Derived from the XML text, so m_sr must be set. Shapes that produce equal XML get
-            // equal hashes.
+            // Derived from the XML text, so shapes that produce equal XML get equal hashes.
             int hash = this.ToString().GetHashCode();
             return hash;
         }

@@ -132,8 +132,9 @@ namespace DordeZa.Data.GeoDataTypes
             xw = new XmlTextWriter(sw);
             xw.WriteStartElement("Polygon");
             xw.WriteStartElement("SpatialReference");
-            // Throws when no spatial reference is set.
-            xw.WriteRaw(this.m_sr.ToString());
+            // The spatial reference's WKT, which the string constructor reads back; nothing when
+            // no spatial reference is set.
+            xw.WriteRaw(this.m_sr?.WKT);
             xw.WriteEndElement();
 
             //Write rings
@@ -230,8 +231,8 @@ namespace DordeZa.Data.GeoDataTypes
             
         }
         /// <summary>
-        /// Results start from 0, not from the first point, so the range always includes 0; for M
-        /// values 3 and 7 the result is min 0, max 7.
+        /// Results start from the first M that is a number, so for M values 3 and 7 the result is
+        /// min 3, max 7; with no such M both stay NaN.
         /// </summary>
         public unsafe void GetMExtent(double* pMMin, double* pMMax)
         {
@@ -247,25 +248,23 @@ namespace DordeZa.Data.GeoDataTypes
 
             *pMMax = double.NaN;
             *pMMin = double.NaN;
-            minM = 0;
-            maxM = 0;
+            minM = double.NaN;
+            maxM = double.NaN;
             _points = Points;
             for (i = 0; i <= _points.Length - 1; i++)
             {
                 _m = _points[i].M;
-                // NaN never compares equal to anything, so this test never skips; NaN values also
-                // fail both comparisons below and leave the range unchanged.
-                if ((_m == double.NaN))
+                if (double.IsNaN(_m))
                 {
                     continue;
                 }
 
-                if ((_m < minM))
+                if ((_m < minM) || double.IsNaN(minM))
                 {
                     minM = _m;
                 }
 
-                if ((_m > maxM))
+                if ((_m > maxM) || double.IsNaN(maxM))
                 {
                     maxM = _m;
                 }
@@ -276,8 +275,7 @@ namespace DordeZa.Data.GeoDataTypes
         }
 
         /// <summary>
-        /// Same scheme as the M extent: the range always includes 0, so Z values -2 and -5 give min
-        /// -5, max 0.
+        /// Same scheme as the M extent, so Z values -2 and -5 give min -5, max -2.
         /// </summary>
         public unsafe void GetZExtent(double* pZMin, double* pZMax)
         {
@@ -293,23 +291,23 @@ namespace DordeZa.Data.GeoDataTypes
 
             *pZMax = double.NaN;
             *pZMin = double.NaN;
-            minZ = 0;
-            maxZ = 0;
+            minZ = double.NaN;
+            maxZ = double.NaN;
             _points = Points;
             for (i = 0; i <= _points.Length - 1; i++)
             {
                 _z = _points[i].Z;
-                if ((_z == double.NaN))
+                if (double.IsNaN(_z))
                 {
                     continue;
                 }
 
-                if ((_z < minZ))
+                if ((_z < minZ) || double.IsNaN(minZ))
                 {
                     minZ = _z;
                 }
 
-                if ((_z > maxZ))
+                if ((_z > maxZ) || double.IsNaN(maxZ))
                 {
                     maxZ = _z;
                 }
@@ -348,8 +346,8 @@ namespace DordeZa.Data.GeoDataTypes
             set { m_hasIDs = value; }
         }
         /// <summary>
-        /// Deep-copies the rings; the clone gets no spatial reference and its HasM, HasZ and HasIDs
-        /// flags are false.
+        /// Deep-copies the rings; the clone shares the spatial reference and copies the HasM, HasZ
+        /// and HasIDs flags.
         /// </summary>
         public Object Clone()
         {
@@ -364,6 +362,10 @@ namespace DordeZa.Data.GeoDataTypes
 
             Polygon _gPoly = null;
             _gPoly = new Polygon(clonedRings.ToArray());
+            _gPoly.m_sr = this.m_sr;
+            _gPoly.m_hasZ = this.m_hasZ;
+            _gPoly.m_hasM = this.m_hasM;
+            _gPoly.m_hasIDs = this.m_hasIDs;
 
             object retPoly = _gPoly;
             return retPoly;          
@@ -395,8 +397,11 @@ namespace DordeZa.Data.GeoDataTypes
             _inRings = _inpoly.Rings;
 
 
-            // Only this polygon's rings are walked, so a longer obj still compares equal on a
-            // matching prefix, and a shorter one throws IndexOutOfRangeException.
+            // Rings are compared by position, so both polygons need the same number of rings.
+            if (_inRings.Length != this.m_pRings.Count)
+            {
+                return false;
+            }
             for (int r = 0; r < this.m_pRings.Count; r++)
             {
                 if (!this.Rings[r].Equals(_inRings[r]))
@@ -405,8 +410,7 @@ namespace DordeZa.Data.GeoDataTypes
                 }
             }
 
-            // Throws when this polygon has no spatial reference.
-            if (!this.SpatialRef.Equals(_inpoly.SpatialRef))
+            if (!object.Equals(this.SpatialRef, _inpoly.SpatialRef))
             {
                 return false;
             }
@@ -415,8 +419,7 @@ namespace DordeZa.Data.GeoDataTypes
         }
 
         /// <summary>
-        /// Hashes the XML text, so it throws without a spatial reference and changes whenever rings
-        /// or points change.
+        /// Hashes the XML text, so it changes whenever rings or points change.
         /// </summary>
         public sealed override int GetHashCode()
         {
@@ -438,9 +441,10 @@ namespace DordeZa.Data.GeoDataTypes
             Ring _ring = null;
             // Throws without a spatial reference; its WKID becomes the SRID.
             r_builder.SetSrid(m_sr.WKID);
-            // Every non-empty ring becomes its own polygon within one MultiPolygon, so inner rings
-            // are not kept as holes.
+            // A clockwise ring starts a new polygon within one MultiPolygon; a counter-clockwise
+            // ring is a hole and becomes an interior ring of the polygon before it.
             r_builder.BeginGeography(Microsoft.SqlServer.Types.OpenGisGeographyType.MultiPolygon);
+            bool _open = false;
             for (int r = 0; r < m_pRings.Count; r++)
             {
                 _ring = m_pRings[r];
@@ -451,7 +455,15 @@ namespace DordeZa.Data.GeoDataTypes
                     continue;
                 }
 
-                r_builder.BeginGeography(Microsoft.SqlServer.Types.OpenGisGeographyType.Polygon);
+                if (!_open || IsClockwise(_ring))
+                {
+                    if (_open)
+                    {
+                        r_builder.EndGeography();
+                    }
+                    r_builder.BeginGeography(Microsoft.SqlServer.Types.OpenGisGeographyType.Polygon);
+                    _open = true;
+                }
 
                 // Points are fed last to first, reversing ring orientation for geography, whose
                 // ring order decides which side is the interior.
@@ -482,9 +494,12 @@ namespace DordeZa.Data.GeoDataTypes
                 }
 
                 r_builder.EndFigure();
-                r_builder.EndGeography();
             }
 
+            if (_open)
+            {
+                r_builder.EndGeography();
+            }
             r_builder.EndGeography();
             SqlGeography retGeom = r_builder.ConstructedGeography;
             return retGeom;
@@ -502,7 +517,8 @@ namespace DordeZa.Data.GeoDataTypes
             // Throws without a spatial reference.
             r_builder.SetSrid(m_sr.WKID);
             r_builder.BeginGeometry(Microsoft.SqlServer.Types.OpenGisGeometryType.MultiPolygon);
-            //Create all the rings
+            bool _open = false;
+            //Create all the rings; a counter-clockwise ring is a hole of the polygon before it
             for (int r = 0; r < m_pRings.Count; r++)
             {
                 _ring = m_pRings[r];
@@ -513,7 +529,15 @@ namespace DordeZa.Data.GeoDataTypes
                 }
                 else
                 {
-                    r_builder.BeginGeometry(Microsoft.SqlServer.Types.OpenGisGeometryType.Polygon);
+                    if (!_open || IsClockwise(_ring))
+                    {
+                        if (_open)
+                        {
+                            r_builder.EndGeometry();
+                        }
+                        r_builder.BeginGeometry(Microsoft.SqlServer.Types.OpenGisGeometryType.Polygon);
+                        _open = true;
+                    }
                     // Geometry keeps the stored point order and takes X before Y, unlike the
                     // geography conversion.
                     Point _point = _ring.Points[0];
@@ -540,13 +564,32 @@ namespace DordeZa.Data.GeoDataTypes
                         }
                     }
                     r_builder.EndFigure();
-                    r_builder.EndGeometry();
                 }
             }
 
+            if (_open)
+            {
+                r_builder.EndGeometry();
+            }
             r_builder.EndGeometry();
             SqlGeometry retGeom = r_builder.ConstructedGeometry;
             return retGeom;
+        }
+
+        /// <summary>
+        /// True when the ring runs clockwise, as the outer rings of a shape do; holes run
+        /// counter-clockwise.
+        /// </summary>
+        private static bool IsClockwise(Ring ring)
+        {
+            double sum = 0;
+            PointCollection _points = ring.Points;
+            for (int p = 0; p < _points.Count; p++)
+            {
+                Point a = _points[p], b = _points[(p + 1) % _points.Count];
+                sum += (b.X - a.X) * (b.Y + a.Y);
+            }
+            return sum > 0;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]

@@ -114,8 +114,8 @@ namespace DordeZa.Data.GeoDataTypes
 
         /// <summary>
         /// Writes a GeoDataPolyline element: a SpatialReference element, then one Path element per
-        /// path. Text from the spatial reference and the points is written raw, without escaping,
-        /// so it must already be valid XML. m_sr must be set.
+        /// path. The spatial reference's WKT (nothing when m_sr is not set) and the points' text are
+        /// written raw, without escaping, so they must already be valid XML.
         /// </summary>
         public sealed override string ToString()
         {
@@ -133,7 +133,7 @@ namespace DordeZa.Data.GeoDataTypes
             pTextReader = new XmlTextWriter(stringWriter);
             pTextReader.WriteStartElement("GeoDataPolyline");
             pTextReader.WriteStartElement("SpatialReference");
-            pTextReader.WriteRaw(this.m_sr.ToString ());
+            pTextReader.WriteRaw(this.m_sr?.WKT);
             pTextReader.WriteEndElement();
             for (i = 0; i < this.m_pPaths.Count; i++)
             {
@@ -217,7 +217,8 @@ namespace DordeZa.Data.GeoDataTypes
         }
 
         /// <summary>
-        /// Both pointers must be non-null. On return they hold the lowest and highest M seen.
+        /// Both pointers must be non-null. On return they hold the lowest and highest M seen, or NaN
+        /// when no point has an M.
         /// </summary>
         public unsafe void GetMExtent(double* pMMin, double* pMMax)
         {
@@ -227,10 +228,10 @@ namespace DordeZa.Data.GeoDataTypes
             *pMMax = double.NaN;
             *pMMin = double.NaN;
             double low, high;
-            // low and high start at 0, so the range always includes 0. For example, M values 5 and
-            // 8 give a range of 0 to 8.
-            low = 0.0;
-            high = 0.0;
+            // low and high start as NaN and take the first M seen, so M values 5 and 8 give a
+            // range of 5 to 8.
+            low = double.NaN;
+            high = double.NaN;
             Point[] pPoints = null;
 
             pPoints = this.Points;
@@ -238,11 +239,11 @@ namespace DordeZa.Data.GeoDataTypes
             for(i=0;i<pPoints.Length;i++)
             {
                 double M = pPoints[i].M;
-                if (M == double.NaN)
+                if (double.IsNaN(M))
                     continue;
-                if (M < low)
+                if (M < low || double.IsNaN(low))
                     low = M;
-                if (M > high)
+                if (M > high || double.IsNaN(high))
                     high = M;
             }
 
@@ -253,7 +254,7 @@ namespace DordeZa.Data.GeoDataTypes
         }
 
         /// <summary>
-        /// Works the same way as GetMExtent but uses Z, and the range also always includes 0.
+        /// Works the same way as GetMExtent but uses Z.
         /// </summary>
         public unsafe void GetZExtent(double* pZMin, double* pZMax)
         {
@@ -264,19 +265,19 @@ namespace DordeZa.Data.GeoDataTypes
             *pZMax = double.NaN;
             *pZMin = double.NaN;
             double low, high;
-            low = 0.0;
-            high = 0.0;
+            low = double.NaN;
+            high = double.NaN;
             Point[] pPoints = null;
             pPoints = this.Points;
             int i;
             for (i = 0; i < pPoints.Length; i++)
             {
                 double Z = pPoints[i].Z;
-                if (Z == double.NaN)
+                if (double.IsNaN(Z))
                     continue;
-                if (Z < low)
+                if (Z < low || double.IsNaN(low))
                     low = Z;
-                if (Z > high)
+                if (Z > high || double.IsNaN(high))
                     high = Z;
             }
             //Assume coordinates are behaving!
@@ -305,8 +306,8 @@ namespace DordeZa.Data.GeoDataTypes
         }
 
         /// <summary>
-        /// Each path is cloned, but the spatial reference and the Has flags are not passed to the
-        /// new polyline.
+        /// Each path is cloned; the new polyline shares the spatial reference and copies the Has
+        /// flags.
         /// </summary>
         public object Clone()
         {
@@ -322,6 +323,10 @@ namespace DordeZa.Data.GeoDataTypes
                 pList.Add(path);
             }
             pLine = new Polyline(pList.ToArray ());
+            pLine.m_sr = this.m_sr;
+            pLine.m_hasZ = this.m_hasZ;
+            pLine.m_hasM = this.m_hasM;
+            pLine.m_hasIDs = this.m_hasIDs;
             return pLine;
         }
 
@@ -333,8 +338,8 @@ namespace DordeZa.Data.GeoDataTypes
         }
 
         /// <summary>
-        /// Paths are compared by position over this polyline's count, so the other polyline needs
-        /// at least as many paths. A null argument throws.
+        /// Paths are compared by position, so both polylines need the same number of paths. A null
+        /// argument throws.
         /// </summary>
         public sealed override bool Equals(object obj)
         {
@@ -345,19 +350,20 @@ namespace DordeZa.Data.GeoDataTypes
             Path[] pOtherPaths = null;
             pPoly = obj as Polyline;
             pOtherPaths = pPoly.Paths;
+            if (pOtherPaths.Length != this.m_pPaths.Count)
+                return false;
             for (i = 0; i < this.m_pPaths.Count; i++)
             {
                 if (this.Paths[i].Equals(pOtherPaths[i]) == false)
                     return false;
             }
-            if (this.SpatialRef.Equals(pPoly.SpatialRef) == false)
+            if (object.Equals(this.SpatialRef, pPoly.SpatialRef) == false)
                 return false;
             return true;
         }
 
         /// <summary>
-        /// The hash comes from the XML text, so it needs a spatial reference, just as ToString
-        /// does.
+        /// The hash comes from the XML text.
         /// </summary>
         public sealed override int GetHashCode()
         {
