@@ -166,6 +166,10 @@ namespace Proxies
         [XmlArray(Form=XmlSchemaForm.Unqualified)]
         [XmlArrayItem("RelationshipClassKey", Form=XmlSchemaForm.Unqualified)]
         public RelationshipClassKey[] OriginClassKeys { get; set; }
+
+        [XmlArray(Form=XmlSchemaForm.Unqualified)]
+        [XmlArrayItem("RelationshipClassKey", Form=XmlSchemaForm.Unqualified)]
+        public RelationshipClassKey[] DestinationClassKeys { get; set; }
     }
 
     [GeneratedCode("xsd", "2.0.50727.3038"), Serializable, DesignerCategory("code"), DebuggerStepThrough]

@@ -142,4 +142,53 @@ public class EditingTests : IDisposable
         adapter.Update(cities);
         Assert.Equal("city", Scalar("Select CLASS from cities where AREANAME = 'Apple Valley'").ToString());
     }
+
+    [Fact]
+    public void RefillAndFillSchemaOnAClosedConnectionOpenAndCloseIt()
+    {
+        GeoDataFeatureClass cities = Fill(new GeoDataSet());
+        int rows = cities.Rows.Count;
+        m_connection.Close();
+        Assert.Equal(rows, m_adapter.Fill(cities));
+        Assert.Equal(rows, cities.Rows.Count);
+        Assert.Equal(ConnectionState.Closed, m_connection.State);
+        GeoDataFeatureClass schema = new GeoDataFeatureClass("cities", cities.SpatialRef, cities.GridSize);
+        m_adapter.FillSchema(schema, SchemaType.Source);
+        Assert.True(schema.Columns.Contains("AREANAME"));
+        Assert.Equal(ConnectionState.Closed, m_connection.State);
+    }
+
+    [Fact]
+    public void PlainDataTablesAndColumnMappingsTakeTheRowsAndRenamedColumns()
+    {
+        DataTable plain = new DataTable("Cities");
+        m_adapter.Fill(plain);
+        Assert.Equal(Count("Select * from cities"), plain.Rows.Count);
+        Assert.IsType<Point>(plain.Rows[0]["Shape"]);
+        Assert.Equal(plain.Rows.Count, m_adapter.Fill(new DataTable("Copy")));
+
+        FileGDBDataAdapter mapped = new FileGDBDataAdapter(new FileGDBCommand("Select * from cities", m_connection));
+        mapped.TableMappings.Add("cities", "Towns").ColumnMappings.Add("AREANAME", "TownName");
+        DataTable towns = new DataTable("Towns");
+        towns.Columns.Add("TownName", typeof(GeoDataString));
+        mapped.FillSchema(towns, SchemaType.Mapped);
+        Assert.False(towns.Columns.Contains("AREANAME"));
+        Assert.True(towns.Columns.Contains("CLASS") && towns.Columns.Contains("POP2000"));
+    }
+
+    [Fact]
+    public void FillSchemaKeepsPendingChangesAndAnUnmappedAdapterSendsThem()
+    {
+        GeoDataSet dataSet = new GeoDataSet();
+        GeoDataFeatureClass cities = Fill(dataSet);
+        DataRow appleValley = cities.Rows.Cast<DataRow>().Single(r => r["AREANAME"].ToString() == "Apple Valley");
+        appleValley["CLASS"] = new GeoDataString("city");
+        m_adapter.FillSchema(dataSet, SchemaType.Mapped, "Table");
+        Assert.Equal(DataRowState.Modified, appleValley.RowState);
+
+        FileGDBDataAdapter editor = new FileGDBDataAdapter(new FileGDBCommand("Select * from cities", m_connection));
+        new FileGDBCommandBuilder(editor);
+        editor.Update(cities);
+        Assert.Equal("city", Scalar("Select CLASS from cities where AREANAME = 'Apple Valley'").ToString());
+    }
 }

@@ -268,4 +268,29 @@ public class ProviderTests : IDisposable
         Assert.Equal("Bathurst", command.ExecuteScalar().ToString());
         Assert.Equal(CommandType.Text, command.CommandType);
     }
+
+    [Fact]
+    public void GetBytesAndGetCharsCopyPartOfAStringAtTheBufferOffset()
+    {
+        FileGDBDataReader reader = (FileGDBDataReader)new FileGDBCommand("Select NAME from Cities where NAME = 'Moncton'", Open("Querying.gdb")).ExecuteReader();
+        Assert.True(reader.Read());
+        byte[] bytes = new byte[6];
+        Assert.Equal(4, reader.GetBytes(0, 2, bytes, 2, 4));
+        Assert.Equal(new byte[] { 0, 0, (byte)'o', 0, (byte)'n', 0 }, bytes);
+        char[] chars = new char[5];
+        Assert.Equal(3, reader.GetChars(0, 1, chars, 2, 3));
+        Assert.Equal(new[] { '\0', '\0', 'o', 'n', 'c' }, chars);
+        reader.Close();
+    }
+
+    [Fact]
+    public void ACloneOfAnOpenConnectionQueriesAndDisposeCloses()
+    {
+        FileGDBConnection connection = Open("Querying.gdb");
+        FileGDBConnection clone = (FileGDBConnection)connection.Clone();
+        m_connections.Add(clone);
+        connection.Dispose();
+        Assert.Equal(ConnectionState.Closed, connection.State);
+        Assert.Equal("Moncton", new FileGDBCommand("Select NAME from Cities where NAME = 'Moncton'", clone).ExecuteScalar().ToString());
+    }
 }

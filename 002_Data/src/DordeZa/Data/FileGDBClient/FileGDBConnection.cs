@@ -333,10 +333,13 @@ namespace DordeZa.Data.FileGDBClient
             pClone = new FileGDBConnection();
             connection = pClone;
             // Setting the string through the interface reparses it, so the clone gets its own
-            // Database value. The native workspace pointer is not copied and stays null in the
-            // clone, even when the copied state says Open.
+            // Database value. The native workspace pointer is not copied: a clone of an open
+            // connection opens its own workspace.
             connection.ConnectionString = this.m_pConnectionString;
-            pClone.m_state = this.m_state;
+            if (this.m_state == ConnectionState.Open)
+            {
+                pClone.Open();
+            }
             pClone.m_pContainer = this.m_pContainer;
             pClone.m_pSite = this.m_pSite;
             return pClone;
@@ -393,6 +396,7 @@ namespace DordeZa.Data.FileGDBClient
 
         private void DisposeManaged()
         {
+            Close();
         }
     }
 }

@@ -132,11 +132,10 @@ namespace DordeZa.Data.FileGDBClient
         public int Fill(System.Data.DataTable dataTable) 
         {
             FileGDBCommand cmd = (m_pSelectCommand as FileGDBCommand);
-			DbDataReader dr = cmd.ExecuteReader();
 			string tableName = dataTable.TableName;
             IDbConnection conn = cmd.Connection;
 			bool bOpened = false;
-			// A connection opened here is closed again on the error paths, so the caller's open or
+			// A connection opened here is closed again before returning, so the caller's open or
 			// closed state is kept.
 			if(conn.State == ConnectionState.Closed) {	// open if not open
 				conn.Open();
@@ -152,8 +151,10 @@ namespace DordeZa.Data.FileGDBClient
 				tm = FindByDataSetTable(DefaultSourceTableName);
 			}
 			if(tm == null) {
-				if(mma == MissingMappingAction.Ignore)
+				if(mma == MissingMappingAction.Ignore) {
+					if(bOpened) conn.Close();
 					return 0;
+				}
 				else
 					if(mma == MissingMappingAction.Error) {
 						if(bOpened) conn.Close();
@@ -164,6 +165,7 @@ namespace DordeZa.Data.FileGDBClient
 				srcTableName	= tm.SourceTable;	
 			}
 			System.Data.IColumnMappingCollection pCC = (tm != null) ? tm.ColumnMappings : null;
+			DbDataReader dr = cmd.ExecuteReader();
 			ITableInfo ti = dr as ITableInfo;
 			int ret=0;
 			string s;
@@ -174,9 +176,9 @@ namespace DordeZa.Data.FileGDBClient
 				pSchema = dr.GetSchemaTable();
 
 				// Add default mapping for source TABLE if needed	
-				if(srcTableName == null) {
+				if(srcTableName == null && !tmc.Contains(s)) {
 					// When the table has no mapping, one is added from the reader's table name to
-					// this data table for later calls.
+					// this data table for later calls, unless that source name already has one.
 					tmc.Add(s, tableName);
 				}
 				if(!SetupTableColumns(dataTable, pSchema,pCC)) {
@@ -206,6 +208,9 @@ namespace DordeZa.Data.FileGDBClient
 					if(origrow !=null )
 					{
 						pOV = pDE.ItemArray;
+						// The key column is read only and already holds this value; a null entry leaves
+						// it as it is.
+						pOV[dataTable.PrimaryKey[0].Ordinal] = null;
 						origrow.ItemArray = pOV;
 					}
 					else
@@ -219,6 +224,8 @@ namespace DordeZa.Data.FileGDBClient
 				bool acceptDuringFill = AcceptChangesDuringFill;
 				if(acceptDuringFill)
 					dataTable.AcceptChanges();
+				dr.Close();
+				if(bOpened) conn.Close();
 				return ret;
 			}
         }
@@ -346,9 +353,7 @@ namespace DordeZa.Data.FileGDBClient
 				
 					if(!dr.NextResult()) break;
 				}
-				bool acceptDuringFill = AcceptChangesDuringFill;
-				if(acceptDuringFill)
-					pDataSet.AcceptChanges();
+				dr.Close();
 				if(bOpened)
 					conn.Close();
 				// Return the Table Schema Collection
@@ -370,7 +375,6 @@ namespace DordeZa.Data.FileGDBClient
 
 
 			FileGDBCommand cmd = (pCommand as FileGDBCommand);
-			DbDataReader dr = cmd.ExecuteReader(behavior);
 			string pSrcTable=pDataTable.TableName;
 			string destTableName = new string(pSrcTable.ToCharArray());
 
@@ -398,8 +402,10 @@ namespace DordeZa.Data.FileGDBClient
 					}
 				}
 				if(pTM == null) {
-					if(mma == MissingMappingAction.Ignore)
+					if(mma == MissingMappingAction.Ignore) {
+						if(bOpened) conn.Close();
 						return null;
+					}
 					else
 						if(mma == MissingMappingAction.Error) {
 							if(bOpened) conn.Close();
@@ -408,6 +414,7 @@ namespace DordeZa.Data.FileGDBClient
 				}
 			}
 
+			DbDataReader dr = cmd.ExecuteReader(behavior);
 			ITableInfo ti = dr as ITableInfo;
 			string s;
 			DataTable pSchema;
@@ -426,6 +433,7 @@ namespace DordeZa.Data.FileGDBClient
 				}
 				if(!dr.NextResult()) break;
 			}
+			dr.Close();
 			if(bOpened) conn.Close();
 			return pDataTable;
 		}
@@ -549,6 +557,7 @@ namespace DordeZa.Data.FileGDBClient
 				
 					if(!dr.NextResult()) break;
 				}
+				dr.Close();
 				if(bOpened == bIsOpen)
 					conn.Close();
 				// Return the Table Schema Collection
@@ -707,8 +716,12 @@ namespace DordeZa.Data.FileGDBClient
 
         public int Update(DataRow[] dataRows)
         {
-			// The first table mapping is used for every row, whatever table the rows belong to.
-			DataTableMapping pDTM = TableMappings[0];
+			// The rows' table picks the mapping whose data-set table it is; a table with none is
+			// passed through under its own name.
+			if(dataRows.Length == 0)
+				return 0;
+			string tableName = dataRows[0].Table.TableName;
+			DataTableMapping pDTM = FindByDataSetTable(tableName) as DataTableMapping ?? new DataTableMapping(tableName, tableName);
 
 			int rowsAffected = Update(dataRows, pDTM);
 			return rowsAffected;
@@ -816,10 +829,11 @@ namespace DordeZa.Data.FileGDBClient
                 string s7 = dr[ico] as string;
                 string s6 = s7;
 				colKey = s6;
-				// pCM is reset to null at the end of each pass, so a mapping found for one column
+				// pCM is reset to null at the start of each pass, so a mapping found for one column
 				// never renames the next one.
+				pCM = null;
 				if(pCC != null && pCC.Contains(s7) == true) {
-					pCM = pCC.GetByDataSetColumn(s7);
+					pCM = pCC[s7] as System.Data.IColumnMapping;
 				}
 				if(pCM != null )
 					colKey = pCM.DataSetColumn;
@@ -833,17 +847,19 @@ namespace DordeZa.Data.FileGDBClient
 				Type[] ifs = t.GetInterfaces();
 				for(int j=0; j<ifs.Length; ++j) {
 					// A column whose CLR type implements IGeometry becomes a GeoDataColumn. It
-					// takes its spatial reference and grid size from the destination table, so
-					// that table must be a GeoDataFeatureClass here.
+					// takes its spatial reference and grid size from the destination table when
+					// that table is a GeoDataFeatureClass; in a plain table it carries neither.
 					if(ifs[j] ==  typeof(IGeometry)) {
 						dc = new GeoDataColumn();
 						GeoDataFeatureClass pGDFC = pDestTable as GeoDataFeatureClass;
-						double gridSize = pGDFC.GridSize;
-						Proxies.SpatialReference spatRef = pGDFC.SpatialRef;
+						if(pGDFC != null) {
+							double gridSize = pGDFC.GridSize;
+							Proxies.SpatialReference spatRef = pGDFC.SpatialRef;
 
-						System.Data.PropertyCollection pDEP = dc.ExtendedProperties;
-						pDEP["SpatialReference"] = spatRef;
-						pDEP["GridSize"] = gridSize;
+							System.Data.PropertyCollection pDEP = dc.ExtendedProperties;
+							pDEP["SpatialReference"] = spatRef;
+							pDEP["GridSize"] = gridSize;
+						}
 
 						dc.ColumnMapping = MappingType.Element;
 					}
@@ -870,7 +886,6 @@ namespace DordeZa.Data.FileGDBClient
 					dcPK[0] = dc;
 					pDestTable.PrimaryKey = dcPK;
 				}
-				pCM = null;
 			}
             return true;
         }
@@ -883,7 +898,7 @@ namespace DordeZa.Data.FileGDBClient
 			string sOriginObjKey = pOriginClassKeys[0].ObjectKeyName;
 			string sOriginClassKey = pOriginClassKeys[0].ClassKeyName;
 
-			RelationshipClassKey[] pDestClassKeys = pRClass.OriginClassKeys;
+			RelationshipClassKey[] pDestClassKeys = pRClass.DestinationClassKeys;
             string sDestObjKey = pDestClassKeys[0].ObjectKeyName;
 			string sDestClassKey = pDestClassKeys[0].ClassKeyName;
 
@@ -967,7 +982,7 @@ namespace DordeZa.Data.FileGDBClient
 			}
 			pForgienKeyConstraint.AcceptRejectRule = AcceptRejectRule.Cascade;
 
-			if(isComposite == -1)
+			if(isComposite != 0)
 				pForgienKeyConstraint.DeleteRule = System.Data.Rule.Cascade;
 			else
 				pForgienKeyConstraint.DeleteRule = System.Data.Rule.SetNull;

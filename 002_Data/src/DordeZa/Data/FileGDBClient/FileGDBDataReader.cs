@@ -325,8 +325,8 @@ public override   long GetBytes(int i, long fieldOffset, byte[] buffer, int buff
     rgbDest = null;
 
     dataLength = 0;
-    // The binary branch copies from fieldOffset. Array.Copy throws when fieldOffset plus length
-    // runs past the value or the buffer.
+    // Both branches copy from fieldOffset, a string as its UTF-16 bytes. Array.Copy throws when
+    // fieldOffset plus length runs past the value or the buffer.
     if (this.m_types[i] == typeof(GeoDataBinary))
     {
         GeoDataBinary val = this.GetFileGDBBinary(i);
@@ -339,9 +339,9 @@ public override   long GetBytes(int i, long fieldOffset, byte[] buffer, int buff
     {
         GeoDataString val = this.GetFileGDBString(i);
         rgch = val.Value.ToCharArray();
-        rgbSource = (byte[])(System.Array)rgch;
+        rgbSource = System.Text.Encoding.Unicode.GetBytes(rgch);
         rgbDest = buffer;
-        Array.Copy(rgbSource, rgbDest, length);
+        Array.Copy(rgbSource, fieldOffset, rgbDest, bufferoffset, length);
         // dataLength is twice val.Length. For a Length of 3 it is 6.
         dataLength = (int)(val.Length * 2);
 
@@ -401,14 +401,14 @@ public override   char GetChar(int i)
 ////     The offset into the field where the bytes will start to be read.
 ////   buffer:
 ////     The destination array where the bytes are written.
-////   length:
-////     The number of bytes to read.
 ////   bufferoffset:
 ////     The offset into buffer where the bytes are written.
+////   length:
+////     The number of bytes to read.
 ////
 //// Returns:
 ////     Returns the actual number of characters read.
-public override   long GetChars(int i, long fieldoffset, char[] buffer, int length, int bufferoffset)
+public override   long GetChars(int i, long fieldoffset, char[] buffer, int bufferoffset, int length)
 {
     long ret;
     int dataLength;
