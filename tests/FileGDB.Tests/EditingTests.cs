@@ -114,12 +114,12 @@ public class EditingTests : IDisposable
     }
 
     [Fact]
-    public void UpdateNeedsATableMappingAndAnOidColumn()
+    public void UpdateNeedsCommandsAndAnOidColumn()
     {
         GeoDataFeatureClass cities = Fill(new GeoDataSet());
         cities.Features.Add(cities.NewFeature());
-        FileGDBDataAdapter unmapped = new FileGDBDataAdapter(new FileGDBCommand("Select * from cities", m_connection));
-        Assert.ThrowsAny<Exception>(() => unmapped.Update(cities));
+        FileGDBDataAdapter noCommands = new FileGDBDataAdapter(new FileGDBCommand("Select * from cities", m_connection));
+        Assert.ThrowsAny<Exception>(() => noCommands.Update(cities));
 
         FileGDBDataAdapter noOid = new FileGDBDataAdapter(new FileGDBCommand("Select AREANAME, CLASS from cities", m_connection));
         noOid.TableMappings.Add("cities", "Table");

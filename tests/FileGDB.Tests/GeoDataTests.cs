@@ -243,19 +243,6 @@ public class GeoDataTests
     }
 
     [Fact]
-    public unsafe void MultiPointMAndZExtentsSpanOnlyThePoints()
-    {
-        double min, max;
-        var multi = Multi(new Point(0, 0, 5, -4), new Point(1, 1, 8, -2));
-        multi.GetMExtent(&min, &max);
-        Assert.Equal(new[] { 5.0, 8.0 }, new[] { min, max });
-        multi.GetZExtent(&min, &max);
-        Assert.Equal(new[] { -4.0, -2.0 }, new[] { min, max });
-        new MultiPoint().GetMExtent(&min, &max);
-        Assert.Equal(new[] { double.NaN, double.NaN }, new[] { min, max });
-    }
-
-    [Fact]
     public void EmptyEnvelopesAreEqual()
     {
         Assert.True(Envelope.Empty == Envelope.Empty);
@@ -266,20 +253,22 @@ public class GeoDataTests
     {
         public GeoDataString Name;
         public GeoDataGuid Id;
+        public GeoDataBinary Data;
         public int Count;
     }
 
     [Fact]
-    public void StringAndGuidValuesLeaveTheFollowingMembersToBeRead()
+    public void StringGuidAndBinaryValuesLeaveTheFollowingMembersToBeRead()
     {
         var serializer = new System.Xml.Serialization.XmlSerializer(typeof(Holder));
         var guid = System.Guid.NewGuid();
         var text = new System.IO.StringWriter();
-        serializer.Serialize(text, new Holder { Name = new GeoDataString("Moncton"), Id = new GeoDataGuid(guid), Count = 3 });
+        serializer.Serialize(text, new Holder { Name = new GeoDataString("Moncton"), Id = new GeoDataGuid(guid), Data = new GeoDataBinary(new byte[] { 1, 2 }), Count = 3 });
 
         var copy = (Holder)serializer.Deserialize(new System.IO.StringReader(text.ToString()));
         Assert.Equal("Moncton", copy.Name.Value);
         Assert.Equal(guid, copy.Id.Value);
+        Assert.Equal(new byte[] { 1, 2 }, copy.Data.Value);
         Assert.Equal(3, copy.Count);
     }
 
@@ -305,7 +294,9 @@ public class GeoDataTests
         Assert.Equal(expected, MZExtents(new Polyline(new[] { path })));
         Assert.Equal(expected, MZExtents(new Polygon(new[] { ring })));
         Assert.Equal(expected, MZExtents(new MultiPatch(new[] { ring })));
+        Assert.Equal(expected, MZExtents(Multi(new Point(0, 0, 5, -2), new Point(1, 1, 8, -5))));
         Assert.All(MZExtents(new Polygon()), v => Assert.True(double.IsNaN(v)));
+        Assert.All(MZExtents(new MultiPoint()), v => Assert.True(double.IsNaN(v)));
     }
 
     [Fact]
@@ -367,5 +358,23 @@ public class GeoDataTests
         Assert.Equal(sr.WKT, new Polygon(polygon.ToString()).SpatialRef.WKT);
         Assert.Equal(sr.WKT, new Polyline(line.ToString()).SpatialRef.WKT);
         Assert.Equal(sr.WKT, new MultiPatch(patch.ToString()).SpatialRef.WKT);
+    }
+
+    [Fact]
+    public void ShapeTextIsTheSameUnderAnyCulture()
+    {
+        var polygon = new Polygon(new[] { R(0.5, 0, 1) });
+        string text = polygon.ToString();
+        var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+        System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            Assert.Equal(text, polygon.ToString());
+            Assert.Equal(0.5, new Polygon(text).Rings[0].Points[0].X);
+        }
+        finally
+        {
+            System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+        }
     }
 }

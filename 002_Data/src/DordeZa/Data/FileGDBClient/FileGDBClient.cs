@@ -1013,7 +1013,7 @@ public sealed class FileGDBCommandBuilder : System.Data.Common.DbCommandBuilder
 
        // Matches are exact type comparisons, so subclasses of these types fall through to the
        // interface check.
-       if (pType == typeof (GeoDataString))
+       if (pType == typeof (GeoDataString) || pType == typeof (String))
        {
            result = GeoDataType.String;
 	   }

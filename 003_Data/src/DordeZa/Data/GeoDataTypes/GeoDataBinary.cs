@@ -74,6 +74,8 @@ namespace DordeZa.Data.GeoDataTypes
             }
 
             m_gdbBinary = Convert.FromBase64String(reader.ReadElementString());
+            // The outer end tag is read too, so the caller goes on with the next node.
+            reader.ReadEndElement();
         }
 
         //

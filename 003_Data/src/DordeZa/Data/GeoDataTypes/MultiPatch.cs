@@ -79,22 +79,22 @@ namespace DordeZa.Data.GeoDataTypes
                         }
                         else if (String.Compare(name, "X", true) == 0)
                         {
-                            // Double.Parse uses the current culture, so the decimal separator in
-                            // the XML must match it.
-                            x = Double.Parse(pXmlRdr.Value);
+                            // Numbers are read in the invariant culture, as Point.ToString writes
+                            // them.
+                            x = Double.Parse(pXmlRdr.Value, System.Globalization.CultureInfo.InvariantCulture);
                         }
                         else if (String.Compare(name, "Y", true) == 0)
                         {
-                            y = Double.Parse(pXmlRdr.Value);
+                            y = Double.Parse(pXmlRdr.Value, System.Globalization.CultureInfo.InvariantCulture);
                         }
                         else if (String.Compare(name, "M", true) == 0)
                         {
-                            M = Double.Parse(pXmlRdr.Value);
+                            M = Double.Parse(pXmlRdr.Value, System.Globalization.CultureInfo.InvariantCulture);
                         }
                         else if (String.Compare(name, "Z", true) == 0)
                         {
                             // Z is written last, so the point is complete once it is read.
-                            z = Double.Parse(pXmlRdr.Value);
+                            z = Double.Parse(pXmlRdr.Value, System.Globalization.CultureInfo.InvariantCulture);
                             pPoint = new Point(x, y, M, z);
                             pPoint.SpatialRef = this.m_sr;
                             ring.Add(pPoint);

@@ -62,15 +62,15 @@ namespace DordeZa.Data.GeoDataTypes
                     case XmlNodeType.Text:
                         if (String.Compare(strElementName, "X", true) == 0)
                         {
-                            // double.Parse uses the current culture, so the decimal separator in
-                            // the text must match it.
-                            x = double.Parse(pXMLReader.Value);
+                            // Numbers are read in the invariant culture, as Point.ToString writes
+                            // them.
+                            x = double.Parse(pXMLReader.Value, System.Globalization.CultureInfo.InvariantCulture);
                         }
                         else if (String.Compare(strElementName, "Y", true) == 0)
                         {
                             // Example: <X>1.5</X><Y>2</Y> adds Point(1.5, 2). An X with no Y after
                             // it adds nothing.
-                            double y = double.Parse(pXMLReader.Value);
+                            double y = double.Parse(pXMLReader.Value, System.Globalization.CultureInfo.InvariantCulture);
                             Point pPt = new Point(x,y);
                             AddPoint(pPt);
                         }

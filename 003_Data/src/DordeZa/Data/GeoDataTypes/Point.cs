@@ -94,17 +94,16 @@ namespace DordeZa.Data.GeoDataTypes
                         break;
                     case XmlNodeType.Text:
                         // Element names match case-insensitively, and unknown names are skipped.
-                        // double.Parse uses the current culture, as ToString's Convert.ToString
-                        // does, so a round trip only holds under the same culture. For example,
-                        // "1,5" means 1.5 only in a culture with a decimal comma.
+                        // Numbers are read in the invariant culture, as ToString writes them, so
+                        // "1.5" means 1.5 under any culture.
                         if (string.Compare(fieldName, "X", true) == 0)
-                            this.m_x = double.Parse(pXmlReader.Value);
+                            this.m_x = double.Parse(pXmlReader.Value, System.Globalization.CultureInfo.InvariantCulture);
                         else if (string.Compare(fieldName, "Y", true) == 0)
-                            this.m_y = double.Parse(pXmlReader.Value);
+                            this.m_y = double.Parse(pXmlReader.Value, System.Globalization.CultureInfo.InvariantCulture);
                         else if (string.Compare(fieldName, "M", true) == 0)
-                            this.m_m = double.Parse(pXmlReader.Value);
+                            this.m_m = double.Parse(pXmlReader.Value, System.Globalization.CultureInfo.InvariantCulture);
                         else if (string.Compare(fieldName, "Z", true) == 0)
-                            this.m_z = double.Parse(pXmlReader.Value);
+                            this.m_z = double.Parse(pXmlReader.Value, System.Globalization.CultureInfo.InvariantCulture);
                         break;
                     default:
                         break;
@@ -451,19 +450,19 @@ namespace DordeZa.Data.GeoDataTypes
             xmlWriter.WriteStartElement("Point");
 
             xmlWriter.WriteStartElement("X");
-            // WriteRaw writes the number without escaping, in the current culture's format. NaN is
-            // written as the culture's NaN symbol.
-            xmlWriter.WriteRaw(Convert.ToString(this.m_x));
+            // WriteRaw writes the number without escaping, in the invariant culture's format. NaN is
+            // written as "NaN".
+            xmlWriter.WriteRaw(Convert.ToString(this.m_x, System.Globalization.CultureInfo.InvariantCulture));
             xmlWriter.WriteEndElement();
             xmlWriter.WriteStartElement("Y");
-            xmlWriter.WriteRaw(Convert.ToString(this.m_y));
+            xmlWriter.WriteRaw(Convert.ToString(this.m_y, System.Globalization.CultureInfo.InvariantCulture));
             xmlWriter.WriteEndElement();
 
             xmlWriter.WriteStartElement("M");
-            xmlWriter.WriteRaw(Convert.ToString(this.m_m));
+            xmlWriter.WriteRaw(Convert.ToString(this.m_m, System.Globalization.CultureInfo.InvariantCulture));
             xmlWriter.WriteEndElement();
             xmlWriter.WriteStartElement("Z");
-            xmlWriter.WriteRaw(Convert.ToString(this.m_z));
+            xmlWriter.WriteRaw(Convert.ToString(this.m_z, System.Globalization.CultureInfo.InvariantCulture));
             xmlWriter.WriteEndElement();
             // This closes the "Point" root. The StringBuilder holds the finished fragment once the
             // writer has written it out.

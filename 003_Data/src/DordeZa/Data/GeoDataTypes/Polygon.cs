@@ -63,19 +63,19 @@ namespace DordeZa.Data.GeoDataTypes
                             // X, Y and M are remembered until the Z value, written last, arrives;
                             // a point is only created on Z, so a point without a Z element is
                             // dropped.
-                            x = double.Parse(_reader.Value);
+                            x = double.Parse(_reader.Value, System.Globalization.CultureInfo.InvariantCulture);
                         }
                         else if (string.Compare(_element, "Y", true) == 0)
                         {
-                            y = double.Parse(_reader.Value);
+                            y = double.Parse(_reader.Value, System.Globalization.CultureInfo.InvariantCulture);
                         }
                         else if (string.Compare(_element, "M", true) == 0)
                         {
-                            m = double.Parse(_reader.Value);
+                            m = double.Parse(_reader.Value, System.Globalization.CultureInfo.InvariantCulture);
                         }
                         else if (string.Compare(_element, "Z", true) == 0)
                         {
-                            var z = double.Parse(_reader.Value);
+                            var z = double.Parse(_reader.Value, System.Globalization.CultureInfo.InvariantCulture);
                             // Values parsed earlier carry over, so a point missing M reuses the
                             // previous point's M.
                             Point p = new Point(x, y, m, z);

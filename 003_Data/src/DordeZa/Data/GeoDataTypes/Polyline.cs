@@ -64,14 +64,14 @@ namespace DordeZa.Data.GeoDataTypes
                                 m_sr.WKT = pTextReader.Value;
                             }
                             else if (string.Compare(pElementName,"X",true)==0)
-                                x = double.Parse(pTextReader.Value);
+                                x = double.Parse(pTextReader.Value, System.Globalization.CultureInfo.InvariantCulture);
                             else if (string.Compare(pElementName, "Y", true) == 0)
-                                y = double.Parse(pTextReader.Value);
+                                y = double.Parse(pTextReader.Value, System.Globalization.CultureInfo.InvariantCulture);
                             else if (string.Compare(pElementName, "M", true) == 0)
-                                m = double.Parse(pTextReader.Value);
+                                m = double.Parse(pTextReader.Value, System.Globalization.CultureInfo.InvariantCulture);
                             else if (string.Compare(pElementName, "Z", true) == 0)
                             {
-                                z = double.Parse(pTextReader.Value);
+                                z = double.Parse(pTextReader.Value, System.Globalization.CultureInfo.InvariantCulture);
                                 Point p;
                                 // The constructor takes M before Z.
                                 p = new Point(x, y, m, z);

@@ -71,6 +71,11 @@ namespace DordeZa.Data.GeoDataTypes
             return retVal;
         }
 
+        public override int GetHashCode()
+        {
+            return this.m_pCollection.GetHashCode();
+        }
+
         /// <summary>
         /// The clone gets the default ring type, not this ring's type. The points are added as they
         /// are.
