@@ -24,6 +24,11 @@ namespace DordeZa.Data
 
         string m_pCmdText;
 
+        // Matches only where an even number of quotes follows, that is outside quoted text.
+        const string OutsideQuotes = "(?=(?:[^']*'[^']*')*[^']*$)";
+        // WHERE in any case, with a space on each side, outside quoted text.
+        static readonly System.Text.RegularExpressions.Regex WhereKeyword = new System.Text.RegularExpressions.Regex(@"\sWHERE\s" + OutsideQuotes, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+
         public SQLParser(string pCmdText)
         {
             // A null command text throws here before the null check below is ever reached. A ';'
@@ -382,7 +387,7 @@ namespace DordeZa.Data
             // where clause is empty, so every row is updated.
             nSetPos = pUpdateCmd.IndexOf(" SET ");//posn of SET
 
-            System.Text.RegularExpressions.Match pWhere = System.Text.RegularExpressions.Regex.Match(pUpdateCmd, @"\sWHERE\s(?=(?:[^']*'[^']*')*[^']*$)", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+            System.Text.RegularExpressions.Match pWhere = WhereKeyword.Match(pUpdateCmd);
             nEnd = pWhere.Success ? pWhere.Index : pUpdateCmd.IndexOf(";");//posn of where
             // 5 is the length of " SET ".
             nParamPos = nSetPos + 5;
@@ -392,7 +397,7 @@ namespace DordeZa.Data
             pFieldtext = pUpdateCmd.Substring(nParamPos, nEnd - nParamPos);//the param text
             pSeparator = ",";
             // Only commas outside quoted text split, so a value such as 'a,b' stays whole.
-            pSetCommands = System.Text.RegularExpressions.Regex.Split(pFieldtext, pSeparator + "(?=(?:[^']*'[^']*')*[^']*$)");//split up the commands
+            pSetCommands = System.Text.RegularExpressions.Regex.Split(pFieldtext, pSeparator + OutsideQuotes);//split up the commands
 
             nCount = pSetCommands.Length;
             pTemp = null;
@@ -466,7 +471,7 @@ namespace DordeZa.Data
             pWhereClause = pDeleteCmd.Substring(nEnd + 5, (nSemicolon - (nEnd + 5)));
             pWhereClause = pWhereClause.Trim();
             pParamClause = pDeleteCmd.Substring(nStart, nEnd - nStart);
-            System.Text.RegularExpressions.Match pWhere = System.Text.RegularExpressions.Regex.Match(pWhereClause, @"\sWHERE\s(?=(?:[^']*'[^']*')*[^']*$)", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+            System.Text.RegularExpressions.Match pWhere = WhereKeyword.Match(pWhereClause);
 
             int nValue = pParamClause.IndexOf("=");
             string pColumns = nValue < 0 ? "" : pParamClause.Substring(0, nValue);
