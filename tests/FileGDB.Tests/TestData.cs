@@ -12,7 +12,7 @@ internal static class TestData
     internal static string Copy()
     {
         string target = Path.Combine(Path.GetTempPath(), "fgdb-" + Guid.NewGuid().ToString("N"));
-        CopyFolder(Path.Combine(RepositoryRoot, "001_FileGDBProviderTest", "data"), target);
+        CopyFolder(Path.Combine(RepositoryRoot, "FileGDBProviderTest", "data"), target);
         return target;
     }
 
@@ -28,7 +28,7 @@ internal static class TestData
     private static string FindRoot()
     {
         string folder = AppDomain.CurrentDomain.BaseDirectory;
-        while (!Directory.Exists(Path.Combine(folder, "001_FileGDBProviderTest", "data")))
+        while (!Directory.Exists(Path.Combine(folder, "FileGDBProviderTest", "data")))
             folder = Path.GetDirectoryName(folder.TrimEnd(Path.DirectorySeparatorChar));
         return folder;
     }
