@@ -60,26 +60,26 @@ namespace DordeZa.Data.FileGDBClient
 			FileGDBAPI.Geodatabase* pGDB = (FileGDBAPI.Geodatabase*)wsPtr.ToPointer();
 			foreach (SQLStatement statement in pAL)
 			{
-				FileGDBAPI.Table* pTable = Module1.OpenTable(pGDB, statement.m_pTables);
+				FileGDBAPI.Table* pTable = FileGDBGlue.OpenTable(pGDB, statement.m_pTables);
 				try
 				{
 					FileGDBAPI.Row* pRow;
-					Module1.Check(pTable->CreateRowObject(out pRow));
+					FileGDBGlue.Check(pTable->CreateRowObject(out pRow));
 					try
 					{
 						Proxies.DETable definition = GdbInterop.GetDETable(pTable);
 						SetValues(definition, pRow, statement.m_pColumns == null ? FieldNames(definition) : SplitList(statement.m_pColumns), SplitList(statement.m_pParameters));
-						Module1.Check(pTable->Insert(pRow));
+						FileGDBGlue.Check(pTable->Insert(pRow));
 						m_rowsAffected++;
 					}
 					finally
 					{
-						Module1.DestroyRow(pRow);
+						FileGDBGlue.DestroyRow(pRow);
 					}
 				}
 				finally
 				{
-					Module1.ReleaseTable(pGDB, pTable);
+					FileGDBGlue.ReleaseTable(pGDB, pTable);
 				}
 			}
 		}
@@ -112,39 +112,39 @@ namespace DordeZa.Data.FileGDBClient
 		private unsafe void ChangeRows(IntPtr wsPtr, string tableName, string where, string[] columns, string[] values)
 		{
 			FileGDBAPI.Geodatabase* pGDB = (FileGDBAPI.Geodatabase*)wsPtr.ToPointer();
-			FileGDBAPI.Table* pTable = Module1.OpenTable(pGDB, tableName);
+			FileGDBAPI.Table* pTable = FileGDBGlue.OpenTable(pGDB, tableName);
 			FileGDBAPI.EnumRows* pCursor = null;
 			try
 			{
-				Module1.Check(pTable->Search("*", BindParameters(where), false, out pCursor));
+				FileGDBGlue.Check(pTable->Search("*", BindParameters(where), false, out pCursor));
 				Proxies.DETable definition = columns == null ? null : GdbInterop.GetDETable(pTable);
 				FileGDBAPI.Row* pRow;
-				while (Module1.Check(pCursor->Next(out pRow)) == 0 && pRow != null)
+				while (FileGDBGlue.Check(pCursor->Next(out pRow)) == 0 && pRow != null)
 				{
 					try
 					{
 						if (columns == null)
 						{
-							Module1.Check(pTable->Delete(pRow));
+							FileGDBGlue.Check(pTable->Delete(pRow));
 						}
 						else
 						{
 							SetValues(definition, pRow, columns, values);
-							Module1.Check(pTable->Update(pRow));
+							FileGDBGlue.Check(pTable->Update(pRow));
 						}
 						m_rowsAffected++;
 					}
 					finally
 					{
-						Module1.DestroyRow(pRow);
+						FileGDBGlue.DestroyRow(pRow);
 					}
 				}
 			}
 			finally
 			{
 				if (pCursor != null)
-					Module1.ReleaseCursor(pCursor);
-				Module1.ReleaseTable(pGDB, pTable);
+					FileGDBGlue.ReleaseCursor(pCursor);
+				FileGDBGlue.ReleaseTable(pGDB, pTable);
 			}
 		}
 
@@ -153,7 +153,7 @@ namespace DordeZa.Data.FileGDBClient
 			for (int i = 0; i < columns.Length; i++)
 			{
 				Proxies.Field field = GdbInterop.GetField(definition, columns[i]);
-				Module1.SetFileGDBValue(pRow, columns[i], field == null ? null : field.GeometryDef, GetValue(values[i]));
+				FileGDBGlue.SetFileGDBValue(pRow, columns[i], field == null ? null : field.GeometryDef, GetValue(values[i]));
 			}
 		}
 

@@ -210,7 +210,7 @@ namespace DordeZa.Data.FileGDBClient
             m_state = ConnectionState.Closed;
             if (m_pWorkspace != null)
             {
-                Module1.CloseWorkspace(m_pWorkspace);
+                FileGDBGlue.CloseWorkspace(m_pWorkspace);
                 // The pointer is cleared so that GetWorkspacePtr no longer hands out a released
                 // workspace.
                 m_pWorkspace = null;
@@ -229,7 +229,7 @@ namespace DordeZa.Data.FileGDBClient
                 return;
             }
             FileGDBAPI.Geodatabase* pWorkspace;
-            Module1.Check(FileGDBAPI.GeodatabaseManagement.OpenGeodatabase(m_pDatabase, out pWorkspace));
+            FileGDBGlue.Check(FileGDBAPI.GeodatabaseManagement.OpenGeodatabase(m_pDatabase, out pWorkspace));
             m_pWorkspace = pWorkspace;
             m_pDataSource = m_pDatabase;
             m_state = ConnectionState.Open;
@@ -241,7 +241,7 @@ namespace DordeZa.Data.FileGDBClient
         public static unsafe FileGDBConnection CreateGeodatabase(string path)
         {
             FileGDBAPI.Geodatabase* pWorkspace;
-            Module1.Check(FileGDBAPI.GeodatabaseManagement.CreateGeodatabase(path, out pWorkspace));
+            FileGDBGlue.Check(FileGDBAPI.GeodatabaseManagement.CreateGeodatabase(path, out pWorkspace));
             FileGDBConnection connection = new FileGDBConnection("Database=" + path);
             connection.m_pWorkspace = pWorkspace;
             connection.m_pDataSource = path;
@@ -251,7 +251,7 @@ namespace DordeZa.Data.FileGDBClient
 
         public static void DeleteGeodatabase(string path)
         {
-            Module1.Check(FileGDBAPI.GeodatabaseManagement.DeleteGeodatabase(path));
+            FileGDBGlue.Check(FileGDBAPI.GeodatabaseManagement.DeleteGeodatabase(path));
         }
 
         /// <summary>
@@ -261,25 +261,25 @@ namespace DordeZa.Data.FileGDBClient
         public unsafe void CreateTable(string tableDefinition, string parentPath)
         {
             FileGDBAPI.Table* pTable;
-            Module1.Check(m_pWorkspace->CreateTable(tableDefinition, parentPath, out pTable));
-            Module1.ReleaseTable(m_pWorkspace, pTable);
+            FileGDBGlue.Check(m_pWorkspace->CreateTable(tableDefinition, parentPath, out pTable));
+            FileGDBGlue.ReleaseTable(m_pWorkspace, pTable);
         }
 
         public unsafe void CreateFeatureDataset(string featureDatasetDefinition)
         {
-            Module1.Check(m_pWorkspace->CreateFeatureDataset(featureDatasetDefinition));
+            FileGDBGlue.Check(m_pWorkspace->CreateFeatureDataset(featureDatasetDefinition));
         }
 
         public unsafe Proxies.DEDataset GetDatasetDefinition(string path, string datasetType)
         {
             string definition;
-            Module1.Check(m_pWorkspace->GetDatasetDefinition(path, datasetType, out definition));
+            FileGDBGlue.Check(m_pWorkspace->GetDatasetDefinition(path, datasetType, out definition));
             return (Proxies.DEDataset)GdbInterop.FromXml(definition, m_types[datasetType], "DataElement");
         }
 
         public unsafe void CreateDomain(Proxies.Domain domain)
         {
-            Module1.Check(m_pWorkspace->CreateDomain(GdbInterop.ToXml(domain, typeof(Proxies.Domain), "Domain")));
+            FileGDBGlue.Check(m_pWorkspace->CreateDomain(GdbInterop.ToXml(domain, typeof(Proxies.Domain), "Domain")));
         }
 
         /// <summary>
@@ -287,12 +287,12 @@ namespace DordeZa.Data.FileGDBClient
         /// </summary>
         public unsafe void AlterDomain(Proxies.Domain domain)
         {
-            Module1.Check(m_pWorkspace->AlterDomain(GdbInterop.ToXml(domain, typeof(Proxies.Domain), "Domain")));
+            FileGDBGlue.Check(m_pWorkspace->AlterDomain(GdbInterop.ToXml(domain, typeof(Proxies.Domain), "Domain")));
         }
 
         public unsafe void DeleteDomain(string domainName)
         {
-            Module1.Check(m_pWorkspace->DeleteDomain(domainName));
+            FileGDBGlue.Check(m_pWorkspace->DeleteDomain(domainName));
         }
 
         /// <summary>
@@ -302,7 +302,7 @@ namespace DordeZa.Data.FileGDBClient
         public unsafe Proxies.Domain GetDomainDefinition(string domainName)
         {
             string definition;
-            Module1.Check(m_pWorkspace->GetDomainDefinition(domainName, out definition));
+            FileGDBGlue.Check(m_pWorkspace->GetDomainDefinition(domainName, out definition));
             return (Proxies.Domain)GdbInterop.FromXml(definition, typeof(Proxies.Domain), "Domain");
         }
 

@@ -24,11 +24,11 @@ public override unsafe bool Read()
     {
         if (m_pRow != null)
         {
-            Module1.DestroyRow(m_pRow);
+            FileGDBGlue.DestroyRow(m_pRow);
             m_pRow = null;
         }
         FileGDBAPI.Row* pRow;
-        if (Module1.Check(m_pCursor->Next(out pRow)) != 0 || pRow == null)
+        if (FileGDBGlue.Check(m_pCursor->Next(out pRow)) != 0 || pRow == null)
         {
             return false;
         }
@@ -57,10 +57,10 @@ public override unsafe bool HasRows
         try
         {
             FileGDBAPI.Row* pRow;
-            while (Module1.Check(pCursor->Next(out pRow)) == 0 && pRow != null)
+            while (FileGDBGlue.Check(pCursor->Next(out pRow)) == 0 && pRow != null)
             {
                 bool matches = MatchesSpatialFilter(pRow);
-                Module1.DestroyRow(pRow);
+                FileGDBGlue.DestroyRow(pRow);
                 if (matches)
                 {
                     return true;
@@ -70,7 +70,7 @@ public override unsafe bool HasRows
         }
         finally
         {
-            Module1.ReleaseCursor(pCursor);
+            FileGDBGlue.ReleaseCursor(pCursor);
         }
     }
 }
@@ -86,7 +86,7 @@ public virtual unsafe long RowCount
             throw new Exception();
         }
         int rowCount;
-        Module1.Check(m_pTable->GetRowCount(out rowCount));
+        FileGDBGlue.Check(m_pTable->GetRowCount(out rowCount));
         return rowCount;
     }
 }
@@ -133,31 +133,31 @@ public GeoDataBinary GetFileGDBBinary(int i)
 
 public virtual unsafe void AddField(COM.Field field)
 {
-    Module1.Check(OpenTable()->AddField(GdbInterop.ToXml(field, typeof(COM.Field), "Field")));
+    FileGDBGlue.Check(OpenTable()->AddField(GdbInterop.ToXml(field, typeof(COM.Field), "Field")));
 }
 
 //// Summary:
 ////     Replaces the definition of the field with the same name.
 public virtual unsafe void AlterField(COM.Field field)
 {
-    Module1.Check(OpenTable()->AlterField(GdbInterop.ToXml(field, typeof(COM.Field), "Field")));
+    FileGDBGlue.Check(OpenTable()->AlterField(GdbInterop.ToXml(field, typeof(COM.Field), "Field")));
 }
 
 public virtual unsafe void DeleteField(string fieldName)
 {
-    Module1.Check(OpenTable()->DeleteField(fieldName));
+    FileGDBGlue.Check(OpenTable()->DeleteField(fieldName));
 }
 
 public virtual unsafe void AddIndex(COM.Index index)
 {
-    Module1.Check(OpenTable()->AddIndex(GdbInterop.ToXml(index, typeof(COM.Index), "Index")));
+    FileGDBGlue.Check(OpenTable()->AddIndex(GdbInterop.ToXml(index, typeof(COM.Index), "Index")));
 }
 
 //// Summary:
 ////     Makes the field the subtype field of the table, with the subtype as its first one.
 public virtual unsafe void EnableSubtypes(string subtypeFieldName, COM.Subtype subtype)
 {
-    Module1.Check(OpenTable()->EnableSubtypes(subtypeFieldName, GdbInterop.ToXml(subtype, typeof(COM.Subtype), "Subtype")));
+    FileGDBGlue.Check(OpenTable()->EnableSubtypes(subtypeFieldName, GdbInterop.ToXml(subtype, typeof(COM.Subtype), "Subtype")));
 }
 
 private unsafe FileGDBAPI.Table* OpenTable()
@@ -178,18 +178,18 @@ private unsafe void SetupReaderState()
     FileGDBAPI.Geodatabase* pGDB = (FileGDBAPI.Geodatabase*)pConn.GetWorkspacePtr().ToPointer();
     if (m_pCursor != null)
     {
-        Module1.ReleaseCursor(m_pCursor);
+        FileGDBGlue.ReleaseCursor(m_pCursor);
         m_pCursor = null;
     }
     if (m_pTable != null)
     {
-        Module1.ReleaseTable(pGDB, m_pTable);
+        FileGDBGlue.ReleaseTable(pGDB, m_pTable);
         m_pTable = null;
     }
     string tableName = m_pSQLParser.get_Tables(StatementType.Select, m_currentResult);
     string columns = m_pSQLParser.get_Columns(StatementType.Select, m_currentResult);
     string where = m_pSQLParser.get_WhereClause(StatementType.Select, m_currentResult);
-    m_pTable = Module1.OpenTable(pGDB, tableName);
+    m_pTable = FileGDBGlue.OpenTable(pGDB, tableName);
 
     m_pDETable = GdbInterop.GetDETable(m_pTable);
     m_pDEFC = m_pDETable as COM.DEFeatureClass;
@@ -233,7 +233,7 @@ private unsafe void SetupReaderState()
     for (int i = 0; i < m_fieldCount; i++)
     {
         m_names[i] = fields[i].Name;
-        m_types[i] = Module1.GetFieldType(fields[i]);
+        m_types[i] = FileGDBGlue.GetFieldType(fields[i]);
         m_sizes[i] = fields[i].Length;
     }
     FileGDBCommand.GetFilterFromParameters(subFields, where, m_pParameters, ref m_queryFilter);
@@ -252,11 +252,11 @@ private unsafe FileGDBAPI.EnumRows* Search()
     {
         FileGDBAPI.Envelope envelope = new FileGDBAPI.Envelope();
         queryGeometry.GetExtent(&envelope.XMin, &envelope.YMin, &envelope.XMax, &envelope.YMax);
-        Module1.Check(m_pTable->Search(m_queryFilter.SubFields, m_queryFilter.WhereClause, envelope, true, out pCursor));
+        FileGDBGlue.Check(m_pTable->Search(m_queryFilter.SubFields, m_queryFilter.WhereClause, envelope, true, out pCursor));
     }
     else
     {
-        Module1.Check(m_pTable->Search(m_queryFilter.SubFields, m_queryFilter.WhereClause, true, out pCursor));
+        FileGDBGlue.Check(m_pTable->Search(m_queryFilter.SubFields, m_queryFilter.WhereClause, true, out pCursor));
     }
     return pCursor;
 }
@@ -272,8 +272,8 @@ private unsafe bool MatchesSpatialFilter(FileGDBAPI.Row* pRow)
         return true;
     }
     byte[] shape;
-    Module1.Check(pRow->GetGeometry(out shape));
-    IGeometry geometry = Module1.ShapeToGeometry(shape, m_sr);
+    FileGDBGlue.Check(pRow->GetGeometry(out shape));
+    IGeometry geometry = FileGDBGlue.ShapeToGeometry(shape, m_sr);
     if (geometry == null)
     {
         return false;

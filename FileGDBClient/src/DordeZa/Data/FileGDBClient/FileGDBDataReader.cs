@@ -110,7 +110,7 @@ public virtual   unsafe int DefaultSubtypeCode
 
 
             // Only a setter exists. The code is passed to the open table as given.
-            Module1.SetDefaultSubtypeCode ( this.m_pTable, value);
+            FileGDBGlue.SetDefaultSubtypeCode ( this.m_pTable, value);
         }
  
      }
@@ -128,12 +128,12 @@ public virtual   unsafe  void DisableSubtypes( )
     }
     else
     {
-        int iErr = Module1.DisableSubtypes(this.m_pTable);
+        int iErr = FileGDBGlue.DisableSubtypes(this.m_pTable);
         // Negative codes are errors and are raised as exceptions. Zero and positive codes count as
         // success.
         if (iErr < 0)
         {
-            Module1.ThrowFileGDBError(iErr);
+            FileGDBGlue.ThrowFileGDBError(iErr);
         }
 
     }
@@ -977,9 +977,9 @@ private unsafe void SetupManagedRow ()
 
       }
       Type itemType = m_types[i];
-      // Each value is converted by Module1 from the row, using the declared column type, the two
+      // Each value is converted by FileGDBGlue from the row, using the declared column type, the two
       // flags and m_sr.
-      object item = Module1.GetFileGDBValue (m_pRow, itemType, fieldName, isOID, isShapeField, m_sr);
+      object item = FileGDBGlue.GetFileGDBValue (m_pRow, itemType, fieldName, isOID, isShapeField, m_sr);
       m_cols[i] = item;
   }
  
@@ -1086,10 +1086,10 @@ internal   void Init(System.Data.IDbConnection pConnection, string pCommandText,
     if (this.m_pCursor != null)
     {
         // The cursor is closed before its enumerator is destroyed and its memory deleted.
-        Module1.CloseCursor  ( m_pCursor);
+        FileGDBGlue.CloseCursor  ( m_pCursor);
 
-        Module1.DestroyEnumRows  (m_pCursor);
-        Module1.delete  (m_pCursor);
+        FileGDBGlue.DestroyEnumRows  (m_pCursor);
+        FileGDBGlue.Free  (m_pCursor);
         this.m_pCursor = null;
     }
 
@@ -1111,9 +1111,9 @@ internal   void Init(System.Data.IDbConnection pConnection, string pCommandText,
             {
                 // The table must be closed against its geodatabase before it is destroyed and
                 // deleted.
-                Module1.CloseTable(pGDB, m_pTable);
-                Module1.DestroyTable (m_pTable);
-                Module1.delete (m_pTable);
+                FileGDBGlue.CloseTable(pGDB, m_pTable);
+                FileGDBGlue.DestroyTable (m_pTable);
+                FileGDBGlue.Free (m_pTable);
                 this.m_pTable = null;
             }
         }

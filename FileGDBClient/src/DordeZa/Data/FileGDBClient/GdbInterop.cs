@@ -17,7 +17,7 @@ namespace DordeZa.Data.FileGDBClient
         internal static unsafe DETable GetDETable(FileGDBAPI.Table* pTable)
         {
             string definition;
-            Module1.Check(pTable->GetDefinition(out definition));
+            FileGDBGlue.Check(pTable->GetDefinition(out definition));
             return (DETable)FromXml(definition, typeof(DETable), "DataElement");
         }
 

@@ -11,7 +11,7 @@ using Path = DordeZa.Data.GeoDataTypes.Path;
 /// The glue between the provider and the File Geodatabase API: releasing its objects, reading and
 /// writing row values, turning its error codes into FileGDBException.
 /// </summary>
-internal static class Module1
+internal static class FileGDBGlue
 {
     /// <summary>
     /// Raises a FileGDBException for a negative code; other codes pass.
@@ -60,7 +60,7 @@ internal static class Module1
     internal static unsafe void DestroyRow(FileGDBAPI.Row* pRow)
     {
         pRow->Destroy();
-        delete(pRow);
+        Free(pRow);
     }
 
     internal static unsafe FileGDBAPI.Table* OpenTable(FileGDBAPI.Geodatabase* pGDB, string path)
@@ -74,20 +74,20 @@ internal static class Module1
     {
         CloseTable(pGDB, pTable);
         DestroyTable(pTable);
-        delete(pTable);
+        Free(pTable);
     }
 
     internal static unsafe void ReleaseCursor(FileGDBAPI.EnumRows* pCursor)
     {
         CloseCursor(pCursor);
         DestroyEnumRows(pCursor);
-        delete(pCursor);
+        Free(pCursor);
     }
 
     /// <summary>
     /// Frees the memory of an API object after it was destroyed.
     /// </summary>
-    internal static unsafe void delete(void* p)
+    internal static unsafe void Free(void* p)
     {
         Marshal.FreeHGlobal((IntPtr)p);
     }
