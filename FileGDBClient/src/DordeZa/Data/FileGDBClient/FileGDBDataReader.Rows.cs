@@ -3,7 +3,6 @@ namespace DordeZa.Data.FileGDBClient
  using System;
  using System.Data;
  using DordeZa.Data.GeoDataTypes;
- using COM = Proxies;
 
 // Summary:
 //     Opens the table of the current select statement, steps through its rows and edits its
@@ -112,8 +111,8 @@ public override DataTable GetSchemaTable()
     schema.Columns.Add("IsLong", typeof(bool));
     for (int i = 0; m_names != null && i < m_fieldCount; i++)
     {
-        COM.Field field = GdbInterop.GetField(m_pDETable, m_names[i]);
-        bool isOID = field.Type == COM.esriFieldType.esriFieldTypeOID;
+        Proxies.Field field = GdbInterop.GetField(m_pDETable, m_names[i]);
+        bool isOID = field.Type == Proxies.esriFieldType.esriFieldTypeOID;
         schema.Rows.Add(m_names[i], i, m_sizes[i], (short)field.Precision, (short)field.Scale, m_types[i],
             field.IsNullable && !isOID, isOID, isOID, false, isOID, isOID,
             m_types[i] == typeof(GeoDataBinary) || typeof(IGeometry).IsAssignableFrom(m_types[i]));
@@ -131,16 +130,16 @@ public GeoDataBinary GetFileGDBBinary(int i)
     return (GeoDataBinary)m_cols[i];
 }
 
-public virtual unsafe void AddField(COM.Field field)
+public virtual unsafe void AddField(Proxies.Field field)
 {
-    FileGDBGlue.Check(OpenTable()->AddField(GdbInterop.ToXml(field, typeof(COM.Field), "Field")));
+    FileGDBGlue.Check(OpenTable()->AddField(GdbInterop.ToXml(field, typeof(Proxies.Field), "Field")));
 }
 
 //// Summary:
 ////     Replaces the definition of the field with the same name.
-public virtual unsafe void AlterField(COM.Field field)
+public virtual unsafe void AlterField(Proxies.Field field)
 {
-    FileGDBGlue.Check(OpenTable()->AlterField(GdbInterop.ToXml(field, typeof(COM.Field), "Field")));
+    FileGDBGlue.Check(OpenTable()->AlterField(GdbInterop.ToXml(field, typeof(Proxies.Field), "Field")));
 }
 
 public virtual unsafe void DeleteField(string fieldName)
@@ -148,16 +147,16 @@ public virtual unsafe void DeleteField(string fieldName)
     FileGDBGlue.Check(OpenTable()->DeleteField(fieldName));
 }
 
-public virtual unsafe void AddIndex(COM.Index index)
+public virtual unsafe void AddIndex(Proxies.Index index)
 {
-    FileGDBGlue.Check(OpenTable()->AddIndex(GdbInterop.ToXml(index, typeof(COM.Index), "Index")));
+    FileGDBGlue.Check(OpenTable()->AddIndex(GdbInterop.ToXml(index, typeof(Proxies.Index), "Index")));
 }
 
 //// Summary:
 ////     Makes the field the subtype field of the table, with the subtype as its first one.
-public virtual unsafe void EnableSubtypes(string subtypeFieldName, COM.Subtype subtype)
+public virtual unsafe void EnableSubtypes(string subtypeFieldName, Proxies.Subtype subtype)
 {
-    FileGDBGlue.Check(OpenTable()->EnableSubtypes(subtypeFieldName, GdbInterop.ToXml(subtype, typeof(COM.Subtype), "Subtype")));
+    FileGDBGlue.Check(OpenTable()->EnableSubtypes(subtypeFieldName, GdbInterop.ToXml(subtype, typeof(Proxies.Subtype), "Subtype")));
 }
 
 private unsafe FileGDBAPI.Table* OpenTable()
@@ -192,7 +191,7 @@ private unsafe void SetupReaderState()
     m_pTable = FileGDBGlue.OpenTable(pGDB, tableName);
 
     m_pDETable = GdbInterop.GetDETable(m_pTable);
-    m_pDEFC = m_pDETable as COM.DEFeatureClass;
+    m_pDEFC = m_pDETable as Proxies.DEFeatureClass;
     m_oidFieldName = m_pDETable.OIDFieldName;
     m_gidFieldName = m_pDETable.GlobalIDFieldName;
     m_shapeFieldName = m_pDEFC == null ? null : m_pDEFC.ShapeFieldName;
@@ -203,7 +202,7 @@ private unsafe void SetupReaderState()
     }
 
     // "*" takes every field in definition order; otherwise the listed ones, spelled as defined.
-    System.Collections.Generic.List<COM.Field> fields = new System.Collections.Generic.List<COM.Field>();
+    System.Collections.Generic.List<Proxies.Field> fields = new System.Collections.Generic.List<Proxies.Field>();
     string subFields = "*";
     if (columns.Trim() == "*")
     {
@@ -214,7 +213,7 @@ private unsafe void SetupReaderState()
         subFields = columns;
         foreach (string column in columns.Split(','))
         {
-            COM.Field field = GdbInterop.GetField(m_pDETable, column.Trim());
+            Proxies.Field field = GdbInterop.GetField(m_pDETable, column.Trim());
             if (field != null)
             {
                 fields.Add(field);
@@ -291,6 +290,6 @@ private unsafe bool MatchesSpatialFilter(FileGDBAPI.Row* pRow)
     }
 }
 
-private COM.DETable m_pDETable;
+private Proxies.DETable m_pDETable;
   }
 }

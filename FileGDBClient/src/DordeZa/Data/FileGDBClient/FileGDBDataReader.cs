@@ -10,7 +10,6 @@ namespace DordeZa.Data.FileGDBClient
  using DordeZa.Data;
  using DordeZa.Data.GeoDataTypes;
  using System.Runtime.InteropServices;
- using COM = Proxies;
  using System.Runtime.ExceptionServices;
  using System.Security.Permissions;
 
@@ -45,18 +44,18 @@ public partial class FileGDBDataReader : DbDataReader, IEnumerable, ITableInfo, 
  private SQLParser m_pSQLParser;
  private int m_sqlCount;
  private DbParameterCollection m_pParameters;
- private CommandBehavior m_bahavior;
- private COM.DEFeatureClass m_pDEFC;
- private COM.SpatialReference m_sr;
+ private CommandBehavior m_behavior;
+ private Proxies.DEFeatureClass m_pDEFC;
+ private Proxies.SpatialReference m_sr;
  private global::Filter m_queryFilter;
 
 // Summary:
-//     The name of the table being editted.
+//     The name of the table being edited.
 public virtual   unsafe string TableName 
 {
     get
     {
-        COM.DETable pTableDef = null;
+        Proxies.DETable pTableDef = null;
 
         // Every table member throws when no table is open.
         if (this.m_pTable == null)
@@ -78,7 +77,7 @@ public virtual   unsafe string TableName
 
 // Summary:
 //     The Table definition of the current table in the reader.
-public virtual   unsafe COM.DETable TableDefinition 
+public virtual   unsafe Proxies.DETable TableDefinition 
 {
     get
     {
@@ -87,7 +86,7 @@ public virtual   unsafe COM.DETable TableDefinition
             throw new Exception();
         }
 
-        COM.DETable pTableDef = GdbInterop.GetDETable (this.m_pTable);
+        Proxies.DETable pTableDef = GdbInterop.GetDETable (this.m_pTable);
 
         return pTableDef;
     }
@@ -165,8 +164,8 @@ public  override  unsafe  bool NextResult( )
     bool ret = false;
 
     // SingleResult and SchemaOnly readers never move past the first result.
-    if (m_bahavior == CommandBehavior.SingleResult ||
-        m_bahavior == CommandBehavior.SchemaOnly)
+    if (m_behavior == CommandBehavior.SingleResult ||
+        m_behavior == CommandBehavior.SchemaOnly)
     {
         ret = false;
     }
@@ -929,7 +928,7 @@ internal unsafe FileGDBDataReader (CommandBehavior b)
         try
         {
             withBlock.m_pConnection = null;
-            withBlock.m_bahavior = b;
+            withBlock.m_behavior = b;
             withBlock.GetSchemaTable();
             construct_succeeded = true;
         }
@@ -1016,7 +1015,7 @@ internal unsafe FileGDBDataReader ()
         {
        
             withBlock.m_pConnection = null;
-            withBlock.m_bahavior = CommandBehavior.Default;
+            withBlock.m_behavior = CommandBehavior.Default;
             withBlock.GetSchemaTable();
             construct_succeeded = true;
         }
@@ -1121,7 +1120,7 @@ internal   void Init(System.Data.IDbConnection pConnection, string pCommandText,
 
     // This runs after the table is closed because closing the table reads the workspace pointer
     // from the connection. It fires only when the behavior equals CloseConnection.
-    if (m_bahavior == CommandBehavior.CloseConnection)
+    if (m_behavior == CommandBehavior.CloseConnection)
     {
         m_pConnection.Close();
     }
