@@ -55,20 +55,13 @@ public virtual   unsafe string TableName
 {
     get
     {
-        Proxies.DETable pTableDef = null;
-
         // Every table member throws when no table is open.
         if (this.m_pTable == null)
         {
             throw new Exception();
         }
 
-        pTableDef =  GdbInterop.GetDETable (this.m_pTable);
-
-        string ret = pTableDef.Name  ;
-
-        ;
-        return ret;
+        return GdbInterop.GetDETable (this.m_pTable).Name;
     }
 }
 
@@ -86,9 +79,7 @@ public virtual   unsafe Proxies.DETable TableDefinition
             throw new Exception();
         }
 
-        Proxies.DETable pTableDef = GdbInterop.GetDETable (this.m_pTable);
-
-        return pTableDef;
+        return GdbInterop.GetDETable (this.m_pTable);
     }
 }
 
@@ -192,7 +183,6 @@ public  override  unsafe  bool NextResult( )
         }
     }
 
-    ;
     return ret;
 }
 
@@ -207,9 +197,7 @@ public override   int Depth
 {
     get
     {
-        int ret = m_depth;
-        ;
-        return ret;
+        return m_depth;
     }
 }
 
@@ -223,9 +211,7 @@ public override   bool IsClosed
 {
     get
     {
-        bool ret = m_isClosed;
-        ;
-        return ret;
+        return m_isClosed;
     }
 }
 
@@ -239,9 +225,7 @@ public override   int RecordsAffected
 {
     get
     {
-        int ret = m_recordsAffected;
-        ;
-        return ret;
+        return m_recordsAffected;
     }
 }
 
@@ -261,9 +245,7 @@ public override   int RecordsAffected
 ////     The value is converted with System.Convert.
 public override   bool GetBoolean(int i)
 {
-    bool ret = System.Convert.ToBoolean(m_cols[i]);
-    ;
-    return ret;
+    return System.Convert.ToBoolean(m_cols[i]);
 }
 
  
@@ -282,9 +264,7 @@ public override   bool GetBoolean(int i)
 ////     The value is converted with System.Convert.
 public override   byte GetByte(int i)
 {
-    byte ret = System.Convert.ToByte(m_cols[i]);
-    ;
-    return ret;
+    return System.Convert.ToByte(m_cols[i]);
 }
 
  
@@ -342,7 +322,7 @@ public override   long GetBytes(int i, long fieldOffset, byte[] buffer, int buff
         rgbDest = buffer;
         Array.Copy(rgbSource, fieldOffset, rgbDest, bufferoffset, length);
         // dataLength is twice val.Length. For a Length of 3 it is 6.
-        dataLength = (int)(val.Length * 2);
+        dataLength = val.Length * 2;
 
     }
     else
@@ -361,7 +341,6 @@ public override   long GetBytes(int i, long fieldOffset, byte[] buffer, int buff
         ret = length;
     }
 
-    ;
     return ret;
 
 }
@@ -382,9 +361,7 @@ public override   long GetBytes(int i, long fieldOffset, byte[] buffer, int buff
 ////     The value is converted with System.Convert.
 public override   char GetChar(int i) 
 {
-    char ret = System.Convert.ToChar(m_cols[i]);
-    ;
-    return ret;
+    return System.Convert.ToChar(m_cols[i]);
 }
 
  
@@ -421,7 +398,7 @@ public override   long GetChars(int i, long fieldoffset, char[] buffer, int buff
         Array.Copy(actuals, fieldoffset, buffer, bufferoffset, length);
         // dataLength is twice val.Length. For a Length of 5 and a length of 8, dataLength is 10
         // and the call returns 8.
-        dataLength = (int)(val.Length * 2);
+        dataLength = val.Length * 2;
     }
     else
     {
@@ -438,7 +415,6 @@ public override   long GetChars(int i, long fieldoffset, char[] buffer, int buff
     {
         ret = length;
     }
-    ;
     return ret;
 
 }
@@ -456,9 +432,7 @@ public override   long GetChars(int i, long fieldoffset, char[] buffer, int buff
 ////     A string representing the name of the data type at the specified index.
 public override   string GetDataTypeName(int i)
 {
-    string ret = m_types[i].ToString();
-    ;
-    return ret;
+    return m_types[i].ToString();
 }
 
  
@@ -477,9 +451,7 @@ public override   string GetDataTypeName(int i)
 ////     The value is converted with System.Convert.
 public override   DateTime GetDateTime(int i)
 {
-    DateTime ret = System.Convert.ToDateTime(m_cols[i]);
-    ;
-    return ret;
+    return System.Convert.ToDateTime(m_cols[i]);
 }
 
  
@@ -498,9 +470,7 @@ public override   DateTime GetDateTime(int i)
 ////     The value is converted with System.Convert.
 public override   decimal GetDecimal(int i)
 {
-    decimal ret = System.Convert.ToDecimal(m_cols[i]);
-    ;
-    return ret;
+    return System.Convert.ToDecimal(m_cols[i]);
 }
 
  
@@ -519,9 +489,7 @@ public override   decimal GetDecimal(int i)
 ////     The value is converted with System.Convert.
 public override   double GetDouble(int i)
 {
-    double ret = System.Convert.ToDouble(m_cols[i]);
-    ;
-    return ret;
+    return System.Convert.ToDouble(m_cols[i]);
 }
 
  
@@ -537,9 +505,7 @@ public override   double GetDouble(int i)
 ////     The type that is the data type of the requested column.
 public override   Type GetFieldType(int i)
 {
-    Type ret = m_types[i];
-    ;
-    return ret;
+    return m_types[i];
 }
 
  
@@ -558,9 +524,7 @@ public override   Type GetFieldType(int i)
 ////     The value is converted with System.Convert.
 public override   float GetFloat(int i)
 {
-    float ret = System.Convert.ToSingle(m_cols[i]);
-    ;
-    return ret;
+    return System.Convert.ToSingle(m_cols[i]);
 }
 
  
@@ -579,14 +543,9 @@ public override   float GetFloat(int i)
 ////     The value is read from the string form of the column.
 public override   Guid GetGuid(int i)
 {
-    Guid ret;
     // The value is parsed from its string form. A string the Guid constructor cannot read throws
     // FormatException.
-    Guid guid = new Guid(System.Convert.ToString( m_cols[i]));
-
-    ret = guid;
-    ;
-    return ret;
+    return new Guid(System.Convert.ToString( m_cols[i]));
 }
 
 
@@ -604,9 +563,7 @@ public override   Guid GetGuid(int i)
 ////     The value is converted with System.Convert.
 public override   short GetInt16(int i)
 {
-    short ret = System.Convert.ToInt16(m_cols[i]);
-    ;
-    return ret;
+    return System.Convert.ToInt16(m_cols[i]);
 }
 
  
@@ -625,9 +582,7 @@ public override   short GetInt16(int i)
 ////     The value is converted with System.Convert.
 public override   int GetInt32(int i)
 {
-    int ret = System.Convert.ToInt32(m_cols[i]);
-    ;
-    return ret;
+    return System.Convert.ToInt32(m_cols[i]);
 }
 
  
@@ -646,9 +601,7 @@ public override   int GetInt32(int i)
 ////     The value is converted with System.Convert.
 public override  long GetInt64(int i)
 {
-    long ret = System.Convert.ToInt64(m_cols[i]);
-    ;
-    return ret;
+    return System.Convert.ToInt64(m_cols[i]);
 }
 
  
@@ -660,14 +613,10 @@ public override  long GetInt64(int i)
 ////     The shape, or null if the shape field holds no geometry.
 public DordeZa.Data.GeoDataTypes.IGeometry GetShape( )
 {
-    IGeometry ret;
-
     // The shape column is found by name. The 'as' cast gives null when the value there is not an
     // IGeometry.
     int index = FindName(m_shapeFieldName);
-    ret = m_cols[index] as IGeometry;
-    ;
-    return ret;
+    return m_cols[index] as IGeometry;
 }
 
  
@@ -679,12 +628,9 @@ public DordeZa.Data.GeoDataTypes.IGeometry GetShape( )
 ////     The OID
 public int GetObjectID()
 {
-    int ret;
     int index = this.FindName(this.m_oidFieldName);
     // Convert.ToInt32 throws OverflowException for values outside the int range.
-    ret = System.Convert.ToInt32( m_cols[index]);
-    ;
-    return ret;
+    return System.Convert.ToInt32( m_cols[index]);
 }
 
  
@@ -700,9 +646,7 @@ public int GetObjectID()
 ////     Name of the index found.
 public override   string GetName(int i)
 {
-    string ret = m_names[i];
-    ;
-    return ret;
+    return m_names[i];
 }
 
  
@@ -718,12 +662,8 @@ public override   string GetName(int i)
 ////     The index of the named field.
 public override int GetOrdinal(string name)
 {
-    int ret;
-
     // An unknown name gives -1 here rather than an exception.
-    ret = FindName(name);
-    ;
-    return ret;
+    return FindName(name);
 }
 
 
@@ -741,9 +681,7 @@ public override int GetOrdinal(string name)
 ////     The value is converted with System.Convert.
 public override   string GetString(int i)
 {
-    string ret = Convert.ToString( m_cols[i]);
-    ;
-    return ret;
+    return Convert.ToString( m_cols[i]);
 }
 
  
@@ -760,9 +698,7 @@ public override   string GetString(int i)
 public override   object GetValue(int i)
 {
     System.Diagnostics.Debug.WriteLine("FileGDBDataReader.GetValue");
-    object ret = m_cols[i];
-    ;
-    return ret;
+    return m_cols[i];
 }
 
 
@@ -786,9 +722,7 @@ public override int GetValues(object[] values)
         i++;
     }
 
-    int ret = m_fieldCount;
-    ;
-    return ret;
+    return m_fieldCount;
 }
 
  
@@ -806,9 +740,7 @@ public override   bool IsDBNull(int i)
 {
     // Because this is always false, the getters must deal with null column values themselves.
     // Convert.ToInt32 and the other numeric conversions return zero for null.
-    bool ret = false;
-    ;
-    return ret;
+    return false;
 }
 
 
@@ -823,9 +755,7 @@ public override   bool IsDBNull(int i)
     get
     {
 
-        int ret = m_fieldCount;
-        ;
-        return ret;
+        return m_fieldCount;
     }
 }
 
@@ -861,9 +791,7 @@ public override   object this[int index]
 {
     get
     {
-        object ret = m_cols[index];
-        ;
-        return ret;
+        return m_cols[index];
     }
 }
 
@@ -882,13 +810,10 @@ public override   object this[string name]
 {
     get
     {
-        object ret;
         // For an unknown name the index is -1, and indexing m_cols with it throws
         // IndexOutOfRangeException.
         int index = FindName(name);
-        ret = m_cols[index];
-        ;
-        return ret;
+        return m_cols[index];
     }
 }
 
@@ -900,9 +825,7 @@ public override   object this[string name]
 ////     An object for enumerating the rows of a data reader.
 public override   IEnumerator GetEnumerator( )
 {
-    IEnumerator ret = new DbEnumerator(this);
-    ;
-    return ret;
+    return new DbEnumerator(this);
 }
 
  
@@ -1038,10 +961,7 @@ private   void Destroy(  )
 {
     // Returns IntPtr.Zero when no table is open. The table stays owned by this reader and the
     // pointer is no longer valid after DisposeImpl.
-    IntPtr ret = new System.IntPtr ( m_pTable);
-    ;
-
-    return ret;
+    return new System.IntPtr ( m_pTable);
 }
 
  
