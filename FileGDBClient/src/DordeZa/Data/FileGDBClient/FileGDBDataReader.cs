@@ -846,13 +846,12 @@ internal unsafe FileGDBDataReader (CommandBehavior b)
     m_sr = null;
     m_queryFilter = null;
     {
-        var withBlock = this;
         bool construct_succeeded = false;
         try
         {
-            withBlock.m_pConnection = null;
-            withBlock.m_behavior = b;
-            withBlock.GetSchemaTable();
+            m_pConnection = null;
+            m_behavior = b;
+            GetSchemaTable();
             construct_succeeded = true;
         }
         finally
@@ -901,8 +900,7 @@ private unsafe void SetupManagedRow ()
       Type itemType = m_types[i];
       // Each value is converted by FileGDBGlue from the row, using the declared column type, the two
       // flags and m_sr.
-      object item = FileGDBGlue.GetFileGDBValue (m_pRow, itemType, fieldName, isOID, isShapeField, m_sr);
-      m_cols[i] = item;
+      m_cols[i] = FileGDBGlue.GetFileGDBValue (m_pRow, itemType, fieldName, isOID, isShapeField, m_sr);
   }
  
 }
@@ -932,14 +930,13 @@ internal unsafe FileGDBDataReader ()
     m_queryFilter = null;
 
     {
-        var withBlock = this;
         bool construct_succeeded = false;
         try
         {
        
-            withBlock.m_pConnection = null;
-            withBlock.m_behavior = CommandBehavior.Default;
-            withBlock.GetSchemaTable();
+            m_pConnection = null;
+            m_behavior = CommandBehavior.Default;
+            GetSchemaTable();
             construct_succeeded = true;
         }
         finally
