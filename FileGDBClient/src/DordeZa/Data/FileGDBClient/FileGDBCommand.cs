@@ -124,14 +124,12 @@ namespace DordeZa.Data.FileGDBClient
 			m_commandTimeout = 30;
 			m_commandType = CommandType.Text;
 			m_designTimeVisible = true;
-			GeoDataParameterCollection threeParams = null;
 			bool bdone = false;
 			try
 			{
 				m_pConnection = conn as FileGDBConnection;
 				m_pCommandText = strCommand;
-				threeParams = new GeoDataParameterCollection();
-				m_parameters = threeParams;
+				m_parameters = new GeoDataParameterCollection();
 				bdone = true;
 			}
 			finally
@@ -197,10 +195,7 @@ namespace DordeZa.Data.FileGDBClient
 
 		protected override DbParameter CreateDbParameter()
 		{
-			GeoDataParameter pGPVar = null;
-			pGPVar = new GeoDataParameter();
-			System.Data.Common.DbParameter pDBPVar = (System.Data.Common.DbParameter) pGPVar;
-			return pDBPVar;
+			return new GeoDataParameter();
 		}
 
 		public virtual DbDataReader ExecuteReader()
@@ -214,8 +209,7 @@ namespace DordeZa.Data.FileGDBClient
 				throw new System.InvalidOperationException("Connection must valid and open");
 			pDSVar = new FileGDBDataReader();
 			pDSVar.Init(m_pConnection,this.m_pCommandText,m_parameters);
-			DbDataReader retval = (DbDataReader) pDSVar;
-			return retval;
+			return pDSVar;
 		}
 
 		protected override DbDataReader ExecuteDbDataReader(CommandBehavior b)
@@ -235,7 +229,7 @@ namespace DordeZa.Data.FileGDBClient
 					throw new System.InvalidOperationException("Connection must be valid and open");
 				pDSVar = new FileGDBDataReader(b);
 				pDSVar.Init(m_pConnection,this.m_pCommandText,m_parameters);
-				pRvalVar = (DbDataReader) pDSVar;	
+				pRvalVar = pDSVar;	
 			}
 			return pRvalVar;
 		}
@@ -336,7 +330,6 @@ namespace DordeZa.Data.FileGDBClient
 		{
 			GeoDataSpatialParameter pGSP_Var = null;
 			StringBuilder sb = null;
-			string retval = null;
 			string pColumn = null;
 			GeoDataParameter pGPVar = null;
 			string cmdStr = null;
@@ -352,7 +345,6 @@ namespace DordeZa.Data.FileGDBClient
 			{
 				sb= new StringBuilder();
 			}
-			retval = null;
 			while(enumVals.MoveNext())
 			{
 				pGPVar = enumVals.Current as GeoDataParameter;
@@ -384,7 +376,7 @@ namespace DordeZa.Data.FileGDBClient
 			{
 				filter.SpatialRel = pGSP_Var.SpatialRelType;
 				filter.SR = pGSP_Var.OutputSpatialReference;
-				filter.QueryGeometry = ((GeoDataParameter)pGSP_Var).Value as ISpatialOperator;
+				filter.QueryGeometry = pGSP_Var.Value as ISpatialOperator;
 			}
 			return 0;
 		}
@@ -397,13 +389,12 @@ namespace DordeZa.Data.FileGDBClient
 		{
 			StringBuilder sb = null;
 			GeoDataParameter pGeoParam = null;
-			string retval = null;
 			GeoDataType gType;
 			string pColumn = null;
 			object sqlVal = null;
 			pGeoParam = pGeoParameter as GeoDataParameter;
 			if( pGeoParam == null )
-				return retval;
+				return null;
 			sb = new StringBuilder();
 			pColumn = pGeoParam.SourceColumn;
 			sqlVal = pGeoParam.Value;
@@ -444,10 +435,9 @@ namespace DordeZa.Data.FileGDBClient
 					break;
 
 				default:
-					return retval;
+					return null;
 			}
-			retval = sb.ToString();
-			return retval;
+			return sb.ToString();
 		}
 		#endregion
 	}
