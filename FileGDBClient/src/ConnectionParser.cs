@@ -83,8 +83,7 @@ class ConnectionParser
         }
 
         // Each call appends to the same list, so parsing twice returns every pair twice.
-        IEnumerator pEnumerator = m_pParamList.GetEnumerator();
-        return pEnumerator;
+        return m_pParamList.GetEnumerator();
     }
 
     public string ConnectionString

@@ -155,12 +155,7 @@ namespace DordeZa.Data.FileGDBClient
         /// <returns></returns>
         protected sealed override DbCommand CreateDbCommand()
         {
-            DbCommand pCommand = null;
-            IDbConnection connection = null;
-            pCommand = null;
-            connection = this;
-            pCommand = new FileGDBCommand(null, connection);
-            return pCommand;
+            return new FileGDBCommand(null, this);
         }
 
         /// <summary>
@@ -313,8 +308,7 @@ namespace DordeZa.Data.FileGDBClient
         /// <returns></returns>
         public sealed override System.Runtime.Remoting.ObjRef CreateObjRef(System.Type pType)
         {
-            System.Runtime.Remoting.ObjRef pObjRef = null;
-            return pObjRef;
+            return null;
         }
 
 
@@ -353,8 +347,7 @@ namespace DordeZa.Data.FileGDBClient
         {
             // This returns the raw native pointer; it is IntPtr.Zero while the connection is
             // closed or has never been opened.
-            IntPtr pPtr = (IntPtr)m_pWorkspace;
-            return pPtr;
+            return (IntPtr)m_pWorkspace;
         }
 
         private void NotSupported()
