@@ -212,13 +212,13 @@ namespace DordeZa.Data.FileGDBClient
 			return pDSVar;
 		}
 
-		protected override DbDataReader ExecuteDbDataReader(CommandBehavior b)
+		protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
 		{
 			FileGDBDataReader pDSVar = null;
 			DbDataReader pRvalVar;
 			// Default behaviour goes through ExecuteReader. Other behaviours are passed to the
 			// reader's constructor after the same connection check.
-			if(b == CommandBehavior.Default)
+			if(behavior == CommandBehavior.Default)
 			{
 				pRvalVar = this.ExecuteReader();
 			}
@@ -227,7 +227,7 @@ namespace DordeZa.Data.FileGDBClient
 				if( m_pConnection == null ||
 					m_pConnection.State != ConnectionState.Open )
 					throw new System.InvalidOperationException("Connection must be valid and open");
-				pDSVar = new FileGDBDataReader(b);
+				pDSVar = new FileGDBDataReader(behavior);
 				pDSVar.Init(m_pConnection,this.m_pCommandText,m_parameters);
 				pRvalVar = pDSVar;	
 			}
@@ -330,13 +330,10 @@ namespace DordeZa.Data.FileGDBClient
 		{
 			GeoDataSpatialParameter pGSP_Var = null;
 			StringBuilder sb = null;
-			string pColumn = null;
 			GeoDataParameter pGPVar = null;
 			string cmdStr = null;
-			IEnumerable enumTarg = pParameters;
-			IEnumerator enumVals = enumTarg.GetEnumerator();
+			IEnumerator enumVals = pParameters.GetEnumerator();
 			enumVals.Reset();
-			pGSP_Var = null;
 			if(pWhere != null)
 			{
 				sb= new StringBuilder(pWhere);
@@ -353,7 +350,6 @@ namespace DordeZa.Data.FileGDBClient
 				{
 					// When several Geometry parameters are present, only the last one reaches the
 					// filter.
-					pColumn = pGPVar.SourceColumn;
 					pGSP_Var = pGPVar as GeoDataSpatialParameter;
 				}
 				else

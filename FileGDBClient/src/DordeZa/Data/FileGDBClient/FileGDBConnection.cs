@@ -322,14 +322,11 @@ namespace DordeZa.Data.FileGDBClient
         /// <returns>new connection object</returns>
         public object Clone()
         {
-            FileGDBConnection pClone = null;
-            IDbConnection connection = null;
-            pClone = new FileGDBConnection();
-            connection = pClone;
-            // Setting the string through the interface reparses it, so the clone gets its own
+            FileGDBConnection pClone = new FileGDBConnection();
+            // Setting the string through the property reparses it, so the clone gets its own
             // Database value. The native workspace pointer is not copied: a clone of an open
             // connection opens its own workspace.
-            connection.ConnectionString = this.m_pConnectionString;
+            pClone.ConnectionString = this.m_pConnectionString;
             if (this.m_state == ConnectionState.Open)
             {
                 pClone.Open();

@@ -834,7 +834,7 @@ public override   IEnumerator GetEnumerator( )
 /// If anything in the try block throws, the finally disposes the base before the exception leaves
 /// the constructor. The flag is set only as the last step of the try block.
 /// </summary>
-internal unsafe FileGDBDataReader (CommandBehavior b)
+internal unsafe FileGDBDataReader (CommandBehavior behavior)
 {
     m_depth = 0;
     m_recordsAffected = 0;
@@ -850,7 +850,7 @@ internal unsafe FileGDBDataReader (CommandBehavior b)
         try
         {
             m_pConnection = null;
-            m_behavior = b;
+            m_behavior = behavior;
             GetSchemaTable();
             construct_succeeded = true;
         }
@@ -882,10 +882,8 @@ private unsafe void SetupManagedRow ()
   {
 
       string fieldName = m_names[i];
-      bool isOID ;
-      bool isShapeField;
-      isOID = false;
-      isShapeField = false;
+      bool isOID = false;
+      bool isShapeField = false;
 
       // Field names are matched without regard to case.
       if (string.Compare(fieldName, m_oidFieldName, true) == 0)
