@@ -200,21 +200,21 @@ namespace DordeZa.Data.FileGDBClient
 
 		public virtual DbDataReader ExecuteReader()
 		{
-			FileGDBDataReader pDSVar = null;
+			FileGDBDataReader reader = null;
 			System.Diagnostics.Debug.WriteLine("FileGDBCommand.ExecuteReader");
 			// Reading requires an open FileGDBConnection; otherwise InvalidOperationException is
 			// thrown.
 			if( m_pConnection == null ||
 				m_pConnection.State != ConnectionState.Open )
 				throw new System.InvalidOperationException("Connection must valid and open");
-			pDSVar = new FileGDBDataReader();
-			pDSVar.Init(m_pConnection,this.m_pCommandText,m_parameters);
-			return pDSVar;
+			reader = new FileGDBDataReader();
+			reader.Init(m_pConnection,this.m_pCommandText,m_parameters);
+			return reader;
 		}
 
 		protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
 		{
-			FileGDBDataReader pDSVar = null;
+			FileGDBDataReader reader = null;
 			DbDataReader pRvalVar;
 			// Default behaviour goes through ExecuteReader. Other behaviours are passed to the
 			// reader's constructor after the same connection check.
@@ -227,9 +227,9 @@ namespace DordeZa.Data.FileGDBClient
 				if( m_pConnection == null ||
 					m_pConnection.State != ConnectionState.Open )
 					throw new System.InvalidOperationException("Connection must be valid and open");
-				pDSVar = new FileGDBDataReader(behavior);
-				pDSVar.Init(m_pConnection,this.m_pCommandText,m_parameters);
-				pRvalVar = pDSVar;	
+				reader = new FileGDBDataReader(behavior);
+				reader.Init(m_pConnection,this.m_pCommandText,m_parameters);
+				pRvalVar = reader;	
 			}
 			return pRvalVar;
 		}
