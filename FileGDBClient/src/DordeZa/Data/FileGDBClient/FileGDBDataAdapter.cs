@@ -808,32 +808,31 @@ namespace DordeZa.Data.FileGDBClient
 
 			pDRC = pSchema.Rows;
 			pDCC = pSchema.Columns;
-			int ico = pDCC.IndexOf("ColumnName");
-			int cor = pDCC.IndexOf("ColumnOrdinal");
-			int cnp = pDCC.IndexOf("NumericPrecision");
-			int cns = pDCC.IndexOf("NumericScale");
-			int ild = pDCC.IndexOf("DataType");
-			int icn = pDCC.IndexOf("AllowDBNull");
-			int icl = pDCC.IndexOf("IsReadOnly");
-			int ilq = pDCC.IndexOf("IsUnique");
-			int ils =	pDCC.IndexOf("IsRowVersion");
-			int ilr =	pDCC.IndexOf("IsKey");
-			int iai =	pDCC.IndexOf("IsAutoIncrement");
-			int ilj =	pDCC.IndexOf("IsLong");
+			int columnNameIndex = pDCC.IndexOf("ColumnName");
+			int ordinalIndex = pDCC.IndexOf("ColumnOrdinal");
+			int precisionIndex = pDCC.IndexOf("NumericPrecision");
+			int scaleIndex = pDCC.IndexOf("NumericScale");
+			int dataTypeIndex = pDCC.IndexOf("DataType");
+			int allowNullIndex = pDCC.IndexOf("AllowDBNull");
+			int readOnlyIndex = pDCC.IndexOf("IsReadOnly");
+			int uniqueIndex = pDCC.IndexOf("IsUnique");
+			int rowVersionIndex =	pDCC.IndexOf("IsRowVersion");
+			int keyIndex =	pDCC.IndexOf("IsKey");
+			int autoIncrementIndex =	pDCC.IndexOf("IsAutoIncrement");
+			int longIndex =	pDCC.IndexOf("IsLong");
 
 
 			int total = pDRC.Count;
 			for (int i = 0; i < total; i++) {
 				dr = pDRC[i];
 				
-                string s7 = dr[ico] as string;
-                string s6 = s7;
-				colKey = s6;
+                string columnName = dr[columnNameIndex] as string;
+				colKey = columnName;
 				// pCM is reset to null at the start of each pass, so a mapping found for one column
 				// never renames the next one.
 				pCM = null;
-				if(pCC != null && pCC.Contains(s7) == true) {
-					pCM = pCC[s7] as System.Data.IColumnMapping;
+				if(pCC != null && pCC.Contains(columnName) == true) {
+					pCM = pCC[columnName] as System.Data.IColumnMapping;
 				}
 				if(pCM != null )
 					colKey = pCM.DataSetColumn;
@@ -843,7 +842,7 @@ namespace DordeZa.Data.FileGDBClient
 				if(pDestTable.Columns.Contains(colKey))
 					continue;
 				dc = null;
-				Type t = dr[ild] as Type;
+				Type t = dr[dataTypeIndex] as Type;
 				Type[] ifs = t.GetInterfaces();
 				for(int j=0; j<ifs.Length; ++j) {
 					// A column whose CLR type implements IGeometry becomes a GeoDataColumn. It
@@ -868,14 +867,14 @@ namespace DordeZa.Data.FileGDBClient
 					dc = new DataColumn();
 
 				dc.ColumnName = colKey; 
-				int cPrecision = Convert.ToInt32(dr[cnp]);
-				int cScale  = Convert.ToInt32(dr[cns]);
-				dc.AllowDBNull	= Convert.ToBoolean(dr[icn]);
-				bool bAutoIncrement = Convert.ToBoolean(dr[iai]);
+				int cPrecision = Convert.ToInt32(dr[precisionIndex]);
+				int cScale  = Convert.ToInt32(dr[scaleIndex]);
+				dc.AllowDBNull	= Convert.ToBoolean(dr[allowNullIndex]);
+				bool bAutoIncrement = Convert.ToBoolean(dr[autoIncrementIndex]);
 				dc.AutoIncrement = bAutoIncrement;
-				dc.DataType			= dr[ild] as Type;
-				dc.ReadOnly			= Convert.ToBoolean(dr[icl]);
-				dc.Unique			= Convert.ToBoolean(dr[ilq]);
+				dc.DataType			= dr[dataTypeIndex] as Type;
+				dc.ReadOnly			= Convert.ToBoolean(dr[readOnlyIndex]);
+				dc.Unique			= Convert.ToBoolean(dr[uniqueIndex]);
 
 				pDestTable.Columns.Add(dc);
 				// The auto-increment column becomes the table's single-column primary key. Fill
