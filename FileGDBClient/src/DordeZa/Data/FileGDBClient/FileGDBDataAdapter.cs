@@ -21,15 +21,15 @@ namespace DordeZa.Data.FileGDBClient
         /// </summary>
         public FileGDBDataAdapter(string strCommand, DbConnection conn)
         {
-            bool flag = false;
+            bool constructed = false;
             try 
             {
                 SelectCommand = new FileGDBCommand(strCommand,conn); 
-                flag = true;
+                constructed = true;
             }
             finally
             {
-                if (!flag)
+                if (!constructed)
                 {
                     Dispose(true);
                 }
@@ -38,15 +38,15 @@ namespace DordeZa.Data.FileGDBClient
 
         public FileGDBDataAdapter(DbCommand cmd)
         {
-            bool flag = false;
+            bool constructed = false;
             try
             {
                 SelectCommand = cmd;
-                flag = true;
+                constructed = true;
             }
             finally
             {
-                if (!flag)
+                if (!constructed)
                 {
                     Dispose(true);
                 }
@@ -189,21 +189,19 @@ namespace DordeZa.Data.FileGDBClient
 				// The primary key is set by SetupTableColumns when it meets an auto-increment
 				// column, so matching existing rows only works once that column exists in the
 				// table.
-				int DataRowCount = dataTable.PrimaryKey.Length;
+				int primaryKeyLength = dataTable.PrimaryKey.Length;
 				int colcount =0;
 				DataRow pDE=null;
-				System.Object o=null;
 				DataRow origrow=null;
 				System.Object[] pOV=null;
 				while(dr.Read()) {
 					colcount = dr.FieldCount;
 					pDE = dataTable.NewRow();
 					for(int j = 0; j < colcount; j++) {
-						o = dr[j] ;
-						pDE[j] = o;
+						pDE[j] = dr[j];
 					}
 					origrow=null;
-					if(DataRowCount > 0)
+					if(primaryKeyLength > 0)
 						origrow = dataTable.Rows.Find(pDE[dataTable.PrimaryKey[0]]);
 					if(origrow !=null )
 					{
@@ -221,8 +219,7 @@ namespace DordeZa.Data.FileGDBClient
 				}
 				// Accepting changes marks loaded rows as Unchanged, so the next Update sends
 				// nothing for them.
-				bool acceptDuringFill = AcceptChangesDuringFill;
-				if(acceptDuringFill)
+				if(AcceptChangesDuringFill)
 					dataTable.AcceptChanges();
 				dr.Close();
 				if(bOpened) conn.Close();
@@ -362,8 +359,7 @@ namespace DordeZa.Data.FileGDBClient
 				System.Array dtArray = System.Array.CreateInstance(typeof(System.Data.DataTable),ct);
 				for(int i=0; i<ct; ++i)
 					dtArray.SetValue(dtc[i], i);
-				DataTable[] dts = dtArray as DataTable[];
-				return dts;
+				return dtArray as DataTable[];
 			}
 		}
 
@@ -440,15 +436,13 @@ namespace DordeZa.Data.FileGDBClient
 
         public DataTable[] FillSchema(DataSet pDataSet, SchemaType schemaType, string pSrcTable)
         {
-        	DataTable[] dts = FillSchema(pDataSet, schemaType, m_pSelectCommand, pSrcTable, CommandBehavior.Default);
-			return dts;
+        	return FillSchema(pDataSet, schemaType, m_pSelectCommand, pSrcTable, CommandBehavior.Default);
         }
 
 
         public DataTable FillSchema(DataTable pDataTable, SchemaType schemaType)
         {
-			DataTable dt = FillSchema(pDataTable, schemaType, m_pSelectCommand, CommandBehavior.Default);
-			return dt;
+			return FillSchema(pDataTable, schemaType, m_pSelectCommand, CommandBehavior.Default);
         }
 
 
@@ -513,8 +507,8 @@ namespace DordeZa.Data.FileGDBClient
 					ppCC = null;
 					GetDestinationTableInfo(pDataSet, s, pTMC, ref destTableName, ref ppCC);
 
-					System.IntPtr pTablePtr2 = gdbdr.GetCurrentTable();
-					pTable = (FileGDBAPI.Table*)pTablePtr2.ToPointer();
+					System.IntPtr pTablePtr = gdbdr.GetCurrentTable();
+					pTable = (FileGDBAPI.Table*)pTablePtr.ToPointer();
 					pDataTable=null;
 					bCreatedForCommand=false;
 
@@ -566,8 +560,7 @@ namespace DordeZa.Data.FileGDBClient
 				System.Array dtArray = System.Array.CreateInstance(typeof(System.Data.DataTable),ct);
 				for(int i=0; i<ct; ++i)
 					dtArray.SetValue(dtc[i], i);
-				DataTable[] dts = dtArray as DataTable[];
-				return dts;
+				return dtArray as DataTable[];
 			}
         }
 
@@ -581,7 +574,6 @@ namespace DordeZa.Data.FileGDBClient
 			IDbCommand command = null;
 			DataRow dataRow=null;
 			int total = dataRows.Length ;
-			command = null;
 			for(int i=0; i<total; ++i) {
 				dataRow = dataRows[i];
 				// Each row's state picks the command. Added and any state not listed use the
@@ -723,8 +715,7 @@ namespace DordeZa.Data.FileGDBClient
 			string tableName = dataRows[0].Table.TableName;
 			DataTableMapping pDTM = FindByDataSetTable(tableName) as DataTableMapping ?? new DataTableMapping(tableName, tableName);
 
-			int rowsAffected = Update(dataRows, pDTM);
-			return rowsAffected;
+			return Update(dataRows, pDTM);
         }
 
 		public event FileGDBRowUpdatedEventHandler RowUpdated;
@@ -733,14 +724,12 @@ namespace DordeZa.Data.FileGDBClient
 
 		protected override RowUpdatedEventArgs CreateRowUpdatedEvent(DataRow dataRow, IDbCommand command, StatementType statementType, DataTableMapping tableMapping) 
 		{
-			FileGDBRowUpdatedEventArgs rue = new FileGDBRowUpdatedEventArgs(dataRow, command, statementType, tableMapping);
-			return rue;
+			return new FileGDBRowUpdatedEventArgs(dataRow, command, statementType, tableMapping);
 		}
 
         protected override RowUpdatingEventArgs CreateRowUpdatingEvent(DataRow dataRow, IDbCommand command, StatementType statementType, DataTableMapping tableMapping) 
 		{
-			FileGDBRowUpdatingEventArgs rue = new FileGDBRowUpdatingEventArgs(dataRow, command, statementType, tableMapping);
-			return rue;
+			return new FileGDBRowUpdatingEventArgs(dataRow, command, statementType, tableMapping);
 		}
 
 		protected override void OnRowUpdated(RowUpdatedEventArgs args) 
@@ -766,8 +755,7 @@ namespace DordeZa.Data.FileGDBClient
 			FileGDBConnection pConn = cmd.GeodatabaseConnection;
 			unsafe 
 			{
-				FileGDBAPI.Geodatabase* pGD = (FileGDBAPI.Geodatabase*)pConn.GetWorkspacePtr().ToPointer();
-				return pGD;
+				return (FileGDBAPI.Geodatabase*)pConn.GetWorkspacePtr().ToPointer();
 			}
 		}
 
@@ -954,8 +942,7 @@ namespace DordeZa.Data.FileGDBClient
 			DataRelationCollection pOriginRelations = pOriginDataTable.ChildRelations;
 			DataRelationCollection pDestRelations = pDestDataTable.ChildRelations;
 
-            short isComposite=0;
-			isComposite = (short)(pRClass.IsComposite ? 1 : 0);
+            short isComposite = (short)(pRClass.IsComposite ? 1 : 0);
 			// Two relations share the relationship-class name, one under the origin table and one
 			// under the destination table. Both point at the relationship table's key columns.
 			DataRelation pOriginRelation = new DataRelation(sRelateClass, oIdDC, oIdRelateDC);
@@ -970,22 +957,22 @@ namespace DordeZa.Data.FileGDBClient
 		private void SetupConstraints(DataTable pOriginDataTable, DataTable pDestDataTable, DataRelation pDataRelation, DataColumn pOriginDataColumn, DataColumn pDestDataColumn,
 		short isComposite) {
 
-			ForeignKeyConstraint pForgienKeyConstraint=null;
+			ForeignKeyConstraint pForeignKeyConstraint=null;
 			UniqueConstraint uniqueConstraint=null;
-			pForgienKeyConstraint = pDataRelation.ChildKeyConstraint;
+			pForeignKeyConstraint = pDataRelation.ChildKeyConstraint;
 			// The constraint is created only if the relation has none yet. A foreign key deletes a
 			// parent's children only for a composite class, and otherwise sets them to null.
-			if(pForgienKeyConstraint == null) {
-				pForgienKeyConstraint = new ForeignKeyConstraint(pOriginDataColumn, pDestDataColumn);
-				pDestDataTable.Constraints.Add(pForgienKeyConstraint);
+			if(pForeignKeyConstraint == null) {
+				pForeignKeyConstraint = new ForeignKeyConstraint(pOriginDataColumn, pDestDataColumn);
+				pDestDataTable.Constraints.Add(pForeignKeyConstraint);
 			}
-			pForgienKeyConstraint.AcceptRejectRule = AcceptRejectRule.Cascade;
+			pForeignKeyConstraint.AcceptRejectRule = AcceptRejectRule.Cascade;
 
 			if(isComposite != 0)
-				pForgienKeyConstraint.DeleteRule = System.Data.Rule.Cascade;
+				pForeignKeyConstraint.DeleteRule = System.Data.Rule.Cascade;
 			else
-				pForgienKeyConstraint.DeleteRule = System.Data.Rule.SetNull;
-			pForgienKeyConstraint.UpdateRule = System.Data.Rule.Cascade;
+				pForeignKeyConstraint.DeleteRule = System.Data.Rule.SetNull;
+			pForeignKeyConstraint.UpdateRule = System.Data.Rule.Cascade;
 
 			uniqueConstraint = pDataRelation.ParentKeyConstraint;
 			if(uniqueConstraint == null) {
@@ -995,8 +982,7 @@ namespace DordeZa.Data.FileGDBClient
 		}
 
 		private static string GetSuggestedTableName(string pSourceName, DataSet pDataset) {
-			string TestName=null;
-			TestName = new string(pSourceName.ToCharArray());
+			string TestName = new string(pSourceName.ToCharArray());
 			System.Text.StringBuilder b = new System.Text.StringBuilder();
 			while (true) {
 				if(!pDataset.Tables.Contains(TestName))
@@ -1007,19 +993,19 @@ namespace DordeZa.Data.FileGDBClient
 				// including 9, gets "1" appended. For example, "Table" becomes "Table1", then
 				// "Table2" and so on up to "Table9", and after that "Table91". The loop ends only
 				// when a name is free in the data set.
-				char j = TestName[TestName.Length-1];
-				int i = j - '0';
-				if(i >= 0 && i <= 8) {
-					i = i + 1;
-					j = Convert.ToChar('0' + i);
+				char lastChar = TestName[TestName.Length-1];
+				int digit = lastChar - '0';
+				if(digit >= 0 && digit <= 8) {
+					digit = digit + 1;
+					lastChar = Convert.ToChar('0' + digit);
 					b.Append(TestName.Substring(0, TestName.Length-1));
 
 				}
 				else  {
-					j = '1';
+					lastChar = '1';
 					b.Append(TestName);
 				}
-				b.Append(j);
+				b.Append(lastChar);
 				TestName = b.ToString();
 			}
 		}
@@ -1027,7 +1013,6 @@ namespace DordeZa.Data.FileGDBClient
 		private static void GetDestinationTableInfo(System.Data.DataSet pDataset, string pTableName, ITableMappingCollection pTMC, ref string pDestTableName, ref IColumnMappingCollection ppCC) {
 
 			ITableMapping pTM=null;
-			pTM = null;
 			if(pTMC.Contains(pTableName)) {
 				ITableMapping pTM2 = pTMC[pTableName] as ITableMapping;
 				pDestTableName = pTM2.DataSetTable;
