@@ -42,8 +42,7 @@ public sealed class FileGDBError
     {
      get 
      {
-         string message = this.m_pMessage;
-         return message;
+         return this.m_pMessage;
      }
     } 
     
@@ -79,8 +78,7 @@ public sealed class FileGDBErrorCollection : System.Collections.ICollection
     {
         get 
         {
-         int count = this.m_pArray.Count;
-         return count;
+         return this.m_pArray.Count;
         }
     } 
     
@@ -96,8 +94,7 @@ public sealed class FileGDBErrorCollection : System.Collections.ICollection
             object item = this.m_pArray[index];
             // m_pArray is public and may hold other objects. Such items come back as null, and an
             // out-of-range index throws from ArrayList.
-            FileGDBError error = item as FileGDBError;
-            return error;
+            return item as FileGDBError;
             
         }
         set 
@@ -155,8 +152,7 @@ public sealed class FileGDBErrorCollection : System.Collections.ICollection
     /// <param name="obj">The object to evaluate.</param>
     public override bool Equals(object obj) 
     {
-     bool result = FileGDBErrorCollection.Equals(this, obj);
-     return result;
+     return FileGDBErrorCollection.Equals(this, obj);
     }
 
     /// <summary>
@@ -166,8 +162,7 @@ public sealed class FileGDBErrorCollection : System.Collections.ICollection
     {
         // This hashes the list reference, which stays consistent with the reference equality used
         // in Equals.
-        int hashCode = this.m_pArray.GetHashCode();
-        return hashCode;
+        return this.m_pArray.GetHashCode();
     }
     /// <summary>
     ///  Gets a <see cref="System.Collections.IEnumerator"/> object that can iterate the <see cref="FileGDBErrorCollection"/>.
@@ -175,8 +170,7 @@ public sealed class FileGDBErrorCollection : System.Collections.ICollection
     /// <returns>A <see cref="System.Collections.IEnumerator"/> object.</returns>
     public IEnumerator GetEnumerator()
     {
-        IEnumerator enumerator = this.m_pArray.GetEnumerator();
-        return enumerator;
+        return this.m_pArray.GetEnumerator();
     }
 
     /// <summary>
@@ -187,8 +181,7 @@ public sealed class FileGDBErrorCollection : System.Collections.ICollection
     {
      get 
      {
-         bool isSynchronized = this.m_pArray.IsSynchronized;
-         return isSynchronized;
+         return this.m_pArray.IsSynchronized;
      }
     } 
     
@@ -199,8 +192,7 @@ public sealed class FileGDBErrorCollection : System.Collections.ICollection
     {
         get 
         {
-         object syncRoot = this.m_pArray.SyncRoot;
-         return syncRoot;
+         return this.m_pArray.SyncRoot;
         }
     }
 
@@ -221,8 +213,7 @@ public sealed class FileGDBException : System.SystemException
      get 
      {
          // This returns the stored field instead of the base Exception message.
-         string message = this.m_pMessage;
-         return message;
+         return this.m_pMessage;
      }		
     }
 
@@ -244,8 +235,7 @@ public sealed class FileGDBException : System.SystemException
     {
         get 
         {
-            FileGDBErrorCollection errors = this.m_errors;
-            return errors;
+            return this.m_errors;
         }
     }
         
@@ -313,8 +303,7 @@ public sealed class FileGDBInfoMessageEventArgs : System.EventArgs
         {
          get 
          {
-             int code = this.m_code;
-             return code;
+             return this.m_code;
          }
         } 
         
@@ -322,8 +311,7 @@ public sealed class FileGDBInfoMessageEventArgs : System.EventArgs
         {
          get 
          {
-             string message = this.m_pMessage;
-             return message;
+             return this.m_pMessage;
          }
         } 
         
@@ -331,8 +319,7 @@ public sealed class FileGDBInfoMessageEventArgs : System.EventArgs
         {
          get 
          {
-             string source = this.m_pSource;
-             return source;
+             return this.m_pSource;
          }
         } 
         
@@ -404,8 +391,7 @@ public sealed class FileGDBCommandBuilder : System.Data.Common.DbCommandBuilder
     {
         get 
         {
-            FileGDBDataAdapter dataAdapter = this.m_pDataAdapter;
-            return dataAdapter;
+            return this.m_pDataAdapter;
         }
 
         set 
@@ -420,8 +406,7 @@ public sealed class FileGDBCommandBuilder : System.Data.Common.DbCommandBuilder
     {
         get 
         {
-            string prefix = this.m_pPrefix;
-            return prefix;
+            return this.m_pPrefix;
         }
 
         set 
@@ -437,8 +422,7 @@ public sealed class FileGDBCommandBuilder : System.Data.Common.DbCommandBuilder
     {
         get 
         {
-            string suffix = this.m_pSuffix;
-            return suffix;
+            return this.m_pSuffix;
         }
 
         set 
@@ -891,8 +875,7 @@ public sealed class FileGDBCommandBuilder : System.Data.Common.DbCommandBuilder
     /// </summary>
     private void SetOIDParameter(FileGDBCommand pGeoCmd) 
     {
-        IDbDataParameter workingParam = null;
-        workingParam = pGeoCmd.CreateParameter();
+        IDbDataParameter workingParam = pGeoCmd.CreateParameter();
         
         workingParam.ParameterName = "@OIDParameter";
         workingParam.SourceColumn = this.m_pOIDColumnName;
@@ -1009,7 +992,7 @@ public sealed class FileGDBCommandBuilder : System.Data.Common.DbCommandBuilder
     {
 		 Enum result;
 		 int i;
-       Type[] interfaces = null;;
+       Type[] interfaces = null;
 
        // Matches are exact type comparisons, so subclasses of these types fall through to the
        // interface check.
