@@ -361,16 +361,16 @@ public sealed class FileGDBCommandBuilder : System.Data.Common.DbCommandBuilder
 
         // The flag becomes true only after both handlers are attached. If attaching throws, for
         // example on a null adapter, the base is disposed before the exception propagates.
-        bool disposeOnThrow = false;
+        bool attached = false;
         try
         {
             this.m_pDataAdapter.RowUpdated += new FileGDBRowUpdatedEventHandler (this.RowUpdatedHandler);
             this.m_pDataAdapter.RowUpdating += new FileGDBRowUpdatingEventHandler (this.RowUpdatingHandler);
-            disposeOnThrow = true;
+            attached = true;
         }
         finally
         {
-            if (!disposeOnThrow)
+            if (!attached)
             {
                 base.Dispose(true);
             }
@@ -595,7 +595,7 @@ public sealed class FileGDBCommandBuilder : System.Data.Common.DbCommandBuilder
     public FileGDBCommand GetUpdateCommand() 
     {       
          StringBuilder pBuffer;
-         int com;
+         int columnCount;
          StringBuilder paramSB;
          FileGDBCommand pComm = null;
          DataColumn column = null;
@@ -623,7 +623,7 @@ public sealed class FileGDBCommandBuilder : System.Data.Common.DbCommandBuilder
 		pBuffer.Append (" SET ");
 		
 		
-		com = this.m_pSourceColumns.Count;
+		columnCount = this.m_pSourceColumns.Count;
 		
 		paramSB = new StringBuilder ();
 		
@@ -632,7 +632,7 @@ public sealed class FileGDBCommandBuilder : System.Data.Common.DbCommandBuilder
 		 * the next scope intializes the FileGDBParameter for the update command
 		 * and it maps it to the columns
 		 */
-		for (i = 0; i < com; i ++)
+		for (i = 0; i < columnCount; i ++)
 		{
 			column = this.m_pSourceColumns[i];
 			if (column.AutoIncrement)
@@ -697,47 +697,42 @@ public sealed class FileGDBCommandBuilder : System.Data.Common.DbCommandBuilder
     public static void AddCurrentValuesToParameters (IDbCommand pCmd, DataRow pDRow, DataColumnMappingCollection pDCM, StatementType sType)
     {
         IEnumerable enumeration;
-        int intVal;
+        int mappingIndex;
         IDbDataParameter pIDP;
         DataColumnMapping pMapping;
-        string mapName;
         object resultObject;
         IDataParameterCollection pParameters = null;
 
         enumeration = null;
         IEnumerator enumerator = null;
-        object value;
         pIDP = null;
-        mapName = null;
         string dataSetCol;
         pMapping = null;
         resultObject = null;
 
         pParameters = pCmd.Parameters;
-        enumeration = (IEnumerable)pParameters;
+        enumeration = pParameters;
         enumerator = enumeration.GetEnumerator();
         enumerator.Reset();
                         
-        // intVal is set to -1 only once, before the loop. When pDCM is null it stays -1, so each
+        // mappingIndex is set to -1 only once, before the loop. When pDCM is null it stays -1, so each
         // parameter's SourceColumn is used directly as the DataSet column name.
-        intVal = -1;
+        mappingIndex = -1;
                 
         while ( enumerator.MoveNext() ) 
         {
-            value = enumerator.Current;
+            pIDP = enumerator.Current as IDbDataParameter;
 
-            pIDP = value as IDbDataParameter;
             dataSetCol = pIDP.SourceColumn;
             
-            mapName = dataSetCol;
             if (pDCM != null)
             {
-                intVal = pDCM.IndexOf (mapName);
+                mappingIndex = pDCM.IndexOf (dataSetCol);
             }
 
-            if (intVal >= 0)
+            if (mappingIndex >= 0)
             {
-                pMapping = pDCM[intVal];
+                pMapping = pDCM[mappingIndex];
                 dataSetCol = pMapping.DataSetColumn;
             }
             
@@ -1045,11 +1040,11 @@ public sealed class FileGDBCommandBuilder : System.Data.Common.DbCommandBuilder
        return result; 
     }    
 	    
-    private void RowUpdatedHandler(object pRow, FileGDBRowUpdatedEventArgs pArg)
+    private void RowUpdatedHandler(object sender, FileGDBRowUpdatedEventArgs pArg)
     {
 	    }	    
 	
-	private void RowUpdatingHandler(object pRow, FileGDBRowUpdatingEventArgs pArg)
+	private void RowUpdatingHandler(object sender, FileGDBRowUpdatingEventArgs pArg)
 	{
 		IDbCommand pCommand = null;
 		StatementType stmtType;
@@ -1063,7 +1058,6 @@ public sealed class FileGDBCommandBuilder : System.Data.Common.DbCommandBuilder
 		 * Retreive the FileGDBRowUpdating event args and copy out the 
 		 * three parts of it. (the command, statement type, and the data row
 		 ****/
-		pMapping = null;
 
 		pCommand = pArg.Command;
 		row = pArg.Row;
