@@ -57,7 +57,6 @@ namespace DordeZa.Data
                 // need.
                 m_pCmdText = value.TrimEnd((char[])null);
                 m_pCmdText = m_pCmdText.TrimStart((char[])null);
-                return;
             }
         }
 
@@ -147,8 +146,7 @@ namespace DordeZa.Data
                 }
                 statement = m_deleteList[index] as SQLStatement;
             }
-            string str = new string(statement.m_pTables.ToCharArray());
-            return str;
+            return new string(statement.m_pTables.ToCharArray());
         }
 
         public string get_Columns(StatementType sType, int index)
@@ -173,8 +171,7 @@ namespace DordeZa.Data
                 statement = m_deleteList[index] as SQLStatement;
             }
             // An insert without a column list stores null, which throws here.
-            string str = new string(statement.m_pColumns.ToCharArray());
-            return str;
+            return new string(statement.m_pColumns.ToCharArray());
         }
 
         public string get_WhereClause(StatementType sType, int index)
@@ -235,8 +232,7 @@ namespace DordeZa.Data
                 {
                     statement = m_deleteList[index] as SQLStatement;
                 }
-                string str = new string(statement.m_pParameters.ToCharArray());
-                return str;
+                return new string(statement.m_pParameters.ToCharArray());
             }
         } 
          
@@ -278,7 +274,7 @@ namespace DordeZa.Data
         }
 
         /////////////////////////////////////////////////////////////////////////////////////
-        // GetSelectStatement
+        // ParseSelect
         // format: [tag_select] columns [tag_from] table [[tag_where] clause], keywords in any case
         void ParseSelect(string pSelectCmd)
         {
@@ -299,13 +295,13 @@ namespace DordeZa.Data
         }
 
         /////////////////////////////////////////////////////////////////////////////////////
-        // GetInsertStatement
+        // ParseInsert
         // format: [Tag_Insert] ... ([Tag_Fields] ...) VALUES ... ([TAG_Values] ...)
         void ParseInsert(string pInsertCmd)
         {
-            int nTempChars;
+            int nParenPos;
             SQLStatement pSQL;
-            int nStart, nEnd, nValue, nValuesPos;
+            int nStart, nEnd, nTableEnd, nValuesPos;
             string pTables = null;
             string pColumns = null;
             string pParameters = null;
@@ -314,35 +310,35 @@ namespace DordeZa.Data
             // of "INSERT INTO ".
             nStart = pInsertCmd.IndexOf("INSERT INTO ", 0);
             nStart = nStart + 12;
-            nValue = -1;
-            nTempChars = pInsertCmd.IndexOf("(");
+            nTableEnd = -1;
+            nParenPos = pInsertCmd.IndexOf("(");
             nValuesPos = pInsertCmd.IndexOf("VALUES");
             // The table name ends at whichever comes first, '(' or "VALUES". For "INSERT INTO T
             // (a) VALUES (1);" '(' is at 14, so the table is "T".
-            if (nTempChars > nValuesPos)
+            if (nParenPos > nValuesPos)
             {
-                nValue = nValuesPos;
+                nTableEnd = nValuesPos;
             }
             else
             {
-                nValue = nTempChars;
+                nTableEnd = nParenPos;
             }
-            pTables = pInsertCmd.Substring(nStart, nValue - nStart);
+            pTables = pInsertCmd.Substring(nStart, nTableEnd - nStart);
             pTables = pTables.Trim();
             nEnd = -1;
             pColumns = null;
             // A column list is read only when '(' comes before VALUES. Without one, pColumns stays
             // null and the values fill the table's fields in order.
-            if (nValue != nValuesPos)
+            if (nTableEnd != nValuesPos)
             {
-                nEnd = pInsertCmd.IndexOf(")", nTempChars);
-                pColumns = pInsertCmd.Substring(nTempChars + 1, (nEnd - nTempChars) - 1);
+                nEnd = pInsertCmd.IndexOf(")", nParenPos);
+                pColumns = pInsertCmd.Substring(nParenPos + 1, (nEnd - nParenPos) - 1);
             }
             // The value list runs from the first '(' after VALUES to the last ')', so a ')' inside a
             // value stays in it.
-            nTempChars = pInsertCmd.IndexOf("(", nValuesPos);
+            nParenPos = pInsertCmd.IndexOf("(", nValuesPos);
             nEnd = pInsertCmd.LastIndexOf(")");
-            pParameters = pInsertCmd.Substring(nTempChars + 1, (nEnd - nTempChars) - 1);
+            pParameters = pInsertCmd.Substring(nParenPos + 1, (nEnd - nParenPos) - 1);
             pSQL = new SQLStatement();
             pSQL.m_pColumns = pColumns == null ? null : pColumns.Trim();
             pSQL.m_pTables = pTables.Trim();
@@ -352,7 +348,7 @@ namespace DordeZa.Data
         }
 
         /////////////////////////////////////////////////////////////////////////////////////
-        // GetUpdateStatement
+        // ParseUpdate
         // format: [Tag_Update] ... [Tag_Set] ([Tag_Fields] ... = [Tag_Values] ...[Tag_Where] 
         void ParseUpdate(string pUpdateCmd)
         {
@@ -369,7 +365,6 @@ namespace DordeZa.Data
             string pTables, pTemp, pSeparator;
 
             pTables = null;
-            pSeparator = null;
             pSeparator = null;
             pSetCommands = null;
             pWhereClause = null;
@@ -447,7 +442,7 @@ namespace DordeZa.Data
         }
 
         /////////////////////////////////////////////////////////////////////////////////////
-        // GetDeleteStatement
+        // ParseDelete
         // format: [tag_delete] ... [tag_from] ... [tag_where]
         void ParseDelete(string pDeleteCmd)
         {
