@@ -759,7 +759,7 @@ public sealed class FileGDBCommandBuilder : System.Data.Common.DbCommandBuilder
     private void BuildCommands() 
     {
         DataRowCollection schemaRows;
-        DataRow itemRows;
+        DataRow schemaRow;
 		IDbCommand selectCommand = null;
 	string colName = null;
 	int columnSize;    
@@ -818,33 +818,33 @@ public sealed class FileGDBCommandBuilder : System.Data.Common.DbCommandBuilder
 		
         for (i = 0; i < itemCount; i ++)
         {
-            itemRows = schemaRows[i];
+            schemaRow = schemaRows[i];
 
-            colName = itemRows [colNamePropName] as string;
+            colName = schemaRow [colNamePropName] as string;
             column = new DataColumn ();
             column.ColumnName = colName;
 
-            dataTypeFromProv = itemRows [dataTypePropName] as Type;
+            dataTypeFromProv = schemaRow [dataTypePropName] as Type;
 			
 	        column.DataType = dataTypeFromProv;
 
 	        if (column.DataType == typeof (String))
 	        {
-		        columnSize = Convert.ToInt32 (itemRows [colSizePropName]);
+		        columnSize = Convert.ToInt32 (schemaRow [colSizePropName]);
 		        column.MaxLength = columnSize;
 	        }
 
             // Convert.ToBoolean throws on DBNull, so the schema table must hold real values in
             // these fields.
-            allowNull = Convert.ToBoolean (itemRows[colAllowDbNullPropName]);
+            allowNull = Convert.ToBoolean (schemaRow[colAllowDbNullPropName]);
             column.AllowDBNull = allowNull;
-            readOnly = Convert.ToBoolean (itemRows[isReadOnlyPropName]);
+            readOnly = Convert.ToBoolean (schemaRow[isReadOnlyPropName]);
             column.ReadOnly = readOnly;
-            autoIncr = Convert.ToBoolean (itemRows[autoIncrementPropName]);
+            autoIncr = Convert.ToBoolean (schemaRow[autoIncrementPropName]);
             column.AutoIncrement = autoIncr;
             // The column flagged IsUnique is taken as the OID column. If several are flagged, the
             // last one wins.
-            isOID = Convert.ToBoolean (itemRows[uniquePropName]);
+            isOID = Convert.ToBoolean (schemaRow[uniquePropName]);
             column.Unique = isOID;
             
             if (isOID)
@@ -894,7 +894,6 @@ public sealed class FileGDBCommandBuilder : System.Data.Common.DbCommandBuilder
         int numProps;
         int startPropCount;
         DataColumn currentDataCol;
-        object value;
         DataColumnMapping pDColMapping;
         Type FGDBType;
         GeoDataParameter pGeoDBParam;
@@ -912,7 +911,6 @@ public sealed class FileGDBCommandBuilder : System.Data.Common.DbCommandBuilder
         pGeoDBParam = null;
         pDColMapping = null;
         FGDBTypeEnum = null;
-        value = null;
         pParameters = pCmd.Parameters;
         commandBuffer = new StringBuilder(" "); 
         paramBuilder = new StringBuilder();
@@ -962,8 +960,7 @@ public sealed class FileGDBCommandBuilder : System.Data.Common.DbCommandBuilder
             
             // The check compares against the row as first loaded, so the Original version is read
             // even for updates.
-            value = pDRow[currentPropName, DataRowVersion.Original]; 
-            pGeoDBParam.Value = value;
+            pGeoDBParam.Value = pDRow[currentPropName, DataRowVersion.Original]; 
             
             paramBuilder.Remove(0, paramBuilder.Length);
         }
