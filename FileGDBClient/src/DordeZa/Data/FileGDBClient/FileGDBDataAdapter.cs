@@ -191,21 +191,21 @@ namespace DordeZa.Data.FileGDBClient
 				// table.
 				int primaryKeyLength = dataTable.PrimaryKey.Length;
 				int colcount =0;
-				DataRow pDE=null;
+				DataRow newRow=null;
 				DataRow origrow=null;
 				System.Object[] pOV=null;
 				while(dr.Read()) {
 					colcount = dr.FieldCount;
-					pDE = dataTable.NewRow();
+					newRow = dataTable.NewRow();
 					for(int j = 0; j < colcount; j++) {
-						pDE[j] = dr[j];
+						newRow[j] = dr[j];
 					}
 					origrow=null;
 					if(primaryKeyLength > 0)
-						origrow = dataTable.Rows.Find(pDE[dataTable.PrimaryKey[0]]);
+						origrow = dataTable.Rows.Find(newRow[dataTable.PrimaryKey[0]]);
 					if(origrow !=null )
 					{
-						pOV = pDE.ItemArray;
+						pOV = newRow.ItemArray;
 						// The key column is read only and already holds this value; a null entry leaves
 						// it as it is.
 						pOV[dataTable.PrimaryKey[0].Ordinal] = null;
@@ -213,7 +213,7 @@ namespace DordeZa.Data.FileGDBClient
 					}
 					else
 					{
-						dataTable.Rows.Add(pDE);
+						dataTable.Rows.Add(newRow);
 					}
 					ret++;
 				}
