@@ -42,8 +42,7 @@ public sealed class FileGDBError
     {
      get 
      {
-         string message = this.m_pMessage;
-         return message;
+         return this.m_pMessage;
      }
     } 
     
@@ -79,8 +78,7 @@ public sealed class FileGDBErrorCollection : System.Collections.ICollection
     {
         get 
         {
-         int count = this.m_pArray.Count;
-         return count;
+         return this.m_pArray.Count;
         }
     } 
     
@@ -96,8 +94,7 @@ public sealed class FileGDBErrorCollection : System.Collections.ICollection
             object item = this.m_pArray[index];
             // m_pArray is public and may hold other objects. Such items come back as null, and an
             // out-of-range index throws from ArrayList.
-            FileGDBError error = item as FileGDBError;
-            return error;
+            return item as FileGDBError;
             
         }
         set 
@@ -155,8 +152,7 @@ public sealed class FileGDBErrorCollection : System.Collections.ICollection
     /// <param name="obj">The object to evaluate.</param>
     public override bool Equals(object obj) 
     {
-     bool result = FileGDBErrorCollection.Equals(this, obj);
-     return result;
+     return FileGDBErrorCollection.Equals(this, obj);
     }
 
     /// <summary>
@@ -166,8 +162,7 @@ public sealed class FileGDBErrorCollection : System.Collections.ICollection
     {
         // This hashes the list reference, which stays consistent with the reference equality used
         // in Equals.
-        int hashCode = this.m_pArray.GetHashCode();
-        return hashCode;
+        return this.m_pArray.GetHashCode();
     }
     /// <summary>
     ///  Gets a <see cref="System.Collections.IEnumerator"/> object that can iterate the <see cref="FileGDBErrorCollection"/>.
@@ -175,8 +170,7 @@ public sealed class FileGDBErrorCollection : System.Collections.ICollection
     /// <returns>A <see cref="System.Collections.IEnumerator"/> object.</returns>
     public IEnumerator GetEnumerator()
     {
-        IEnumerator enumerator = this.m_pArray.GetEnumerator();
-        return enumerator;
+        return this.m_pArray.GetEnumerator();
     }
 
     /// <summary>
@@ -187,8 +181,7 @@ public sealed class FileGDBErrorCollection : System.Collections.ICollection
     {
      get 
      {
-         bool isSynchronized = this.m_pArray.IsSynchronized;
-         return isSynchronized;
+         return this.m_pArray.IsSynchronized;
      }
     } 
     
@@ -199,8 +192,7 @@ public sealed class FileGDBErrorCollection : System.Collections.ICollection
     {
         get 
         {
-         object syncRoot = this.m_pArray.SyncRoot;
-         return syncRoot;
+         return this.m_pArray.SyncRoot;
         }
     }
 
@@ -221,8 +213,7 @@ public sealed class FileGDBException : System.SystemException
      get 
      {
          // This returns the stored field instead of the base Exception message.
-         string message = this.m_pMessage;
-         return message;
+         return this.m_pMessage;
      }		
     }
 
@@ -244,8 +235,7 @@ public sealed class FileGDBException : System.SystemException
     {
         get 
         {
-            FileGDBErrorCollection errors = this.m_errors;
-            return errors;
+            return this.m_errors;
         }
     }
         
@@ -313,8 +303,7 @@ public sealed class FileGDBInfoMessageEventArgs : System.EventArgs
         {
          get 
          {
-             int code = this.m_code;
-             return code;
+             return this.m_code;
          }
         } 
         
@@ -322,8 +311,7 @@ public sealed class FileGDBInfoMessageEventArgs : System.EventArgs
         {
          get 
          {
-             string message = this.m_pMessage;
-             return message;
+             return this.m_pMessage;
          }
         } 
         
@@ -331,8 +319,7 @@ public sealed class FileGDBInfoMessageEventArgs : System.EventArgs
         {
          get 
          {
-             string source = this.m_pSource;
-             return source;
+             return this.m_pSource;
          }
         } 
         
@@ -374,16 +361,16 @@ public sealed class FileGDBCommandBuilder : System.Data.Common.DbCommandBuilder
 
         // The flag becomes true only after both handlers are attached. If attaching throws, for
         // example on a null adapter, the base is disposed before the exception propagates.
-        bool disposeOnThrow = false;
+        bool attached = false;
         try
         {
             this.m_pDataAdapter.RowUpdated += new FileGDBRowUpdatedEventHandler (this.RowUpdatedHandler);
             this.m_pDataAdapter.RowUpdating += new FileGDBRowUpdatingEventHandler (this.RowUpdatingHandler);
-            disposeOnThrow = true;
+            attached = true;
         }
         finally
         {
-            if (!disposeOnThrow)
+            if (!attached)
             {
                 base.Dispose(true);
             }
@@ -404,8 +391,7 @@ public sealed class FileGDBCommandBuilder : System.Data.Common.DbCommandBuilder
     {
         get 
         {
-            FileGDBDataAdapter dataAdapter = this.m_pDataAdapter;
-            return dataAdapter;
+            return this.m_pDataAdapter;
         }
 
         set 
@@ -420,8 +406,7 @@ public sealed class FileGDBCommandBuilder : System.Data.Common.DbCommandBuilder
     {
         get 
         {
-            string prefix = this.m_pPrefix;
-            return prefix;
+            return this.m_pPrefix;
         }
 
         set 
@@ -437,8 +422,7 @@ public sealed class FileGDBCommandBuilder : System.Data.Common.DbCommandBuilder
     {
         get 
         {
-            string suffix = this.m_pSuffix;
-            return suffix;
+            return this.m_pSuffix;
         }
 
         set 
@@ -611,7 +595,7 @@ public sealed class FileGDBCommandBuilder : System.Data.Common.DbCommandBuilder
     public FileGDBCommand GetUpdateCommand() 
     {       
          StringBuilder pBuffer;
-         int com;
+         int columnCount;
          StringBuilder paramSB;
          FileGDBCommand pComm = null;
          DataColumn column = null;
@@ -639,7 +623,7 @@ public sealed class FileGDBCommandBuilder : System.Data.Common.DbCommandBuilder
 		pBuffer.Append (" SET ");
 		
 		
-		com = this.m_pSourceColumns.Count;
+		columnCount = this.m_pSourceColumns.Count;
 		
 		paramSB = new StringBuilder ();
 		
@@ -648,7 +632,7 @@ public sealed class FileGDBCommandBuilder : System.Data.Common.DbCommandBuilder
 		 * the next scope intializes the FileGDBParameter for the update command
 		 * and it maps it to the columns
 		 */
-		for (i = 0; i < com; i ++)
+		for (i = 0; i < columnCount; i ++)
 		{
 			column = this.m_pSourceColumns[i];
 			if (column.AutoIncrement)
@@ -713,47 +697,42 @@ public sealed class FileGDBCommandBuilder : System.Data.Common.DbCommandBuilder
     public static void AddCurrentValuesToParameters (IDbCommand pCmd, DataRow pDRow, DataColumnMappingCollection pDCM, StatementType sType)
     {
         IEnumerable enumeration;
-        int intVal;
+        int mappingIndex;
         IDbDataParameter pIDP;
         DataColumnMapping pMapping;
-        string mapName;
         object resultObject;
         IDataParameterCollection pParameters = null;
 
         enumeration = null;
         IEnumerator enumerator = null;
-        object value;
         pIDP = null;
-        mapName = null;
         string dataSetCol;
         pMapping = null;
         resultObject = null;
 
         pParameters = pCmd.Parameters;
-        enumeration = (IEnumerable)pParameters;
+        enumeration = pParameters;
         enumerator = enumeration.GetEnumerator();
         enumerator.Reset();
                         
-        // intVal is set to -1 only once, before the loop. When pDCM is null it stays -1, so each
+        // mappingIndex is set to -1 only once, before the loop. When pDCM is null it stays -1, so each
         // parameter's SourceColumn is used directly as the DataSet column name.
-        intVal = -1;
+        mappingIndex = -1;
                 
         while ( enumerator.MoveNext() ) 
         {
-            value = enumerator.Current;
+            pIDP = enumerator.Current as IDbDataParameter;
 
-            pIDP = value as IDbDataParameter;
             dataSetCol = pIDP.SourceColumn;
             
-            mapName = dataSetCol;
             if (pDCM != null)
             {
-                intVal = pDCM.IndexOf (mapName);
+                mappingIndex = pDCM.IndexOf (dataSetCol);
             }
 
-            if (intVal >= 0)
+            if (mappingIndex >= 0)
             {
-                pMapping = pDCM[intVal];
+                pMapping = pDCM[mappingIndex];
                 dataSetCol = pMapping.DataSetColumn;
             }
             
@@ -780,7 +759,7 @@ public sealed class FileGDBCommandBuilder : System.Data.Common.DbCommandBuilder
     private void BuildCommands() 
     {
         DataRowCollection schemaRows;
-        DataRow itemRows;
+        DataRow schemaRow;
 		IDbCommand selectCommand = null;
 	string colName = null;
 	int columnSize;    
@@ -839,33 +818,33 @@ public sealed class FileGDBCommandBuilder : System.Data.Common.DbCommandBuilder
 		
         for (i = 0; i < itemCount; i ++)
         {
-            itemRows = schemaRows[i];
+            schemaRow = schemaRows[i];
 
-            colName = itemRows [colNamePropName] as string;
+            colName = schemaRow [colNamePropName] as string;
             column = new DataColumn ();
             column.ColumnName = colName;
 
-            dataTypeFromProv = itemRows [dataTypePropName] as Type;
+            dataTypeFromProv = schemaRow [dataTypePropName] as Type;
 			
 	        column.DataType = dataTypeFromProv;
 
 	        if (column.DataType == typeof (String))
 	        {
-		        columnSize = Convert.ToInt32 (itemRows [colSizePropName]);
+		        columnSize = Convert.ToInt32 (schemaRow [colSizePropName]);
 		        column.MaxLength = columnSize;
 	        }
 
             // Convert.ToBoolean throws on DBNull, so the schema table must hold real values in
             // these fields.
-            allowNull = Convert.ToBoolean (itemRows[colAllowDbNullPropName]);
+            allowNull = Convert.ToBoolean (schemaRow[colAllowDbNullPropName]);
             column.AllowDBNull = allowNull;
-            readOnly = Convert.ToBoolean (itemRows[isReadOnlyPropName]);
+            readOnly = Convert.ToBoolean (schemaRow[isReadOnlyPropName]);
             column.ReadOnly = readOnly;
-            autoIncr = Convert.ToBoolean (itemRows[autoIncrementPropName]);
+            autoIncr = Convert.ToBoolean (schemaRow[autoIncrementPropName]);
             column.AutoIncrement = autoIncr;
             // The column flagged IsUnique is taken as the OID column. If several are flagged, the
             // last one wins.
-            isOID = Convert.ToBoolean (itemRows[uniquePropName]);
+            isOID = Convert.ToBoolean (schemaRow[uniquePropName]);
             column.Unique = isOID;
             
             if (isOID)
@@ -891,8 +870,7 @@ public sealed class FileGDBCommandBuilder : System.Data.Common.DbCommandBuilder
     /// </summary>
     private void SetOIDParameter(FileGDBCommand pGeoCmd) 
     {
-        IDbDataParameter workingParam = null;
-        workingParam = pGeoCmd.CreateParameter();
+        IDbDataParameter workingParam = pGeoCmd.CreateParameter();
         
         workingParam.ParameterName = "@OIDParameter";
         workingParam.SourceColumn = this.m_pOIDColumnName;
@@ -916,7 +894,6 @@ public sealed class FileGDBCommandBuilder : System.Data.Common.DbCommandBuilder
         int numProps;
         int startPropCount;
         DataColumn currentDataCol;
-        object value;
         DataColumnMapping pDColMapping;
         Type FGDBType;
         GeoDataParameter pGeoDBParam;
@@ -934,7 +911,6 @@ public sealed class FileGDBCommandBuilder : System.Data.Common.DbCommandBuilder
         pGeoDBParam = null;
         pDColMapping = null;
         FGDBTypeEnum = null;
-        value = null;
         pParameters = pCmd.Parameters;
         commandBuffer = new StringBuilder(" "); 
         paramBuilder = new StringBuilder();
@@ -984,8 +960,7 @@ public sealed class FileGDBCommandBuilder : System.Data.Common.DbCommandBuilder
             
             // The check compares against the row as first loaded, so the Original version is read
             // even for updates.
-            value = pDRow[currentPropName, DataRowVersion.Original]; 
-            pGeoDBParam.Value = value;
+            pGeoDBParam.Value = pDRow[currentPropName, DataRowVersion.Original]; 
             
             paramBuilder.Remove(0, paramBuilder.Length);
         }
@@ -1009,7 +984,7 @@ public sealed class FileGDBCommandBuilder : System.Data.Common.DbCommandBuilder
     {
 		 Enum result;
 		 int i;
-       Type[] interfaces = null;;
+       Type[] interfaces = null;
 
        // Matches are exact type comparisons, so subclasses of these types fall through to the
        // interface check.
@@ -1062,11 +1037,11 @@ public sealed class FileGDBCommandBuilder : System.Data.Common.DbCommandBuilder
        return result; 
     }    
 	    
-    private void RowUpdatedHandler(object pRow, FileGDBRowUpdatedEventArgs pArg)
+    private void RowUpdatedHandler(object sender, FileGDBRowUpdatedEventArgs pArg)
     {
 	    }	    
 	
-	private void RowUpdatingHandler(object pRow, FileGDBRowUpdatingEventArgs pArg)
+	private void RowUpdatingHandler(object sender, FileGDBRowUpdatingEventArgs pArg)
 	{
 		IDbCommand pCommand = null;
 		StatementType stmtType;
@@ -1080,7 +1055,6 @@ public sealed class FileGDBCommandBuilder : System.Data.Common.DbCommandBuilder
 		 * Retreive the FileGDBRowUpdating event args and copy out the 
 		 * three parts of it. (the command, statement type, and the data row
 		 ****/
-		pMapping = null;
 
 		pCommand = pArg.Command;
 		row = pArg.Row;
