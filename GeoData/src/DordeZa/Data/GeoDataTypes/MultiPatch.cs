@@ -513,14 +513,14 @@ namespace DordeZa.Data.GeoDataTypes
                 // SqlGeographyBuilder takes latitude first, so Y goes before X. Z and M are passed
                 // only when both are numbers; otherwise the point is 2D.
                 if ((double.IsNaN(pPoint.Z) == false) && (double.IsNaN(pPoint.M) == false))
-                    builder.BeginFigure(pPoint.Y, pPoint.X, (double)pPoint.Z, (double)pPoint.M);
+                    builder.BeginFigure(pPoint.Y, pPoint.X, pPoint.Z, pPoint.M);
                 else
                     builder.BeginFigure(pPoint.Y, pPoint.X);
                 for (j = pCount - 2; j >= 0; j--)
                 {
                     p = ring.Points[j];
                     if ((double.IsNaN(p.Z)) == false && (double.IsNaN(p.M) == false))
-                        builder.AddLine(p.Y, p.X, (double)p.Z, (double)p.M);
+                        builder.AddLine(p.Y, p.X, p.Z, p.M);
                     else
                         builder.AddLine(p.Y, p.X);
                 }
@@ -557,14 +557,14 @@ namespace DordeZa.Data.GeoDataTypes
                 builder.BeginGeometry(Microsoft.SqlServer.Types.OpenGisGeometryType.Polygon);
                 pPoint = ring.Points[0];
                 if ((double.IsNaN(pPoint.Z) == false) && (double.IsNaN(pPoint.M) == false))
-                    builder.BeginFigure(pPoint.X, pPoint.Y, (double)pPoint.Z, (double)pPoint.M);
+                    builder.BeginFigure(pPoint.X, pPoint.Y, pPoint.Z, pPoint.M);
                 else
                     builder.BeginFigure(pPoint.X, pPoint.Y);
                 for (j = 1; j < pCount; j++)
                 {
                     p = ring.Points[j];
                     if ((double.IsNaN(p.Z) == false) && (double.IsNaN(p.M) == false))
-                        builder.AddLine(p.X, p.Y, (double)p.Z, (double)p.M);
+                        builder.AddLine(p.X, p.Y, p.Z, p.M);
                     else
                         builder.AddLine(p.X, p.Y);
                 }

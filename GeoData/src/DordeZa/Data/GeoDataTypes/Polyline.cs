@@ -119,7 +119,7 @@ namespace DordeZa.Data.GeoDataTypes
         /// </summary>
         public sealed override string ToString()
         {
-            XmlTextWriter pTextReader = null;
+            XmlTextWriter pTextWriter = null;
             int i, j;
             PointCollection pCollection = null;
             StringBuilder sb = null;
@@ -130,27 +130,27 @@ namespace DordeZa.Data.GeoDataTypes
             sb= new StringBuilder();
             stringWriter = new StringWriter(sb);
 
-            pTextReader = new XmlTextWriter(stringWriter);
-            pTextReader.WriteStartElement("GeoDataPolyline");
-            pTextReader.WriteStartElement("SpatialReference");
-            pTextReader.WriteRaw(this.m_sr?.WKT);
-            pTextReader.WriteEndElement();
+            pTextWriter = new XmlTextWriter(stringWriter);
+            pTextWriter.WriteStartElement("GeoDataPolyline");
+            pTextWriter.WriteStartElement("SpatialReference");
+            pTextWriter.WriteRaw(this.m_sr?.WKT);
+            pTextWriter.WriteEndElement();
             for (i = 0; i < this.m_pPaths.Count; i++)
             {
                 // start the <Path>
-                pTextReader.WriteStartElement("Path");
+                pTextWriter.WriteStartElement("Path");
                 pCollection = this.m_pPaths[i].Points;
                 for (j = 0; j < pCollection.Count; j++)
                 {
                     Point pt;
                     pt = pCollection[j];
-                    pTextReader.WriteRaw(pt.ToString());
+                    pTextWriter.WriteRaw(pt.ToString());
                 }
                 // end the </Path>
-                pTextReader.WriteEndElement();
+                pTextWriter.WriteEndElement();
             }
             // end the </GeoDataPolyline>
-            pTextReader.WriteEndElement();
+            pTextWriter.WriteEndElement();
             return sb.ToString();
         }
 
@@ -391,18 +391,18 @@ namespace DordeZa.Data.GeoDataTypes
                 if (pointCount == 0)
                     continue;
                 b.BeginGeography(OpenGisGeographyType.LineString);
-                Point lastPont = path.Points[0];
+                Point firstPoint = path.Points[0];
                 // Z and M are only passed when both are numbers; if either is NaN, the point is
                 // written as 2D.
-                if (!double.IsNaN(lastPont.Z) && !double.IsNaN(lastPont.M))
-                    b.BeginFigure(lastPont.Y, lastPont.X, (double?)lastPont.Z, (double?)lastPont.M);
+                if (!double.IsNaN(firstPoint.Z) && !double.IsNaN(firstPoint.M))
+                    b.BeginFigure(firstPoint.Y, firstPoint.X, firstPoint.Z, firstPoint.M);
                 else
-                    b.BeginFigure(lastPont.Y, lastPont.X);
+                    b.BeginFigure(firstPoint.Y, firstPoint.X);
                 for (i = 1; i < pointCount; i++)
                 {
                     Point nextPoint = path.Points[i];
                     if(!double.IsNaN(nextPoint.Z) && !double.IsNaN(nextPoint.M))
-                        b.AddLine(nextPoint.Y, nextPoint.X, (double?)nextPoint.Z, (double?)nextPoint.M);
+                        b.AddLine(nextPoint.Y, nextPoint.X, nextPoint.Z, nextPoint.M);
                     else
                         b.AddLine(nextPoint.Y, nextPoint.X);
                 }
@@ -431,16 +431,16 @@ namespace DordeZa.Data.GeoDataTypes
                 if (pointCount == 0)
                     continue;
                 b.BeginGeometry(OpenGisGeometryType.LineString);
-                Point lastPont = path.Points[0];
-                if (!double.IsNaN(lastPont.Z) && !double.IsNaN(lastPont.M))
-                    b.BeginFigure(lastPont.X, lastPont.Y, (double?)lastPont.Z, (double?)lastPont.M);
+                Point firstPoint = path.Points[0];
+                if (!double.IsNaN(firstPoint.Z) && !double.IsNaN(firstPoint.M))
+                    b.BeginFigure(firstPoint.X, firstPoint.Y, firstPoint.Z, firstPoint.M);
                 else
-                    b.BeginFigure(lastPont.X, lastPont.Y);
+                    b.BeginFigure(firstPoint.X, firstPoint.Y);
                 for (i = 1; i < pointCount; i++)
                 {
                     Point nextPoint = path.Points[i];
                     if (!double.IsNaN(nextPoint.Z) && !double.IsNaN(nextPoint.M))
-                        b.AddLine(nextPoint.X, nextPoint.Y, (double?)nextPoint.Z, (double?)nextPoint.M);
+                        b.AddLine(nextPoint.X, nextPoint.Y, nextPoint.Z, nextPoint.M);
                     else
                         b.AddLine(nextPoint.X, nextPoint.Y);
                 }
