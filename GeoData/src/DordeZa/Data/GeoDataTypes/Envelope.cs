@@ -348,10 +348,8 @@ namespace DordeZa.Data.GeoDataTypes
         public bool Disjoint(IGeometry pGeometry)
         {
 
-            // As in Point, the cast boxes a copy of this envelope for SpatialOperations.
-            IGeometry pThisGeometry = null;
-            pThisGeometry = (IGeometry)this;
-            return SpatialOperations.Disjoint(pThisGeometry, pGeometry);
+            // As in Point, passing this boxes a copy of this envelope for SpatialOperations.
+            return SpatialOperations.Disjoint(this, pGeometry);
         }
         /// <summary>
         /// Indicates is the current geometry and the one passed as argument touches on their boundary points.
@@ -362,9 +360,7 @@ namespace DordeZa.Data.GeoDataTypes
         public bool Touches(IGeometry pGeometry)
         {
 
-            IGeometry pThisGeometry = null;
-            pThisGeometry = (IGeometry)this;
-            return SpatialOperations.Touches(pThisGeometry, pGeometry);
+            return SpatialOperations.Touches(this, pGeometry);
         }
         /// <summary>
         /// Indicates if the current geometry is within the geometry passed as argument.
@@ -375,9 +371,7 @@ namespace DordeZa.Data.GeoDataTypes
         public bool Within(IGeometry pGeometry)
         {
 
-            IGeometry pThisGeometry = null;
-            pThisGeometry = (IGeometry)this;
-            return SpatialOperations.Within(pThisGeometry, pGeometry);
+            return SpatialOperations.Within(this, pGeometry);
         }
         /// <summary>
         /// Indicates if the current geometry contains the x and y passed as argument.
@@ -393,7 +387,7 @@ namespace DordeZa.Data.GeoDataTypes
             // same SRID.
             GeoDataTypes.Point pGeoDataPoint = new Point(x, y);
             pGeoDataPoint.SpatialRef = this.m_sr;
-            returnVal = this.Contains((GeoDataTypes.Point)pGeoDataPoint);
+            returnVal = this.Contains(pGeoDataPoint);
             return returnVal;
         }
         /// <summary>
@@ -418,16 +412,12 @@ namespace DordeZa.Data.GeoDataTypes
             if (pGeoSystem != null)
             {
                 //Use geography when the spatial reference is defined as GCS
-                pAGeography = null;
-                pGeography = null;
                 pAGeography = env.ToSqlGeography();
                 pGeography = this.ToSqlGeography();
                 returnVal = pGeography.STContains(pAGeography).Value;
             }
             else
             {
-                pGeometry = null;
-                pAGeometry = null;
                 pAGeometry = env.ToSqlGeometry();
                 pGeometry = this.ToSqlGeometry();
                 returnVal = pGeometry.STContains(pAGeometry).Value;
@@ -456,16 +446,12 @@ namespace DordeZa.Data.GeoDataTypes
             if (pGeoSystem != null)
             {
                 //Use geography when the spatial reference is defined as GCS
-                pAGeography = null;
-                pGeography = null;
                 pAGeography = pt.ToSqlGeography();
                 pGeography = this.ToSqlGeography();
                 returnVal = pGeography.STIntersects(pAGeography).Value;
             }
             else
             {
-                pGeometry = null;
-                pAGeometry = null;
                 pAGeometry = pt.ToSqlGeometry();
                 pGeometry = this.ToSqlGeometry();
                 returnVal = pGeometry.STContains(pAGeometry).Value;
@@ -480,9 +466,7 @@ namespace DordeZa.Data.GeoDataTypes
         [return: MarshalAs(UnmanagedType.U1)]
         public bool Contains(IGeometry pGeometry)
         {
-            IGeometry pThisGeometry = null;
-            pThisGeometry = (IGeometry)this;
-            return SpatialOperations.Contains(pThisGeometry, pGeometry);
+            return SpatialOperations.Contains(this, pGeometry);
         }
         /// <summary>
         /// Indicates is the current geometry and the one passed as argument crosses.
@@ -492,9 +476,7 @@ namespace DordeZa.Data.GeoDataTypes
         [return: MarshalAs(UnmanagedType.U1)]
         public bool Crosses(IGeometry pGeometry)
         {
-            IGeometry pThisGeometry = null;
-            pThisGeometry = (IGeometry)this;
-            return SpatialOperations.Crosses(pThisGeometry, pGeometry);
+            return SpatialOperations.Crosses(this, pGeometry);
         }
         /// <summary>
         /// Indicates is the current geometry I and the geometry passed as argument overlaps.
@@ -504,9 +486,7 @@ namespace DordeZa.Data.GeoDataTypes
         [return: MarshalAs(UnmanagedType.U1)]
         public bool Overlaps(IGeometry pGeometry)
         {
-            IGeometry pThisGeometry = null;
-            pThisGeometry = (IGeometry)this;
-            return SpatialOperations.Overlaps(pThisGeometry, pGeometry);
+            return SpatialOperations.Overlaps(this, pGeometry);
         }
         /// <summary>
         ///  Indicates is the current geometry I and the geometry passed as argument intersects.
@@ -516,9 +496,7 @@ namespace DordeZa.Data.GeoDataTypes
         [return: MarshalAs(UnmanagedType.U1)]
         public bool Intersects(IGeometry pGeometry)
         {
-            IGeometry pThisGeometry = null;
-            pThisGeometry = (IGeometry)this;
-            return SpatialOperations.Intersects(pThisGeometry, pGeometry);
+            return SpatialOperations.Intersects(this, pGeometry);
         }
         /// <summary>
         /// The hash comes from the SQL value built from this envelope. A non-empty envelope
@@ -535,13 +513,11 @@ namespace DordeZa.Data.GeoDataTypes
             if (pGeoSystem != null)
             {
                 //Use geography when the spatial reference is defined as GCS
-                pGeography = null;
                 pGeography = this.ToSqlGeography();
                 returnVal = pGeography.GetHashCode();
             }
             else
             {
-                pGeometry = null;
                 pGeometry = this.ToSqlGeometry();
                 returnVal = pGeometry.GetHashCode();
             }
@@ -570,16 +546,12 @@ namespace DordeZa.Data.GeoDataTypes
             if (pGeoSystem != null)
             {
                 //Use geography when the spatial reference is defined as GCS
-                pAGeography = null;
-                pGeography = null;
                 pAGeography = env.ToSqlGeography();
                 pGeography = this.ToSqlGeography();
                 returnVal = pGeography.STIntersects(pAGeography).Value;
             }
             else
             {
-                pGeometry = null;
-                pAGeometry = null;
                 pAGeometry = env.ToSqlGeometry();
                 pGeometry = this.ToSqlGeometry();
                 returnVal = pGeometry.STIntersects(pAGeometry).Value;
@@ -593,14 +565,9 @@ namespace DordeZa.Data.GeoDataTypes
         /// <filterpriority>1</filterpriority>
         public override string ToString()
         {
-            String returnVal;
-            returnVal = null;
             // Convert.ToString on the Point uses its XML ToString, so the text starts with the
             // corner's XML.
-            returnVal = Convert.ToString(m_location) + ",";
-            string toReturn = returnVal + new SizeF((float)this.m_width, (float)this.m_height).ToString();
-            returnVal = toReturn;
-            return returnVal;
+            return Convert.ToString(m_location) + "," + new SizeF((float)this.m_width, (float)this.m_height).ToString();
         }
         /// <summary>Creates and returns an enlarged copy of the specified Envelope structure.</summary>
         /// <param name="a">The Envelope structure to be copied.</param>
@@ -617,9 +584,8 @@ namespace DordeZa.Data.GeoDataTypes
             Point pPoint;
             Point pPoint2;
             Point pPoint3;
-            Point pPint4;
+            Point pPoint4;
             
-            pPointList = null;
             // A degenerate b, where XMin = XMax and YMin = YMax, is added as one point instead of
             // four identical corners.
             if (b.XMin == b.XMax && b.YMin == b.YMax)
@@ -639,8 +605,8 @@ namespace DordeZa.Data.GeoDataTypes
                 pPointList = new List<Point>();
                 // All four corners of b are fed in, so the result covers b however its width and
                 // height signs are set.
-                pPint4 = new Point(b.XMin, b.YMin);
-                pPointList.Add(pPint4);
+                pPoint4 = new Point(b.XMin, b.YMin);
+                pPointList.Add(pPoint4);
                 pPoint3 = new Point(b.XMin, b.YMax);
                 pPointList.Add(pPoint3);
                 pPoint2 = new Point(b.XMax, b.YMax);
@@ -677,8 +643,6 @@ namespace DordeZa.Data.GeoDataTypes
             if (pGeoSystem != null)
             {
                 //Use geography when the spatial reference is defined as GCS
-                pAGeography = null;
-                pGeography = null;
                 pAGeography = left.ToSqlGeography();
                 pGeography = right.ToSqlGeography();
                 // IsTrue yields false rather than throwing when STEquals returns SQL null.
@@ -686,8 +650,6 @@ namespace DordeZa.Data.GeoDataTypes
             }
             else
             {
-                pGeometry = null;
-                pAGeometry = null;
                 pAGeometry = left.ToSqlGeometry();
                 pGeometry = right.ToSqlGeometry();
                 returnVal = pAGeometry.STEquals(pGeometry).IsTrue;
@@ -729,9 +691,7 @@ namespace DordeZa.Data.GeoDataTypes
             pGeometryBuilder.AddLine(XMin, YMin);
             pGeometryBuilder.EndFigure();
             pGeometryBuilder.EndGeometry();
-            Microsoft.SqlServer.Types.SqlGeometry pGeometry = null;
-            pGeometry = pGeometryBuilder.ConstructedGeometry;
-            returnVal = pGeometry;
+            returnVal = pGeometryBuilder.ConstructedGeometry;
             return returnVal;
         }
         /// <summary>
