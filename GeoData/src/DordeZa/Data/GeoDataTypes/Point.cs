@@ -74,9 +74,6 @@ namespace DordeZa.Data.GeoDataTypes
             XmlTextReader pXmlReader = null;
             string fieldName = null;
 
-            pXmlReader = null;
-            fieldName = null;
-
             TextReader reader = new StringReader(pStr);
             pXmlReader = new XmlTextReader(reader);
             // With no resolver, no external entities or DTDs are fetched while parsing.
@@ -244,11 +241,9 @@ namespace DordeZa.Data.GeoDataTypes
         [return: MarshalAs(UnmanagedType.U1)]
         public bool Disjoint(IGeometry pGeometry)
         {
-            IGeometry pThis = null;
-            // Casting this struct to IGeometry boxes a copy. SpatialOperations sees a snapshot,
+            // Passing this struct as IGeometry boxes a copy. SpatialOperations sees a snapshot,
             // and changes made through it do not reach this instance.
-            pThis = (IGeometry)this;
-            return SpatialOperations.Disjoint(pThis, pGeometry);
+            return SpatialOperations.Disjoint(this, pGeometry);
         }
         //
         // Resumen:
@@ -265,9 +260,7 @@ namespace DordeZa.Data.GeoDataTypes
         [return: MarshalAs(UnmanagedType.U1)]
         public bool Touches(IGeometry pGeometry)
         {
-            IGeometry pThis = null;
-            pThis = (IGeometry)this;
-            return SpatialOperations.Touches(pThis, pGeometry);
+            return SpatialOperations.Touches(this, pGeometry);
         }
         //
         // Resumen:
@@ -283,9 +276,7 @@ namespace DordeZa.Data.GeoDataTypes
         [return: MarshalAs(UnmanagedType.U1)]
         public bool Within(IGeometry pGeometry)
         {
-            IGeometry pThis = null;
-            pThis = (IGeometry)this;
-            return SpatialOperations.Within(pThis, pGeometry);
+            return SpatialOperations.Within(this, pGeometry);
         }
         //
         // Resumen:
@@ -300,9 +291,7 @@ namespace DordeZa.Data.GeoDataTypes
         [return: MarshalAs(UnmanagedType.U1)]
         public bool Contains(IGeometry pGeometry)
         {
-            IGeometry pThis = null;
-            pThis = (IGeometry)this;
-            return SpatialOperations.Contains(pThis, pGeometry);
+            return SpatialOperations.Contains(this, pGeometry);
         }
         //
         // Resumen:
@@ -317,9 +306,7 @@ namespace DordeZa.Data.GeoDataTypes
         [return: MarshalAs(UnmanagedType.U1)]
         public bool Crosses(IGeometry pGeometry)
         {
-            IGeometry pThis = null;
-            pThis = (IGeometry)this;
-            return SpatialOperations.Crosses(pThis, pGeometry);
+            return SpatialOperations.Crosses(this, pGeometry);
         }
         //
         // Resumen:
@@ -334,9 +321,7 @@ namespace DordeZa.Data.GeoDataTypes
         [return: MarshalAs(UnmanagedType.U1)]
         public bool Overlaps(IGeometry pGeometry)
         {
-            IGeometry pThis = null;
-            pThis = (IGeometry)this;
-            return SpatialOperations.Overlaps(pThis, pGeometry);
+            return SpatialOperations.Overlaps(this, pGeometry);
         }
         //
         // Resumen:
@@ -351,9 +336,7 @@ namespace DordeZa.Data.GeoDataTypes
         [return: MarshalAs(UnmanagedType.U1)]
         public bool Intersects(IGeometry pGeometry)
         {
-            IGeometry pThis = null;
-            pThis = (IGeometry)this;
-            return SpatialOperations.Intersects(pThis, pGeometry);
+            return SpatialOperations.Intersects(this, pGeometry);
         }
         //
         // Resumen:
@@ -440,8 +423,6 @@ namespace DordeZa.Data.GeoDataTypes
             System.Text.StringBuilder pStringBuilder = null;
             StringWriter writer = null;
 
-            xmlWriter = null;
-
             pStringBuilder = new System.Text.StringBuilder();
             writer = new StringWriter(pStringBuilder);
             xmlWriter = new XmlTextWriter(writer);
@@ -467,23 +448,19 @@ namespace DordeZa.Data.GeoDataTypes
             // This closes the "Point" root. The StringBuilder holds the finished fragment once the
             // writer has written it out.
             xmlWriter.WriteEndElement();
-            string returnVal;
-            returnVal = pStringBuilder.ToString();
-            return returnVal;
+            return pStringBuilder.ToString();
         }
         #endregion
         #region Public operators or operators overloading
         /// <summary>Moves the geometry by a specified value.</summary>
         public static Point operator +(Point pt, System.Drawing.SizeF sz)
         {
-            Point returnVal;
             // The two-argument constructor is used, so the result has NaN M and Z and ID -1, and
             // only the spatial reference is carried over. For example, (1, 2) + (3, 4) gives (4,
             // 6). SizeF holds floats, so offsets have single precision.
             Point pPoint = new Point(pt.X + sz.Width, pt.Y + sz.Height);
             pPoint.SpatialRef = pt.m_sr;
-            returnVal = pPoint;
-            return returnVal;
+            return pPoint;
         }
         /// <summary>Checks for equality of two geometry points.</summary>
         [return: MarshalAs(UnmanagedType.U1)]
@@ -503,31 +480,23 @@ namespace DordeZa.Data.GeoDataTypes
         /// <summary>Moves the geometry back by a specified value.</summary>
         public static Point operator -(Point left, System.Drawing.SizeF sz)
         {
-            Point returnVal;
             // As with +, M and Z become NaN and the spatial reference is kept. For example, (4, 6)
             // - (3, 4) gives (1, 2).
             Point pPoint = new Point(left.X - sz.Width, left.Y - sz.Height);
             pPoint.SpatialRef = left.m_sr;
-            returnVal = pPoint;
-            return returnVal;
+            return pPoint;
         }
         /// <summary>Explicitly converts a Point structure to a SqlGeometry structure.</summary>
         /// <remarks>Supported versions: 2008, 2008R2 and greater</remarks>
         public static explicit operator Microsoft.SqlServer.Types.SqlGeometry(Point pt)
         {
-            Microsoft.SqlServer.Types.SqlGeometry returnVal;
-            Microsoft.SqlServer.Types.SqlGeometry pGeometry = pt.ToSqlGeometry();
-            returnVal = pGeometry;
-            return returnVal;
+            return pt.ToSqlGeometry();
         }
         /// <summary>Explicitly converts a Point structure to a SqlGeography structure.</summary>
         /// <remarks>Supported versions: 2008, 2008R2 and greater</remarks>
         public static explicit operator Microsoft.SqlServer.Types.SqlGeography(Point pt)
         {
-            Microsoft.SqlServer.Types.SqlGeography returnVal;
-            Microsoft.SqlServer.Types.SqlGeography pGeography = pt.ToSqlGeography();
-            returnVal = pGeography;
-            return returnVal;
+            return pt.ToSqlGeography();
         }
         /// <summary>
         /// Converts an Point structure to a SqlGeometry structure.
