@@ -13,7 +13,7 @@ using DordeZa.Data.GeoDataTypes;
 namespace DordeZa.Data.GeoDataTypes
 {
     /// <summary>
-    /// A MutliPoint feature is an ordered set of Point values
+    /// A MultiPoint feature is an ordered set of Point values
     /// It inherits from IGeometry and ISpatialOperator
     /// Points in a MultiPoint feature can have m and z values but the MultiPoint only has one HasM and one HasZ value, for
     /// all of the points it contains.
@@ -120,8 +120,6 @@ namespace DordeZa.Data.GeoDataTypes
             StringWriter pStrWriter = null;
             XmlTextWriter pXMLWriter = null;
             Point[] pPtArray=null;
-            pXMLWriter = null;
-            pPtArray = null;
             
             pSB = new StringBuilder();
             pStrWriter = new StringWriter(pSB);
@@ -172,7 +170,7 @@ namespace DordeZa.Data.GeoDataTypes
 
         /// <value>Indexer</value>
         [System.Runtime.CompilerServices.IndexerName("Point")]
-		public Point this[int index] { set { object pObj = null; pObj = value; m_pPointCollection[index] = pObj; } }
+		public Point this[int index] { set { m_pPointCollection[index] = value; } }
 
         /// <value>Indicates if Points in the IGeometry have m values</value>
         public bool HasM
@@ -306,12 +304,9 @@ namespace DordeZa.Data.GeoDataTypes
         /// <returns>Zero based index of the Point</returns>
         public int AddPoint(Point pt)
         {
-            object pObj = null;
-            pObj = pt;
             // ArrayList.Add returns the position of the new point, which equals the Count before
             // the call.
-            int index = m_pPointCollection.Add(pObj);
-            return index;
+            return m_pPointCollection.Add(pt);
         }
 
         /// <summary>
@@ -343,7 +338,7 @@ namespace DordeZa.Data.GeoDataTypes
         }
 
         /// <summary>
-        /// Determines whether a sepcified IGeometry is contained by passed IGeometry
+        /// Determines whether a specified IGeometry is contained by passed IGeometry
         /// </summary>
         public bool Contains(IGeometry pGeometry)
         {
@@ -355,9 +350,7 @@ namespace DordeZa.Data.GeoDataTypes
         /// </summary>
         public Point[] ToArray()
         {
-            Point[] pPtArray = null;
-            pPtArray = (Point[])m_pPointCollection.ToArray(typeof(Point));
-            return pPtArray;
+            return (Point[])m_pPointCollection.ToArray(typeof(Point));
         }
 
         /// <summary>
@@ -367,10 +360,8 @@ namespace DordeZa.Data.GeoDataTypes
         /// <returns>True if pt exists, False if pt does not exist</returns>
         public bool Contains(Point pt)
         {
-            object pObj = null;
-            pObj = pt;
             // The match uses Point's Equals.
-            return m_pPointCollection.Contains(pObj);
+            return m_pPointCollection.Contains(pt);
         }
 
         /// <summary>
