@@ -31,7 +31,6 @@ namespace DordeZa.Data.GeoDataTypes
             // X, Y and M keep their last values between points, so a point with an element missing
             // takes that value from the previous point.
             double z = 0, m = 0;
-            path = null;
             src = new StringReader(pStr);
             pTextReader = new XmlTextReader(src);
             double x = 0, y = 0;
@@ -126,7 +125,6 @@ namespace DordeZa.Data.GeoDataTypes
             StringWriter stringWriter=null;
 
 
-            pCollection = null;
             sb= new StringBuilder();
             stringWriter = new StringWriter(sb);
 
@@ -182,7 +180,6 @@ namespace DordeZa.Data.GeoDataTypes
                 int i,j;
                 PointCollection pCol = null;
                 List<Point> pList = null;
-                pCol = null;
                 pList = new List<Point>();
 
                 for(i=0;i<this.Paths.Length;i++)
@@ -315,7 +312,6 @@ namespace DordeZa.Data.GeoDataTypes
             List<Path> pList = null;
             Polyline pLine;
             Path path = null;
-            pLine = null;
             pList = new List<Path>();
             for(i=0;i<this.m_pPaths.Count;i++)
             {
@@ -456,45 +452,31 @@ namespace DordeZa.Data.GeoDataTypes
         /// </summary>
         public bool Disjoint(IGeometry pGeometry)
         {
-            bool retVal = false;
-            retVal = SpatialOperations.Disjoint(this, pGeometry);
-            return retVal;
+            return SpatialOperations.Disjoint(this, pGeometry);
         }
         public bool Touches(IGeometry pGeometry)
         {
-            bool retVal = false;
-            retVal = SpatialOperations.Touches(this, pGeometry);
-            return retVal;
+            return SpatialOperations.Touches(this, pGeometry);
         }
         public bool Within(IGeometry pGeometry)
         {
-            bool retVal = false;
-            retVal = SpatialOperations.Within(this, pGeometry);
-            return retVal;
+            return SpatialOperations.Within(this, pGeometry);
         }
         public bool Contains(IGeometry pGeometry)
         {
-            bool retVal = false;
-            retVal = SpatialOperations.Contains(this, pGeometry);
-            return retVal;
+            return SpatialOperations.Contains(this, pGeometry);
         }
         public bool Crosses(IGeometry pGeometry)
         {
-            bool retVal = false;
-            retVal = SpatialOperations.Crosses(this, pGeometry);
-            return retVal;
+            return SpatialOperations.Crosses(this, pGeometry);
         }
         public bool Overlaps(IGeometry pGeometry)
         {
-            bool retVal = false;
-            retVal = SpatialOperations.Overlaps(this, pGeometry);
-            return retVal;
+            return SpatialOperations.Overlaps(this, pGeometry);
         }
         public bool Intersects(IGeometry pGeometry)
         {
-            bool retVal = false;
-            retVal = SpatialOperations.Intersects(this, pGeometry);
-            return retVal;
+            return SpatialOperations.Intersects(this, pGeometry);
         }
     }
 }
