@@ -44,8 +44,7 @@ namespace DordeZa.Data.GeoDataTypes
         /// <returns>if equivalent</returns>
         public override bool Equals(Object @object)
         {
-            PointCollection pts = null;
-            pts = @object as PointCollection;
+            PointCollection pts = @object as PointCollection;
 
             if (pts == null)
                 return false;
@@ -67,7 +66,7 @@ namespace DordeZa.Data.GeoDataTypes
         #endregion
 
         /// <summary>
-        /// Add POint
+        /// Add Point
         /// </summary>
         /// <param name="pt">Point to add</param>
         public void AddPoint(Point pt)
@@ -91,9 +90,7 @@ namespace DordeZa.Data.GeoDataTypes
         /// <returns>true if item</returns>
         public bool Contains(Point pt)
         {
-            bool ret = m_points.Contains(pt);
-
-            return ret;
+            return m_points.Contains(pt);
         }
 
         /// <summary>
@@ -104,9 +101,7 @@ namespace DordeZa.Data.GeoDataTypes
         {
             // Adding or removing points during enumeration makes the next MoveNext throw
             // InvalidOperationException.
-            IEnumerator ret = m_points.GetEnumerator();
-
-            return ret;
+            return m_points.GetEnumerator();
         }
 
         /// <summary>
@@ -117,9 +112,7 @@ namespace DordeZa.Data.GeoDataTypes
         public int IndexOf(Point pt)
         {
             // Matches by Point equality and returns the first match, or -1 when absent.
-            int ret = m_points.IndexOf(pt);
-
-            return ret;
+            return m_points.IndexOf(pt);
         }
 
         /// <summary>
@@ -141,9 +134,7 @@ namespace DordeZa.Data.GeoDataTypes
         {
             get 
             {
-                int ret = m_points.Count;
-
-                return ret;
+                return m_points.Count;
             }
         }
 
@@ -156,9 +147,7 @@ namespace DordeZa.Data.GeoDataTypes
             {
                 // This hands out the internal list itself, so changes made through it change this
                 // collection.
-                List<Point> points = m_points;
-
-                return points;
+                return m_points;
             }
         }
         #endregion
@@ -175,9 +164,7 @@ namespace DordeZa.Data.GeoDataTypes
             get
             {
                 // Index must be in 0..Count-1, else ArgumentOutOfRangeException.
-                Point point = m_points[index];
-
-                return point;
+                return m_points[index];
             }
             set 
             { 
