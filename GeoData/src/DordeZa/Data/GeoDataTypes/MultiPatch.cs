@@ -214,7 +214,6 @@ namespace DordeZa.Data.GeoDataTypes
                 PointCollection pPoints = null;
                 List<Point> pPointList = null;
 
-                pPoints = null;
                 pPointList = new List<Point>();
 
                 for (i = 0; i < this.Rings.Length; i++)
@@ -404,7 +403,6 @@ namespace DordeZa.Data.GeoDataTypes
             Ring pRing = null;
             int i;
             
-            pClone = null;
             pRings = new List<Ring>();
 
             for (i = 0; i < this.m_pRings.Count; i++)

@@ -36,8 +36,7 @@ namespace DordeZa.Data.GeoDataTypes
             string _element = null;
             Ring _ring = null;
             //Convert the string to a XmlReader to simplify reading
-            TextReader tr = null;
-            tr = new StringReader(pStr);
+            TextReader tr = new StringReader(pStr);
             _reader = new XmlTextReader(tr);
             while (_reader.Read())
             {
@@ -207,8 +206,7 @@ namespace DordeZa.Data.GeoDataTypes
         {
             get
             {
-                SpatialReference _sp = m_sr;
-                return _sp;
+                return m_sr;
             }
             set
             {
@@ -220,8 +218,7 @@ namespace DordeZa.Data.GeoDataTypes
         /// </summary>
         public unsafe void GetExtent(double* pXMin, double* pYMin, double* pXMax, double* pYMax)
         {
-            Point[] _points = null;
-            _points = Points;
+            Point[] _points = Points;
             Envelope _env = Envelope.Empty;
             if ((_points.Length > 0))
             {
@@ -360,8 +357,7 @@ namespace DordeZa.Data.GeoDataTypes
                 clonedRings.Add(_clonedRing);
             }
 
-            Polygon _gPoly = null;
-            _gPoly = new Polygon(clonedRings.ToArray());
+            Polygon _gPoly = new Polygon(clonedRings.ToArray());
             _gPoly.m_sr = this.m_sr;
             _gPoly.m_hasZ = this.m_hasZ;
             _gPoly.m_hasM = this.m_hasM;
@@ -376,8 +372,7 @@ namespace DordeZa.Data.GeoDataTypes
         [return: MarshalAs(UnmanagedType.U1)]
         public static bool Equals(object obj1, object obj2)
         {
-            Polygon _gPoly = null;
-            _gPoly = obj1 as Polygon;
+            Polygon _gPoly = obj1 as Polygon;
             bool retValue = _gPoly.Equals(obj2);
             return retValue;
         }
@@ -391,10 +386,8 @@ namespace DordeZa.Data.GeoDataTypes
                 return false;
             }
 
-            Polygon _inpoly = null;
-            _inpoly = obj as Polygon;
-            Ring[] _inRings = null;
-            _inRings = _inpoly.Rings;
+            Polygon _inpoly = obj as Polygon;
+            Ring[] _inRings = _inpoly.Rings;
 
 
             // Rings are compared by position, so both polygons need the same number of rings.
@@ -435,8 +428,7 @@ namespace DordeZa.Data.GeoDataTypes
         /// <returns>SqlGeography</returns>
         public SqlGeography ToSqlGeography()
         {
-            SqlGeographyBuilder r_builder = null;
-            r_builder = new SqlGeographyBuilder();
+            SqlGeographyBuilder r_builder = new SqlGeographyBuilder();
             int p;
             Ring _ring = null;
             // Throws without a spatial reference; its WKID becomes the SRID.
@@ -510,8 +502,7 @@ namespace DordeZa.Data.GeoDataTypes
         /// <returns>SqlGeometry</returns>
         public SqlGeometry ToSqlGeometry()
         {
-            SqlGeometryBuilder r_builder = null;
-            r_builder = new SqlGeometryBuilder();
+            SqlGeometryBuilder r_builder = new SqlGeometryBuilder();
             int p;
             Ring _ring = null;
             // Throws without a spatial reference.
