@@ -205,8 +205,7 @@ namespace DordeZa.Data.GeoDataTypes
         /// </summary>
         public unsafe void GetExtent(double* pXMin, double* pYMin, double* pXMax, double* pYMax)
         {
-            Point[] pPtArray = null;
-            pPtArray = ToArray();
+            Point[] pPtArray = ToArray();
 
             Envelope pEnvelope = Envelope.Empty;
             // The extent is the envelope inflated over every point in the collection.

@@ -72,14 +72,13 @@ namespace DordeZa.Data.GeoDataTypes
         public object Clone()
         {
             int i;
-            Path cls = null;
-            cls = new Path();
+            Path clone = new Path();
             for (i = 0; i < this.m_pCollection.Count; i++)
             {
                 Point pt = this.m_pCollection[i];
-                cls.Add(pt);
+                clone.Add(pt);
             }
-            return cls;
+            return clone;
         }
 
     }

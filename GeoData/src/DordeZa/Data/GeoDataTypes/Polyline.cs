@@ -328,8 +328,7 @@ namespace DordeZa.Data.GeoDataTypes
 
         public static bool Equals(object obj1, object obj2)
         {
-            Polyline pPoly1 = null;
-            pPoly1 = obj1 as Polyline;
+            Polyline pPoly1 = obj1 as Polyline;
             return pPoly1.Equals(obj2);
         }
 

@@ -83,8 +83,7 @@ namespace DordeZa.Data.GeoDataTypes
         public object Clone()
         {
             int i;
-            Ring ring = null;
-            ring = new Ring();
+            Ring ring = new Ring();
             for (i = 0; i < this.m_pCollection.Count; i++)
             {
                 Point pt = this.m_pCollection[i];
