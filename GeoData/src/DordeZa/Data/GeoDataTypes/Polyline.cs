@@ -31,7 +31,6 @@ namespace DordeZa.Data.GeoDataTypes
             // X, Y and M keep their last values between points, so a point with an element missing
             // takes that value from the previous point.
             double z = 0, m = 0;
-            path = null;
             src = new StringReader(pStr);
             pTextReader = new XmlTextReader(src);
             double x = 0, y = 0;
@@ -119,38 +118,37 @@ namespace DordeZa.Data.GeoDataTypes
         /// </summary>
         public sealed override string ToString()
         {
-            XmlTextWriter pTextReader = null;
+            XmlTextWriter pTextWriter = null;
             int i, j;
             PointCollection pCollection = null;
             StringBuilder sb = null;
             StringWriter stringWriter=null;
 
 
-            pCollection = null;
             sb= new StringBuilder();
             stringWriter = new StringWriter(sb);
 
-            pTextReader = new XmlTextWriter(stringWriter);
-            pTextReader.WriteStartElement("GeoDataPolyline");
-            pTextReader.WriteStartElement("SpatialReference");
-            pTextReader.WriteRaw(this.m_sr?.WKT);
-            pTextReader.WriteEndElement();
+            pTextWriter = new XmlTextWriter(stringWriter);
+            pTextWriter.WriteStartElement("GeoDataPolyline");
+            pTextWriter.WriteStartElement("SpatialReference");
+            pTextWriter.WriteRaw(this.m_sr?.WKT);
+            pTextWriter.WriteEndElement();
             for (i = 0; i < this.m_pPaths.Count; i++)
             {
                 // start the <Path>
-                pTextReader.WriteStartElement("Path");
+                pTextWriter.WriteStartElement("Path");
                 pCollection = this.m_pPaths[i].Points;
                 for (j = 0; j < pCollection.Count; j++)
                 {
                     Point pt;
                     pt = pCollection[j];
-                    pTextReader.WriteRaw(pt.ToString());
+                    pTextWriter.WriteRaw(pt.ToString());
                 }
                 // end the </Path>
-                pTextReader.WriteEndElement();
+                pTextWriter.WriteEndElement();
             }
             // end the </GeoDataPolyline>
-            pTextReader.WriteEndElement();
+            pTextWriter.WriteEndElement();
             return sb.ToString();
         }
 
@@ -182,7 +180,6 @@ namespace DordeZa.Data.GeoDataTypes
                 int i,j;
                 PointCollection pCol = null;
                 List<Point> pList = null;
-                pCol = null;
                 pList = new List<Point>();
 
                 for(i=0;i<this.Paths.Length;i++)
@@ -315,7 +312,6 @@ namespace DordeZa.Data.GeoDataTypes
             List<Path> pList = null;
             Polyline pLine;
             Path path = null;
-            pLine = null;
             pList = new List<Path>();
             for(i=0;i<this.m_pPaths.Count;i++)
             {
@@ -332,8 +328,7 @@ namespace DordeZa.Data.GeoDataTypes
 
         public static bool Equals(object obj1, object obj2)
         {
-            Polyline pPoly1 = null;
-            pPoly1 = obj1 as Polyline;
+            Polyline pPoly1 = obj1 as Polyline;
             return pPoly1.Equals(obj2);
         }
 
@@ -391,18 +386,18 @@ namespace DordeZa.Data.GeoDataTypes
                 if (pointCount == 0)
                     continue;
                 b.BeginGeography(OpenGisGeographyType.LineString);
-                Point lastPont = path.Points[0];
+                Point firstPoint = path.Points[0];
                 // Z and M are only passed when both are numbers; if either is NaN, the point is
                 // written as 2D.
-                if (!double.IsNaN(lastPont.Z) && !double.IsNaN(lastPont.M))
-                    b.BeginFigure(lastPont.Y, lastPont.X, (double?)lastPont.Z, (double?)lastPont.M);
+                if (!double.IsNaN(firstPoint.Z) && !double.IsNaN(firstPoint.M))
+                    b.BeginFigure(firstPoint.Y, firstPoint.X, firstPoint.Z, firstPoint.M);
                 else
-                    b.BeginFigure(lastPont.Y, lastPont.X);
+                    b.BeginFigure(firstPoint.Y, firstPoint.X);
                 for (i = 1; i < pointCount; i++)
                 {
                     Point nextPoint = path.Points[i];
                     if(!double.IsNaN(nextPoint.Z) && !double.IsNaN(nextPoint.M))
-                        b.AddLine(nextPoint.Y, nextPoint.X, (double?)nextPoint.Z, (double?)nextPoint.M);
+                        b.AddLine(nextPoint.Y, nextPoint.X, nextPoint.Z, nextPoint.M);
                     else
                         b.AddLine(nextPoint.Y, nextPoint.X);
                 }
@@ -431,16 +426,16 @@ namespace DordeZa.Data.GeoDataTypes
                 if (pointCount == 0)
                     continue;
                 b.BeginGeometry(OpenGisGeometryType.LineString);
-                Point lastPont = path.Points[0];
-                if (!double.IsNaN(lastPont.Z) && !double.IsNaN(lastPont.M))
-                    b.BeginFigure(lastPont.X, lastPont.Y, (double?)lastPont.Z, (double?)lastPont.M);
+                Point firstPoint = path.Points[0];
+                if (!double.IsNaN(firstPoint.Z) && !double.IsNaN(firstPoint.M))
+                    b.BeginFigure(firstPoint.X, firstPoint.Y, firstPoint.Z, firstPoint.M);
                 else
-                    b.BeginFigure(lastPont.X, lastPont.Y);
+                    b.BeginFigure(firstPoint.X, firstPoint.Y);
                 for (i = 1; i < pointCount; i++)
                 {
                     Point nextPoint = path.Points[i];
                     if (!double.IsNaN(nextPoint.Z) && !double.IsNaN(nextPoint.M))
-                        b.AddLine(nextPoint.X, nextPoint.Y, (double?)nextPoint.Z, (double?)nextPoint.M);
+                        b.AddLine(nextPoint.X, nextPoint.Y, nextPoint.Z, nextPoint.M);
                     else
                         b.AddLine(nextPoint.X, nextPoint.Y);
                 }
@@ -456,45 +451,31 @@ namespace DordeZa.Data.GeoDataTypes
         /// </summary>
         public bool Disjoint(IGeometry pGeometry)
         {
-            bool retVal = false;
-            retVal = SpatialOperations.Disjoint(this, pGeometry);
-            return retVal;
+            return SpatialOperations.Disjoint(this, pGeometry);
         }
         public bool Touches(IGeometry pGeometry)
         {
-            bool retVal = false;
-            retVal = SpatialOperations.Touches(this, pGeometry);
-            return retVal;
+            return SpatialOperations.Touches(this, pGeometry);
         }
         public bool Within(IGeometry pGeometry)
         {
-            bool retVal = false;
-            retVal = SpatialOperations.Within(this, pGeometry);
-            return retVal;
+            return SpatialOperations.Within(this, pGeometry);
         }
         public bool Contains(IGeometry pGeometry)
         {
-            bool retVal = false;
-            retVal = SpatialOperations.Contains(this, pGeometry);
-            return retVal;
+            return SpatialOperations.Contains(this, pGeometry);
         }
         public bool Crosses(IGeometry pGeometry)
         {
-            bool retVal = false;
-            retVal = SpatialOperations.Crosses(this, pGeometry);
-            return retVal;
+            return SpatialOperations.Crosses(this, pGeometry);
         }
         public bool Overlaps(IGeometry pGeometry)
         {
-            bool retVal = false;
-            retVal = SpatialOperations.Overlaps(this, pGeometry);
-            return retVal;
+            return SpatialOperations.Overlaps(this, pGeometry);
         }
         public bool Intersects(IGeometry pGeometry)
         {
-            bool retVal = false;
-            retVal = SpatialOperations.Intersects(this, pGeometry);
-            return retVal;
+            return SpatialOperations.Intersects(this, pGeometry);
         }
     }
 }
