@@ -576,10 +576,10 @@ namespace DordeZa.Data
 
             // The filter's box in the grid units of the index.
             pFilterGeometry.GetExtent(&xMin, &yMin, &xMax, &yMax);
-            xMin = (xMin - Module1.cq) / m_gridSize;
-            yMin = (yMin - Module1.cp) / m_gridSize;
-            xMax = (xMax - Module1.cq) / m_gridSize;
-            yMax = (yMax - Module1.cp) / m_gridSize;
+            xMin = (xMin - SpatialIndexGrid.OriginX) / m_gridSize;
+            yMin = (yMin - SpatialIndexGrid.OriginY) / m_gridSize;
+            xMax = (xMax - SpatialIndexGrid.OriginX) / m_gridSize;
+            yMax = (yMax - SpatialIndexGrid.OriginY) / m_gridSize;
 
             fids = new System.Collections.Generic.HashSet<int>();
             foreach (DataRow pDR in pIndexTable.Select())
@@ -631,13 +631,13 @@ namespace DordeZa.Data
             }
 
             pDR[TableDefs.c_Spatial_Index_Fn_FeatureID] = fid;
-            // Grid coordinates are the offset from the Module1 origin divided by the grid size.
+            // Grid coordinates are the offset from the SpatialIndexGrid origin divided by the grid size.
             // Example: xMin 25, origin 5, gridSize 10 gives (25 - 5) / 10 = 2. The result is not
             // rounded here.
-            pDR[TableDefs.c_Spatial_Index_Fn_MinGX] = (xMin - Module1.cq) / m_gridSize;
-            pDR[TableDefs.c_Spatial_Index_Fn_MinGY] = (yMin - Module1.cp) / m_gridSize;
-            pDR[TableDefs.c_Spatial_Index_Fn_MaxGX] = (xMax - Module1.cq) / m_gridSize;
-            pDR[TableDefs.c_Spatial_Index_Fn_MaxGY] = (yMax - Module1.cp) / m_gridSize;
+            pDR[TableDefs.c_Spatial_Index_Fn_MinGX] = (xMin - SpatialIndexGrid.OriginX) / m_gridSize;
+            pDR[TableDefs.c_Spatial_Index_Fn_MinGY] = (yMin - SpatialIndexGrid.OriginY) / m_gridSize;
+            pDR[TableDefs.c_Spatial_Index_Fn_MaxGX] = (xMax - SpatialIndexGrid.OriginX) / m_gridSize;
+            pDR[TableDefs.c_Spatial_Index_Fn_MaxGY] = (yMax - SpatialIndexGrid.OriginY) / m_gridSize;
 
             // A newly created row stays detached until it is added. An existing row is already in
             // the table and is updated in place.
