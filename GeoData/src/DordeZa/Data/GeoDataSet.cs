@@ -32,8 +32,6 @@ namespace DordeZa.Data
             DataSet dataSet = null;
             CollectionChangeEventHandler handler;     
             string xsdSchema = null;
-            dataSet = null;
-            handler = null;
 
             bool bInit = false;
             try
@@ -130,8 +128,7 @@ namespace DordeZa.Data
         /// </summary>
         public XmlSchema GetSchema()
         {       
-            XmlSchema schema = null;
-            return schema;
+            return null;
         }
 
         /// <summary>
@@ -148,7 +145,7 @@ namespace DordeZa.Data
             DataTable pDT;
             DataTableCollection tbls = null;
             DataTable pDT2;
-            string pSR_Txt;
+            string classInfoXml;
             System.Data.PropertyCollection dColClassProp;
             double grid_size;
             ds = new DataSet();
@@ -185,7 +182,7 @@ namespace DordeZa.Data
                 //load fcs
                 if (dColClassProp != null)
                 {
-                    pSR_Txt = null;
+                    classInfoXml = null;
                     pSR = null;
                     grid_size = 0.0;
 
@@ -195,11 +192,11 @@ namespace DordeZa.Data
                         // ClassInfo XML written by WriteXml. A missing key yields null here, and
                         // ToString then throws. That exception, like a parse failure, is swallowed
                         // below, so pSR stays null and the table is left for the plain pass.
-                        pSR_Txt = dColClassProp[classExtPropName].ToString();
+                        classInfoXml = dColClassProp[classExtPropName].ToString();
 
-                        ClassInfo tmp_cls = ToClassInfo(pSR_Txt);
-                        pSR = tmp_cls.m_SR;
-                        grid_size = tmp_cls.m_gridSize;
+                        ClassInfo classInfo = ToClassInfo(classInfoXml);
+                        pSR = classInfo.m_SR;
+                        grid_size = classInfo.m_gridSize;
                     }
                     catch (Exception) { }
 
@@ -237,7 +234,7 @@ namespace DordeZa.Data
         {
             GeoDataFeatureClass pFC;
             int i;
-            string pSR_Txt;
+            string classInfoXml;
 
             //Add extended properties for Feature classes, store the SR of the feature class with the string identifier 
             //This needs to happen before we write out the XML, otherwise, calling the base method overwrites all extended properties.
@@ -246,15 +243,15 @@ namespace DordeZa.Data
                 //Add the spatial reference as an extended property.
                 pFC = this.m_pFCCollection[i];
                
-                ClassInfo tmp_cls = new ClassInfo();
-                tmp_cls.m_SR = pFC.SpatialRef;
-                tmp_cls.m_gridSize = pFC.GridSize;
+                ClassInfo classInfo = new ClassInfo();
+                classInfo.m_SR = pFC.SpatialRef;
+                classInfo.m_gridSize = pFC.GridSize;
 
-                pSR_Txt = ToXML(tmp_cls);
+                classInfoXml = ToXML(classInfo);
 
                 //only one property per feature class: an entry from an earlier call is replaced,
                 //so a later change to the spatial reference or grid size is written.
-                this.ExtendedProperties[pFC.TableName] = pSR_Txt;
+                this.ExtendedProperties[pFC.TableName] = classInfoXml;
             }
 
             base.WriteXml(writer, XmlWriteMode.WriteSchema);
@@ -279,8 +276,7 @@ namespace DordeZa.Data
         /// </summary>
         protected override bool ShouldSerializeTables()
         {
-            bool bRes = false;
-            return bRes;
+            return false;
         }
 
         /// <summary>
@@ -288,15 +284,14 @@ namespace DordeZa.Data
         /// </summary>
         protected override bool ShouldSerializeRelations()
         {
-            bool bResult = false;
-            return bResult;
+            return false;
         }
 
         protected override void ReadXmlSerializable(XmlReader reader)
         {
             DataSet dataSet = null;
 
-            int num, j;
+            int colCount, j;
             DataTable table;
             SpatialReference pSR;
             System.Data.PropertyCollection extProperties;
@@ -307,7 +302,7 @@ namespace DordeZa.Data
             string tblName;
             Type colType;
             double gridSize;
-            int num2, num3;
+            int i, tblCount;
             string wkt = null;
 
             columns = null;
@@ -328,14 +323,14 @@ namespace DordeZa.Data
             CaseSensitive = dataSet.CaseSensitive;
             EnforceConstraints = dataSet.EnforceConstraints;
             tableCollection = dataSet.Tables;
-            num3 = tableCollection.Count;
-            for (num2 = 0; num2 < num3; num2++)
+            tblCount = tableCollection.Count;
+            for (i = 0; i < tblCount; i++)
             {
-                table = tableCollection[num2];
+                table = tableCollection[i];
                 tblName = table.TableName;
                 columns = table.Columns;
-                num = columns.Count;
-                for (j = 0; j < num; j++)
+                colCount = columns.Count;
+                for (j = 0; j < colCount; j++)
                 {
                     column = columns[j];
                     colType = column.DataType;
@@ -363,8 +358,7 @@ namespace DordeZa.Data
 
         protected override XmlSchema GetSchemaSerializable()
         {
-            MemoryStream stream = null;
-            stream = new MemoryStream();
+            MemoryStream stream = new MemoryStream();
             WriteXmlSchema(new XmlTextWriter(stream, null));
             // The writer leaves the stream at its end; without rewinding, XmlSchema.Read would see
             // no content.
@@ -379,11 +373,9 @@ namespace DordeZa.Data
         /// </summary>
         internal static string GetSpatialIndexName(string pFCName)
         {
-            StringBuilder pSB = null;
-            pSB = new StringBuilder(pFCName);
+            StringBuilder pSB = new StringBuilder(pFCName);
             pSB.Append("_SHAPE_Index");
-            string index_name = pSB.ToString();
-            return index_name;
+            return pSB.ToString();
         }
 
         internal void InitVars() { }
@@ -519,9 +511,8 @@ namespace DordeZa.Data
             int j;
             DataRow pNewDR, pDR;
             string tmpTxt;
-            int num;
+            int colCount;
 
-            string spatial_idx_name = GetSpatialIndexName(pDT.TableName);
             // Clone copies the schema only; rows are copied below.
             pDT_New = pDT.Clone();
 
@@ -542,7 +533,7 @@ namespace DordeZa.Data
                 this.Tables.Add(pDT_New);
             }
 
-            num = pDT_New.Columns.Count;
+            colCount = pDT_New.Columns.Count;
 
             // BeginLoadData suspends notifications, index maintenance and constraints while rows
             // are added. EndLoadData checks constraints again and can throw there.
@@ -552,7 +543,7 @@ namespace DordeZa.Data
                 pNewDR = pDT_New.NewRow();
                 pDR = pDT.Rows[j];
 
-                for (i = 0; i < num; i++)
+                for (i = 0; i < colCount; i++)
                 {
                     // Values are copied by ordinal. This relies on the clone having the same
                     // column order as the source.
