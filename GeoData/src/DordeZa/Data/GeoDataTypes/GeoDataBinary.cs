@@ -51,8 +51,7 @@ namespace DordeZa.Data.GeoDataTypes
         //
         public XmlSchema GetSchema()
         {
-            XmlSchema xsm = null;
-            return xsm;
+            return null;
         }
 
         //

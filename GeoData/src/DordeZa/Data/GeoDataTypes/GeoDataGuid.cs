@@ -200,7 +200,7 @@ namespace DordeZa.Data.GeoDataTypes
         public static bool Equals(GeoDataGuid x, GeoDataGuid y)
         {
 
-            object pObject = (object)y.m_guid;
+            object pObject = y.m_guid;
             // y is boxed to reach CompareTo(object). Zero means the same 128 bits, which matches
             // == and GetHashCode.
             return (x.m_guid.CompareTo(pObject) == 0);
@@ -425,9 +425,8 @@ namespace DordeZa.Data.GeoDataTypes
         //
         public static bool operator >(GeoDataGuid x, GeoDataGuid y)
         {
-            object pObject = null;
+            object pObject = y.m_guid;
 
-            pObject = (object)y.m_guid;
             // Ordering follows Guid.CompareTo, which compares the Guid's fields in turn. That is
             // not the array order of the ToByteArray bytes, so sorting by bytes gives a different
             // order.
@@ -453,9 +452,8 @@ namespace DordeZa.Data.GeoDataTypes
         //
         public static bool operator >=(GeoDataGuid x, GeoDataGuid y)
         {
-            object pObject = null;
+            object pObject = y.m_guid;
 
-            pObject = (object)y.m_guid;
             // Uses the same field-by-field ordering as >, so >= holds exactly when > or == holds.
             if (x.m_guid.CompareTo(pObject) >= 0)
             {
@@ -479,9 +477,8 @@ namespace DordeZa.Data.GeoDataTypes
         //
         public static bool operator <(GeoDataGuid x, GeoDataGuid y)
         {
-            object pObject = null;
+            object pObject = y.m_guid;
 
-            pObject = (object)y.m_guid;
             if (x.m_guid.CompareTo(pObject) < 0)
             {
                 return true;
@@ -504,9 +501,8 @@ namespace DordeZa.Data.GeoDataTypes
         //
         public static bool operator <=(GeoDataGuid x, GeoDataGuid y)
         {
-            object pObject = null;
+            object pObject = y.m_guid;
 
-            pObject = (object)y.m_guid;
             if (x.m_guid.CompareTo(pObject) <= 0)
             {
                 return true;

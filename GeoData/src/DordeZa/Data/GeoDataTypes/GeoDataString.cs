@@ -101,10 +101,9 @@ namespace DordeZa.Data.GeoDataTypes
         //
         public XmlSchema GetSchema()
         {
-            XmlSchema xsm = null;
             // IXmlSerializable expects null here. The XML layout is set by ReadXml and WriteXml
             // alone.
-            return xsm;
+            return null;
         }
 
         //
@@ -471,9 +470,8 @@ namespace DordeZa.Data.GeoDataTypes
         //
         public static bool operator >(GeoDataString x, GeoDataString y)
         {
-            object objY = null;
+            object objY = y.m_gdbString;
 
-            objY = (object)y.m_gdbString;
             // Ordering uses string.CompareTo, which is culture-sensitive with the current culture,
             // while == is ordinal. Under an English culture "a" < "B" holds here, although 'a'
             // (97) comes after 'B' (66) by code. For strings the culture treats as equal, both <=
@@ -500,9 +498,8 @@ namespace DordeZa.Data.GeoDataTypes
         //
         public static bool operator >=(GeoDataString x, GeoDataString y)
         {
-            object objY = null;
+            object objY = y.m_gdbString;
 
-            objY = (object)y.m_gdbString;
             // Uses the same culture-sensitive comparison and null rules as >.
             if (x.m_gdbString.CompareTo(objY) >= 0)
             {
@@ -526,9 +523,8 @@ namespace DordeZa.Data.GeoDataTypes
         //
         public static bool operator <(GeoDataString x, GeoDataString y)
         {
-            object objY = null;
+            object objY = y.m_gdbString;
 
-            objY = (object)y.m_gdbString;
             // Uses the same culture-sensitive comparison and null rules as >.
             if (x.m_gdbString.CompareTo(objY) < 0)
             {
@@ -552,9 +548,8 @@ namespace DordeZa.Data.GeoDataTypes
         //
         public static bool operator <=(GeoDataString x, GeoDataString y)
         {
-            object objY = null;
+            object objY = y.m_gdbString;
 
-            objY = (object)y.m_gdbString;
             // Uses the same culture-sensitive comparison and null rules as >.
             if (x.m_gdbString.CompareTo(objY) <= 0)
             {
