@@ -33,11 +33,7 @@ namespace DordeZa.Data
         {
             get
             {
-                int OIDFieldIndex;
-
-                OIDFieldIndex = m_oidFieldIndex;
-
-                return OIDFieldIndex;
+                return m_oidFieldIndex;
             }
         }
         /// <summary>
@@ -47,11 +43,7 @@ namespace DordeZa.Data
         {
             get
             {
-                String OIDFieldName;
-
-                OIDFieldName = m_pOIDFieldName;
-
-                return OIDFieldName;
+                return m_pOIDFieldName;
             }
         }
         /// <summary>
@@ -61,11 +53,7 @@ namespace DordeZa.Data
         {
             get
             {
-                int ShapeFieldIndex;
-
-                ShapeFieldIndex = m_shapeFieldIndex;
-
-                return ShapeFieldIndex;
+                return m_shapeFieldIndex;
             }
         }
         /// <summary>
@@ -75,11 +63,7 @@ namespace DordeZa.Data
         {
             get
             {
-                string ShapeFieldName;
-
-                ShapeFieldName = m_pShapeFieldName;
-
-                return ShapeFieldName;
+                return m_pShapeFieldName;
             }
         }
         /// <summary>
@@ -89,13 +73,9 @@ namespace DordeZa.Data
         {
             get
             {
-                int ObjectID;
-
                 // Convert.ToInt32 throws on a DBNull cell and on values outside the Int32 range. A
                 // 64-bit object ID above 2147483647 raises OverflowException.
-                ObjectID = Convert.ToInt32(this[m_oidFieldIndex]);
-
-                return ObjectID;
+                return Convert.ToInt32(this[m_oidFieldIndex]);
             }
         }
         /// <summary>

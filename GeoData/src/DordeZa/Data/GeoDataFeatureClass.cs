@@ -51,12 +51,10 @@ namespace DordeZa.Data
         internal GeoDataFeatureClass(String pName)
             : base(pName)
         {
-            ;
         }
 
         internal GeoDataFeatureClass()
         {
-            ;
         }
 
         /// <summary>
@@ -307,8 +305,6 @@ namespace DordeZa.Data
             String spTableName=null;
             DataSet pDS = null;
             DataTableCollection pDSTables = null;
-            pDS = null;
-            pDSTables = null;
 
             tableName = TableName;
             // The index table's name is derived from this table's name, so renaming the table
@@ -423,10 +419,8 @@ namespace DordeZa.Data
 
         protected override DataRow NewRowFromBuilder(DataRowBuilder pDataBuilder)
         {
-            string nameStr=null;
+            string shapeFieldName = null;
             string oidFieldName = null;
-            nameStr = null;
-            DataRow tempNewRow;
             int shapeFieldIndex;
 
             // Column positions are looked up for each new row, so a schema change is picked up by
@@ -436,11 +430,9 @@ namespace DordeZa.Data
             oidFieldName = OIDFieldName;
 
             shapeFieldIndex = ShapeFieldIndex;
-            nameStr = ShapeFieldName;
+            shapeFieldName = ShapeFieldName;
 
-            tempNewRow = new GeoDataFeature(pDataBuilder, oidFieldIndex, oidFieldName, shapeFieldIndex, nameStr);
-
-            return (tempNewRow);
+            return new GeoDataFeature(pDataBuilder, oidFieldIndex, oidFieldName, shapeFieldIndex, shapeFieldName);
         }
 
         /// <summary>
@@ -610,9 +602,6 @@ namespace DordeZa.Data
             StringBuilder pSB=null;
             DataRow[] DR=null;
 
-            pDR = null;
-            DR = null;
-
             // Looks up an existing index row for this feature so that an update overwrites it
             // instead of adding a duplicate.
             pSB = new StringBuilder(TableDefs.c_Spatial_Index_Fn_FeatureID);
@@ -620,7 +609,6 @@ namespace DordeZa.Data
             pSB.Append(fid.ToString());
             DR = pDataTable.Select(pSB.ToString());
 
-            pDR = null;
             if (DR.Length == 0)
             {
                 pDR = pDataTable.NewRow();
@@ -657,12 +645,9 @@ namespace DordeZa.Data
             object pObj=null;
             GeoDataFeature pGF = null;
 
-            baFilters = null;
-            results = null;
             ISpatialOperator pSpatialOp = null;
 
             SpatialRelType relType;
-            pObj = null;
 
             // Value holds the filter geometry. When it is null, no spatial test is applied and
             // every row passes.
@@ -748,12 +733,12 @@ namespace DordeZa.Data
             SpatialRelType relType)
         {
             bool shouldIncludeRow;
-            IGeometry pGeometry2=null;
+            IGeometry pShape=null;
             GeoDataFeature pGDF=null;
             pGDF = pRow as GeoDataFeature;
             // Every row must be a GeoDataFeature, which NewRowFromBuilder ensures for rows created
             // by this table.
-            pGeometry2 = pGDF.Shape;
+            pShape = pGDF.Shape;
 
             // The filter geometry is the operand. For example, Within asks whether the filter
             // geometry lies within the row's shape. Any relation not listed here, such as
@@ -761,22 +746,22 @@ namespace DordeZa.Data
             switch (relType)
             {
                 case SpatialRelType.SpatialRelIntersects:
-                    shouldIncludeRow = pFilterGeometry.Intersects(pGeometry2);
+                    shouldIncludeRow = pFilterGeometry.Intersects(pShape);
                     break;
                 case SpatialRelType.SpatialRelTouches:
-                    shouldIncludeRow = pFilterGeometry.Touches(pGeometry2);
+                    shouldIncludeRow = pFilterGeometry.Touches(pShape);
                     break;
                 case SpatialRelType.SpatialRelOverlaps:
-                    shouldIncludeRow = pFilterGeometry.Overlaps(pGeometry2);
+                    shouldIncludeRow = pFilterGeometry.Overlaps(pShape);
                     break;
                 case SpatialRelType.SpatialRelCrosses:
-                    shouldIncludeRow = pFilterGeometry.Crosses(pGeometry2);
+                    shouldIncludeRow = pFilterGeometry.Crosses(pShape);
                     break;
                 case SpatialRelType.SpatialRelWithin:
-                    shouldIncludeRow = pFilterGeometry.Within(pGeometry2);
+                    shouldIncludeRow = pFilterGeometry.Within(pShape);
                     break;
                 case SpatialRelType.SpatialRelContains:
-                    shouldIncludeRow = pFilterGeometry.Contains(pGeometry2);
+                    shouldIncludeRow = pFilterGeometry.Contains(pShape);
                     break;
                 default:
                     shouldIncludeRow = false;
