@@ -329,9 +329,6 @@ namespace DordeZa.Data.GeoDataClient
             ICloneable pValue;
             object returnVal = null;
 
-            pCopy = null;
-            pValue = null;
-
             // MemberwiseClone copies every field shallowly. The later lines replace the reference
             // fields that need separate instances.
             returnVal = this.MemberwiseClone();
@@ -357,10 +354,8 @@ namespace DordeZa.Data.GeoDataClient
         /// </returns>
         public override string ToString()
         {
-            string returnVal;
             // With the parameterless constructor the name is null, and an empty string is returned.
-            returnVal = this.m_pParameterName == null ? string.Empty : this.m_pParameterName.ToString();
-            return returnVal;
+            return this.m_pParameterName == null ? string.Empty : this.m_pParameterName.ToString();
         } 
         #endregion
     }

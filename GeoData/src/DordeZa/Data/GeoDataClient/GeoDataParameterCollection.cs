@@ -108,7 +108,7 @@ namespace DordeZa.Data.GeoDataClient
 			GeoDataParameter geoParam = null;
 
 			geoParam = new GeoDataParameter(pGeoParam, type, size, sourceColumn);
-			((IList)m_pParamCollection).Add(geoParam);
+			m_pParamCollection.Add(geoParam);
 
 			return geoParam;
 		}
@@ -117,7 +117,7 @@ namespace DordeZa.Data.GeoDataClient
 			GeoDataParameter geoParam = null;
 
 			geoParam = new GeoDataParameter(pGeoParam, type, size);
-			((IList)m_pParamCollection).Add(geoParam);
+			m_pParamCollection.Add(geoParam);
 
 			return geoParam;
 		}
@@ -126,24 +126,24 @@ namespace DordeZa.Data.GeoDataClient
 			GeoDataParameter geoParam = null;
 
 			geoParam = new GeoDataParameter(pGeoParam, type);
-			((IList)m_pParamCollection).Add(geoParam);
+			m_pParamCollection.Add(geoParam);
 
 			return geoParam;
 		}
 
 		public GeoDataParameter Add(string pGeoParam, object pObject)
 		{
-			GeoDataParameter geometry = null;
+			GeoDataParameter geoParam = null;
 
-			geometry = new GeoDataParameter(pGeoParam, pObject);
-			((IList)m_pParamCollection).Add(geometry);
+			geoParam = new GeoDataParameter(pGeoParam, pObject);
+			m_pParamCollection.Add(geoParam);
 
-			return geometry;
+			return geoParam;
 		}
 
 		public GeoDataParameter Add(GeoDataParameter pGeoParam)
 		{
-			((IList)m_pParamCollection).Add(pGeoParam);
+			m_pParamCollection.Add(pGeoParam);
 			return pGeoParam;
 		}
 
@@ -153,7 +153,7 @@ namespace DordeZa.Data.GeoDataClient
         /// </summary>
         public override int Add(object pObject)
         {
-            return ((IList)m_pParamCollection).Add(pObject);
+            return m_pParamCollection.Add(pObject);
         }
 
         public override void AddRange(Array values)
@@ -163,7 +163,7 @@ namespace DordeZa.Data.GeoDataClient
 
         public override void Clear()
         {
-            ((IList)m_pParamCollection).Clear();
+            m_pParamCollection.Clear();
         }
 
         /// <summary>
@@ -181,17 +181,17 @@ namespace DordeZa.Data.GeoDataClient
 
         public override bool Contains(object pObject)
         {
-            return ((IList)m_pParamCollection).Contains(pObject);
+            return m_pParamCollection.Contains(pObject);
         }
 
         public override void CopyTo(Array array, int index)
         {
-            ((IList)m_pParamCollection).CopyTo(array, index);
+            m_pParamCollection.CopyTo(array, index);
         }
 
         public override IEnumerator GetEnumerator()
         {
-            return ((IList)m_pParamCollection).GetEnumerator();
+            return m_pParamCollection.GetEnumerator();
         }
 
         /// <summary>
@@ -202,11 +202,9 @@ namespace DordeZa.Data.GeoDataClient
             int pCount = m_pParamCollection.Count;
             int i;
             object pTest = null;
-            GeoDataParameter pParam = null; ;
-            string pParamName1 = null;
+            GeoDataParameter pParam = null;
+            string pItemName = null;
             
-            pParam = null;
-            pParamName1 = null;
 
             for (i = 0; i < pCount; i++)
             {
@@ -214,8 +212,8 @@ namespace DordeZa.Data.GeoDataClient
                 pParam = pTest as GeoDataParameter;
                 // Every item must be a GeoDataParameter, because the cast result is used without a
                 // null check.
-                pParamName1 = pParam.ParameterName;
-                if (String.Compare(pParamName1, pParamName, true) == 0)
+                pItemName = pParam.ParameterName;
+                if (String.Compare(pItemName, pParamName, true) == 0)
                     return i;
             }
             
@@ -225,17 +223,17 @@ namespace DordeZa.Data.GeoDataClient
 
         public override int IndexOf(object pObject)
         {
-            return ((IList)m_pParamCollection).IndexOf(pObject);
+            return m_pParamCollection.IndexOf(pObject);
         }
 
         public override void Insert(int index, object value)
         {
-            ((IList)m_pParamCollection).Insert(index, value);
+            m_pParamCollection.Insert(index, value);
         }
 
         public override void Remove(object pValue)
         {
-            ((IList)m_pParamCollection).Remove(pValue);
+            m_pParamCollection.Remove(pValue);
         }
 
         public override void RemoveAt(string pParamName)
@@ -248,7 +246,7 @@ namespace DordeZa.Data.GeoDataClient
 
         public override void RemoveAt(int index)
         {
-            ((IList)m_pParamCollection).RemoveAt(index);
+            m_pParamCollection.RemoveAt(index);
         }
 
         protected override DbParameter GetParameter(string parameterName)
