@@ -59,8 +59,7 @@ namespace DordeZa.Data
             // instance's runtime type.
             pSerializer = new XmlSerializer(this.GetType());
             pSerializer.Serialize(writer, this);
-            string s = writer.ToString();
-            return s;
+            return writer.ToString();
         }
     }
 }

@@ -202,7 +202,6 @@ namespace DordeZa.Data
                 DataColumn pDC=null;
                 int count= this.Columns.Count;
 
-                pType = null;
                 for (i = 0; i < count; i++)
                 {
                     pDC = Columns[i];
@@ -784,13 +783,6 @@ namespace DordeZa.Data
             System.Data.DataColumnCollection pSrcDataTableColumns = null;
             System.Data.DataColumnCollection pDestDataTableColumns = null;
             int colCount;
-
-            pDC=null;
-            pNewDC = null;
-            pType = null;
-            pTypes = null;
-            pProperties = null;
-            pDCArray = null;
 
             pSrcDataTableColumns =pDT.Columns;
             pDestDataTableColumns = this.Columns;

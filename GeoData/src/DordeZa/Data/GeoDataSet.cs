@@ -298,19 +298,11 @@ namespace DordeZa.Data
             DataColumn column;
             DataColumnCollection columns;
             DataTableCollection tableCollection = null;
-            table = null;
             string tblName;
             Type colType;
             double gridSize;
             int i, tblCount;
             string wkt = null;
-
-            columns = null;
-            column = null;
-            colType = null;
-            extProperties = null;
-            tblName = null;
-            pSR = null;
 
             dataSet = new DataSet();
             dataSet.ReadXml(reader);
@@ -428,8 +420,7 @@ namespace DordeZa.Data
                 pSerializer = new System.Xml.Serialization.XmlSerializer(t);
                 object pObj = null;
                 using (tr = new System.IO.StreamReader(tmpFileName)) pObj = pSerializer.Deserialize(tr);
-                ClassInfo pInfo = (ClassInfo)pObj;
-                return pInfo;
+                return (ClassInfo)pObj;
             }
             catch (Exception pException) {
                 // Any failure, including malformed XML, is rethrown as one exception type. The

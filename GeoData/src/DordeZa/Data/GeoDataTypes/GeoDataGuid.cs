@@ -115,7 +115,6 @@ namespace DordeZa.Data.GeoDataTypes
                 reader.Read();
             }
 
-            strName = reader.LocalName;
             // ReadElementString needs the reader on a start element that holds text only, and
             // leaves it just past that element's end tag. The text goes through the string
             // constructor, so reading accepts exactly what that constructor accepts.

@@ -129,7 +129,6 @@ namespace DordeZa.Data.GeoDataTypes
                 reader.Read();
             }
 
-            strName = reader.LocalName;
             // The text of the value element is stored as read, with its whitespace kept. The
             // outer end tag is read too, so the caller goes on with the next node.
             m_gdbString = reader.ReadElementString();
