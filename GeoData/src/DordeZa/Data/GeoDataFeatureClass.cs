@@ -111,11 +111,11 @@ namespace DordeZa.Data
                 {
                     Type t = dc.DataType;
 
-                    Type[] tt = t.GetInterfaces();
+                    Type[] interfaces = t.GetInterfaces();
 
-                    for (int j = 0; j < tt.Length; j++)
+                    for (int j = 0; j < interfaces.Length; j++)
                     {
-                        if (tt[j] == typeof(IGeometry))
+                        if (interfaces[j] == typeof(IGeometry))
                         {
                             return dc.Ordinal;
                         }
@@ -135,11 +135,11 @@ namespace DordeZa.Data
                 {
                     Type t = dc.DataType;
 
-                    Type[] tt= t.GetInterfaces();
+                    Type[] interfaces= t.GetInterfaces();
 
-                    for (int j = 0; j < tt.Length; j++)
+                    for (int j = 0; j < interfaces.Length; j++)
                     {
-                        if (tt[j] == typeof(IGeometry))
+                        if (interfaces[j] == typeof(IGeometry))
                         {
                             return dc.ColumnName;
                         }
@@ -641,7 +641,7 @@ namespace DordeZa.Data
             int foundCount;
             GeoDataFeature[] results=null;
             BitArray baFilters=null;
-            object pObj=null;
+            object pFilterValue=null;
             GeoDataFeature pGF = null;
 
             ISpatialOperator pSpatialOp = null;
@@ -650,9 +650,9 @@ namespace DordeZa.Data
 
             // Value holds the filter geometry. When it is null, no spatial test is applied and
             // every row passes.
-            pObj = pSpatialFilter.Value;
+            pFilterValue = pSpatialFilter.Value;
 
-            if (pObj == null)
+            if (pFilterValue == null)
             {
                 results = ToFeatureArray(rows);
                 return (results);
@@ -660,7 +660,7 @@ namespace DordeZa.Data
 
             relType = pSpatialFilter.SpatialRelType;
             // The as-cast gives null if the value does not implement ISpatialOperator.
-            pSpatialOp = pObj as ISpatialOperator;
+            pSpatialOp = pFilterValue as ISpatialOperator;
 
             // Two passes: the first marks and counts matches, and the second fills an array of
             // exactly that size in the original row order.
