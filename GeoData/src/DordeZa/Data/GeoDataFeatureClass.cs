@@ -51,12 +51,10 @@ namespace DordeZa.Data
         internal GeoDataFeatureClass(String pName)
             : base(pName)
         {
-            ;
         }
 
         internal GeoDataFeatureClass()
         {
-            ;
         }
 
         /// <summary>
@@ -113,11 +111,11 @@ namespace DordeZa.Data
                 {
                     Type t = dc.DataType;
 
-                    Type[] tt = t.GetInterfaces();
+                    Type[] interfaces = t.GetInterfaces();
 
-                    for (int j = 0; j < tt.Length; j++)
+                    for (int j = 0; j < interfaces.Length; j++)
                     {
-                        if (tt[j] == typeof(IGeometry))
+                        if (interfaces[j] == typeof(IGeometry))
                         {
                             return dc.Ordinal;
                         }
@@ -137,11 +135,11 @@ namespace DordeZa.Data
                 {
                     Type t = dc.DataType;
 
-                    Type[] tt= t.GetInterfaces();
+                    Type[] interfaces= t.GetInterfaces();
 
-                    for (int j = 0; j < tt.Length; j++)
+                    for (int j = 0; j < interfaces.Length; j++)
                     {
-                        if (tt[j] == typeof(IGeometry))
+                        if (interfaces[j] == typeof(IGeometry))
                         {
                             return dc.ColumnName;
                         }
@@ -204,7 +202,6 @@ namespace DordeZa.Data
                 DataColumn pDC=null;
                 int count= this.Columns.Count;
 
-                pType = null;
                 for (i = 0; i < count; i++)
                 {
                     pDC = Columns[i];
@@ -307,8 +304,6 @@ namespace DordeZa.Data
             String spTableName=null;
             DataSet pDS = null;
             DataTableCollection pDSTables = null;
-            pDS = null;
-            pDSTables = null;
 
             tableName = TableName;
             // The index table's name is derived from this table's name, so renaming the table
@@ -423,10 +418,8 @@ namespace DordeZa.Data
 
         protected override DataRow NewRowFromBuilder(DataRowBuilder pDataBuilder)
         {
-            string nameStr=null;
+            string shapeFieldName = null;
             string oidFieldName = null;
-            nameStr = null;
-            DataRow tempNewRow;
             int shapeFieldIndex;
 
             // Column positions are looked up for each new row, so a schema change is picked up by
@@ -436,11 +429,9 @@ namespace DordeZa.Data
             oidFieldName = OIDFieldName;
 
             shapeFieldIndex = ShapeFieldIndex;
-            nameStr = ShapeFieldName;
+            shapeFieldName = ShapeFieldName;
 
-            tempNewRow = new GeoDataFeature(pDataBuilder, oidFieldIndex, oidFieldName, shapeFieldIndex, nameStr);
-
-            return (tempNewRow);
+            return new GeoDataFeature(pDataBuilder, oidFieldIndex, oidFieldName, shapeFieldIndex, shapeFieldName);
         }
 
         /// <summary>
@@ -576,10 +567,10 @@ namespace DordeZa.Data
 
             // The filter's box in the grid units of the index.
             pFilterGeometry.GetExtent(&xMin, &yMin, &xMax, &yMax);
-            xMin = (xMin - Module1.cq) / m_gridSize;
-            yMin = (yMin - Module1.cp) / m_gridSize;
-            xMax = (xMax - Module1.cq) / m_gridSize;
-            yMax = (yMax - Module1.cp) / m_gridSize;
+            xMin = (xMin - SpatialIndexGrid.OriginX) / m_gridSize;
+            yMin = (yMin - SpatialIndexGrid.OriginY) / m_gridSize;
+            xMax = (xMax - SpatialIndexGrid.OriginX) / m_gridSize;
+            yMax = (yMax - SpatialIndexGrid.OriginY) / m_gridSize;
 
             fids = new System.Collections.Generic.HashSet<int>();
             foreach (DataRow pDR in pIndexTable.Select())
@@ -610,9 +601,6 @@ namespace DordeZa.Data
             StringBuilder pSB=null;
             DataRow[] DR=null;
 
-            pDR = null;
-            DR = null;
-
             // Looks up an existing index row for this feature so that an update overwrites it
             // instead of adding a duplicate.
             pSB = new StringBuilder(TableDefs.c_Spatial_Index_Fn_FeatureID);
@@ -620,7 +608,6 @@ namespace DordeZa.Data
             pSB.Append(fid.ToString());
             DR = pDataTable.Select(pSB.ToString());
 
-            pDR = null;
             if (DR.Length == 0)
             {
                 pDR = pDataTable.NewRow();
@@ -631,13 +618,13 @@ namespace DordeZa.Data
             }
 
             pDR[TableDefs.c_Spatial_Index_Fn_FeatureID] = fid;
-            // Grid coordinates are the offset from the Module1 origin divided by the grid size.
+            // Grid coordinates are the offset from the SpatialIndexGrid origin divided by the grid size.
             // Example: xMin 25, origin 5, gridSize 10 gives (25 - 5) / 10 = 2. The result is not
             // rounded here.
-            pDR[TableDefs.c_Spatial_Index_Fn_MinGX] = (xMin - Module1.cq) / m_gridSize;
-            pDR[TableDefs.c_Spatial_Index_Fn_MinGY] = (yMin - Module1.cp) / m_gridSize;
-            pDR[TableDefs.c_Spatial_Index_Fn_MaxGX] = (xMax - Module1.cq) / m_gridSize;
-            pDR[TableDefs.c_Spatial_Index_Fn_MaxGY] = (yMax - Module1.cp) / m_gridSize;
+            pDR[TableDefs.c_Spatial_Index_Fn_MinGX] = (xMin - SpatialIndexGrid.OriginX) / m_gridSize;
+            pDR[TableDefs.c_Spatial_Index_Fn_MinGY] = (yMin - SpatialIndexGrid.OriginY) / m_gridSize;
+            pDR[TableDefs.c_Spatial_Index_Fn_MaxGX] = (xMax - SpatialIndexGrid.OriginX) / m_gridSize;
+            pDR[TableDefs.c_Spatial_Index_Fn_MaxGY] = (yMax - SpatialIndexGrid.OriginY) / m_gridSize;
 
             // A newly created row stays detached until it is added. An existing row is already in
             // the table and is updated in place.
@@ -654,21 +641,18 @@ namespace DordeZa.Data
             int foundCount;
             GeoDataFeature[] results=null;
             BitArray baFilters=null;
-            object pObj=null;
+            object pFilterValue=null;
             GeoDataFeature pGF = null;
 
-            baFilters = null;
-            results = null;
             ISpatialOperator pSpatialOp = null;
 
             SpatialRelType relType;
-            pObj = null;
 
             // Value holds the filter geometry. When it is null, no spatial test is applied and
             // every row passes.
-            pObj = pSpatialFilter.Value;
+            pFilterValue = pSpatialFilter.Value;
 
-            if (pObj == null)
+            if (pFilterValue == null)
             {
                 results = ToFeatureArray(rows);
                 return (results);
@@ -676,7 +660,7 @@ namespace DordeZa.Data
 
             relType = pSpatialFilter.SpatialRelType;
             // The as-cast gives null if the value does not implement ISpatialOperator.
-            pSpatialOp = pObj as ISpatialOperator;
+            pSpatialOp = pFilterValue as ISpatialOperator;
 
             // Two passes: the first marks and counts matches, and the second fills an array of
             // exactly that size in the original row order.
@@ -748,12 +732,12 @@ namespace DordeZa.Data
             SpatialRelType relType)
         {
             bool shouldIncludeRow;
-            IGeometry pGeometry2=null;
+            IGeometry pShape=null;
             GeoDataFeature pGDF=null;
             pGDF = pRow as GeoDataFeature;
             // Every row must be a GeoDataFeature, which NewRowFromBuilder ensures for rows created
             // by this table.
-            pGeometry2 = pGDF.Shape;
+            pShape = pGDF.Shape;
 
             // The filter geometry is the operand. For example, Within asks whether the filter
             // geometry lies within the row's shape. Any relation not listed here, such as
@@ -761,22 +745,22 @@ namespace DordeZa.Data
             switch (relType)
             {
                 case SpatialRelType.SpatialRelIntersects:
-                    shouldIncludeRow = pFilterGeometry.Intersects(pGeometry2);
+                    shouldIncludeRow = pFilterGeometry.Intersects(pShape);
                     break;
                 case SpatialRelType.SpatialRelTouches:
-                    shouldIncludeRow = pFilterGeometry.Touches(pGeometry2);
+                    shouldIncludeRow = pFilterGeometry.Touches(pShape);
                     break;
                 case SpatialRelType.SpatialRelOverlaps:
-                    shouldIncludeRow = pFilterGeometry.Overlaps(pGeometry2);
+                    shouldIncludeRow = pFilterGeometry.Overlaps(pShape);
                     break;
                 case SpatialRelType.SpatialRelCrosses:
-                    shouldIncludeRow = pFilterGeometry.Crosses(pGeometry2);
+                    shouldIncludeRow = pFilterGeometry.Crosses(pShape);
                     break;
                 case SpatialRelType.SpatialRelWithin:
-                    shouldIncludeRow = pFilterGeometry.Within(pGeometry2);
+                    shouldIncludeRow = pFilterGeometry.Within(pShape);
                     break;
                 case SpatialRelType.SpatialRelContains:
-                    shouldIncludeRow = pFilterGeometry.Contains(pGeometry2);
+                    shouldIncludeRow = pFilterGeometry.Contains(pShape);
                     break;
                 default:
                     shouldIncludeRow = false;
@@ -799,13 +783,6 @@ namespace DordeZa.Data
             System.Data.DataColumnCollection pSrcDataTableColumns = null;
             System.Data.DataColumnCollection pDestDataTableColumns = null;
             int colCount;
-
-            pDC=null;
-            pNewDC = null;
-            pType = null;
-            pTypes = null;
-            pProperties = null;
-            pDCArray = null;
 
             pSrcDataTableColumns =pDT.Columns;
             pDestDataTableColumns = this.Columns;

@@ -115,7 +115,6 @@ namespace DordeZa.Data.GeoDataTypes
                 reader.Read();
             }
 
-            strName = reader.LocalName;
             // ReadElementString needs the reader on a start element that holds text only, and
             // leaves it just past that element's end tag. The text goes through the string
             // constructor, so reading accepts exactly what that constructor accepts.
@@ -200,7 +199,7 @@ namespace DordeZa.Data.GeoDataTypes
         public static bool Equals(GeoDataGuid x, GeoDataGuid y)
         {
 
-            object pObject = (object)y.m_guid;
+            object pObject = y.m_guid;
             // y is boxed to reach CompareTo(object). Zero means the same 128 bits, which matches
             // == and GetHashCode.
             return (x.m_guid.CompareTo(pObject) == 0);
@@ -425,9 +424,8 @@ namespace DordeZa.Data.GeoDataTypes
         //
         public static bool operator >(GeoDataGuid x, GeoDataGuid y)
         {
-            object pObject = null;
+            object pObject = y.m_guid;
 
-            pObject = (object)y.m_guid;
             // Ordering follows Guid.CompareTo, which compares the Guid's fields in turn. That is
             // not the array order of the ToByteArray bytes, so sorting by bytes gives a different
             // order.
@@ -453,9 +451,8 @@ namespace DordeZa.Data.GeoDataTypes
         //
         public static bool operator >=(GeoDataGuid x, GeoDataGuid y)
         {
-            object pObject = null;
+            object pObject = y.m_guid;
 
-            pObject = (object)y.m_guid;
             // Uses the same field-by-field ordering as >, so >= holds exactly when > or == holds.
             if (x.m_guid.CompareTo(pObject) >= 0)
             {
@@ -479,9 +476,8 @@ namespace DordeZa.Data.GeoDataTypes
         //
         public static bool operator <(GeoDataGuid x, GeoDataGuid y)
         {
-            object pObject = null;
+            object pObject = y.m_guid;
 
-            pObject = (object)y.m_guid;
             if (x.m_guid.CompareTo(pObject) < 0)
             {
                 return true;
@@ -504,9 +500,8 @@ namespace DordeZa.Data.GeoDataTypes
         //
         public static bool operator <=(GeoDataGuid x, GeoDataGuid y)
         {
-            object pObject = null;
+            object pObject = y.m_guid;
 
-            pObject = (object)y.m_guid;
             if (x.m_guid.CompareTo(pObject) <= 0)
             {
                 return true;

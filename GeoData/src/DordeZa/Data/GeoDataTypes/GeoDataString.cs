@@ -101,10 +101,9 @@ namespace DordeZa.Data.GeoDataTypes
         //
         public XmlSchema GetSchema()
         {
-            XmlSchema xsm = null;
             // IXmlSerializable expects null here. The XML layout is set by ReadXml and WriteXml
             // alone.
-            return xsm;
+            return null;
         }
 
         //
@@ -130,7 +129,6 @@ namespace DordeZa.Data.GeoDataTypes
                 reader.Read();
             }
 
-            strName = reader.LocalName;
             // The text of the value element is stored as read, with its whitespace kept. The
             // outer end tag is read too, so the caller goes on with the next node.
             m_gdbString = reader.ReadElementString();
@@ -471,9 +469,8 @@ namespace DordeZa.Data.GeoDataTypes
         //
         public static bool operator >(GeoDataString x, GeoDataString y)
         {
-            object objY = null;
+            object objY = y.m_gdbString;
 
-            objY = (object)y.m_gdbString;
             // Ordering uses string.CompareTo, which is culture-sensitive with the current culture,
             // while == is ordinal. Under an English culture "a" < "B" holds here, although 'a'
             // (97) comes after 'B' (66) by code. For strings the culture treats as equal, both <=
@@ -500,9 +497,8 @@ namespace DordeZa.Data.GeoDataTypes
         //
         public static bool operator >=(GeoDataString x, GeoDataString y)
         {
-            object objY = null;
+            object objY = y.m_gdbString;
 
-            objY = (object)y.m_gdbString;
             // Uses the same culture-sensitive comparison and null rules as >.
             if (x.m_gdbString.CompareTo(objY) >= 0)
             {
@@ -526,9 +522,8 @@ namespace DordeZa.Data.GeoDataTypes
         //
         public static bool operator <(GeoDataString x, GeoDataString y)
         {
-            object objY = null;
+            object objY = y.m_gdbString;
 
-            objY = (object)y.m_gdbString;
             // Uses the same culture-sensitive comparison and null rules as >.
             if (x.m_gdbString.CompareTo(objY) < 0)
             {
@@ -552,9 +547,8 @@ namespace DordeZa.Data.GeoDataTypes
         //
         public static bool operator <=(GeoDataString x, GeoDataString y)
         {
-            object objY = null;
+            object objY = y.m_gdbString;
 
-            objY = (object)y.m_gdbString;
             // Uses the same culture-sensitive comparison and null rules as >.
             if (x.m_gdbString.CompareTo(objY) <= 0)
             {
