@@ -18,18 +18,18 @@ namespace FileGDBProviderTest
     /// </summary>
     public static bool TestFeatureDatasets()
     {
-      string conString = @"C:\FileGDBProvider\data\FeatureDatasets\FeatureDatasets.gdb";
+      string gdbPath = @"C:\FileGDBProvider\data\FeatureDatasets\FeatureDatasets.gdb";
       try
       {
         // The delete fails when no database exists yet; ignoring it lets creation proceed either
         // way.
         try
         {
-          FileGDBConnection.DeleteGeodatabase(conString);
+          FileGDBConnection.DeleteGeodatabase(gdbPath);
         }
         catch
         { }
-        FileGDBConnection.CreateGeodatabase(conString);
+        FileGDBConnection.CreateGeodatabase(gdbPath);
       }
       catch (FileGDBException fileGDBException)
       {
@@ -50,7 +50,7 @@ namespace FileGDBProviderTest
         reader.Close();
         streamRead.Close();
 
-        string connStr = "database=" + conString + ";";
+        string connStr = "database=" + gdbPath + ";";
         fileGDBConnection = new FileGDBConnection(connStr);
         try
         {

@@ -21,16 +21,16 @@ namespace FileGDBProviderTest
     {
       // A plain path: the delete and create calls take one, and only the connection needs the
       // Database= prefix.
-      string conString = @"C:\FileGDBProvider\data\TableSchema\TableSchemaDemo.gdb";
+      string gdbPath = @"C:\FileGDBProvider\data\TableSchema\TableSchemaDemo.gdb";
 
-      FileGDBConnection fileGDBConnection = new FileGDBConnection("Database=" + conString);
+      FileGDBConnection fileGDBConnection = new FileGDBConnection("Database=" + gdbPath);
       try
       {
         fileGDBConnection.Open();
         // The open connection points at the database being deleted and is replaced by the one
         // CreateGeodatabase returns.
-        FileGDBConnection.DeleteGeodatabase(conString);
-        fileGDBConnection = FileGDBConnection.CreateGeodatabase(conString);
+        FileGDBConnection.DeleteGeodatabase(gdbPath);
+        fileGDBConnection = FileGDBConnection.CreateGeodatabase(gdbPath);
       }
       catch (FileGDBException fileGDBException)
       {
@@ -38,7 +38,7 @@ namespace FileGDBProviderTest
         if (fileGDBException.ErrorCode == -2147024893)
         {
           Console.WriteLine("FileGDB does not exist");
-          fileGDBConnection = FileGDBConnection.CreateGeodatabase(conString);
+          fileGDBConnection = FileGDBConnection.CreateGeodatabase(gdbPath);
         }
         else
           Console.WriteLine(fileGDBException.Message);
@@ -57,24 +57,24 @@ namespace FileGDBProviderTest
         Console.WriteLine("The streets table has been created.");
 
         // Add a new field 'StreetType' to the Streets table.
-        Field irregularTermField = CreateStreetsTableTypeField();
+        Field streetTypeField = CreateStreetsTableTypeField();
         FileGDBCommand selectCmd = new FileGDBCommand("Select * from Streets", fileGDBConnection);
         FileGDBDataReader fileGDBReader = selectCmd.ExecuteReader() as FileGDBDataReader;
         // Schema changes go through a reader opened on the table, not through the connection.
-        fileGDBReader.AddField(irregularTermField);
+        fileGDBReader.AddField(streetTypeField);
 
         //Test AlterFields
-        irregularTermField.AliasName = "StreetType";
+        streetTypeField.AliasName = "StreetType";
         // The field is matched by Name, so only the alias changes here.
-        fileGDBReader.AlterField(irregularTermField);
+        fileGDBReader.AlterField(streetTypeField);
 
         //Test DeleteFields
         fileGDBReader.DeleteField("SpeedLimit");
 
         //Test AddIndex
-        Index irregularTermsIndex = CreateStreetsTableTypeIndex();
+        Index streetTypeIndex = CreateStreetsTableTypeIndex();
         // Must follow AddField, since the index covers StreetType.
-        fileGDBReader.AddIndex(irregularTermsIndex);
+        fileGDBReader.AddIndex(streetTypeIndex);
 
         //Test EnableSubType
         Subtype trunkHighwaySubtype = CreateSubtypeDefinition();
@@ -103,7 +103,7 @@ namespace FileGDBProviderTest
     /// </summary>
     public static Field CreateStreetsTableTypeField()
     {
-      Field Field = new Field
+      Field field = new Field
       {
         Name = "StreetType",
         Type = esriFieldType.esriFieldTypeInteger,
@@ -115,7 +115,7 @@ namespace FileGDBProviderTest
         ModelName = "night",
         DefaultValue = 1
       };
-      return Field;
+      return field;
     }
 
     public static Index CreateStreetsTableTypeIndex()
