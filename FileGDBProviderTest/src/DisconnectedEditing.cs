@@ -30,10 +30,10 @@ namespace FileGDBProviderTest
       GeoDataSet geoDataSet = new GeoDataSet("TEST");
       fileGDBDataAdapter.Fill(geoDataSet);
       // Only the data is written here, so the copy below must infer its schema from the XML.
-      IXmlSerializable schemaXML = geoDataSet as IXmlSerializable;
+      IXmlSerializable serializableDataSet = geoDataSet as IXmlSerializable;
       FileStream writer = new FileStream(@"C:\FileGDBProvider\points.xml", FileMode.Create);
       XmlWriter xmlWriter = XmlWriter.Create(writer);
-      schemaXML.WriteXml(xmlWriter);
+      serializableDataSet.WriteXml(xmlWriter);
       xmlWriter.Flush();
       writer.Close();
 
@@ -91,7 +91,7 @@ namespace FileGDBProviderTest
       // Clearing and then AcceptChanges empties the table without leaving pending deletes for the
       // next Update.
       geoDataFeatureClass3.Features.Clear();
-      (geoDataFeatureClass3 as System.Data.DataTable).AcceptChanges();
+      geoDataFeatureClass3.AcceptChanges();
 
       double X = -117.4; double Y = 33.65;
       double X1 = -116.8; double Y1 = 33.86;

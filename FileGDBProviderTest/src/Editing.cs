@@ -1,7 +1,5 @@
 namespace FileGDBProviderTest
 {
-  using System.Data;
-
   using Proxies;
 
   using DordeZa.Data;
@@ -57,7 +55,7 @@ namespace FileGDBProviderTest
       // Clearing then accepting leaves no pending deletes, so the spatial Fill starts from an
       // empty table.
       geoDataFeatureClass.Features.Clear();
-      ((DataTable)geoDataFeatureClass).AcceptChanges();
+      geoDataFeatureClass.AcceptChanges();
 
       double X = -117.4; double Y = 33.65;
       double X1 = -116.8; double Y1 = 33.86;
