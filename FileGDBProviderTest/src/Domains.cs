@@ -46,11 +46,11 @@ namespace FileGDBProviderTest
         codedDomain.FieldType = esriFieldType.esriFieldTypeInteger;
         codedDomain.DomainName = "SpeedLimit";
         codedDomain.Description = "SpeedLimit decription domain";
-        CodedValue cvalue = new CodedValue();
-        cvalue.Name = "Test2"; cvalue.Code = 1;
-        List<CodedValue> cvlist = new List<CodedValue>();
-        cvlist.Add(cvalue);
-        codedDomain.CodedValues = cvlist.ToArray();
+        CodedValue codedValue = new CodedValue();
+        codedValue.Name = "Test2"; codedValue.Code = 1;
+        List<CodedValue> codedValues = new List<CodedValue>();
+        codedValues.Add(codedValue);
+        codedDomain.CodedValues = codedValues.ToArray();
         // Read back after creation to confirm the domain was stored.
         fileGDBConnection.CreateDomain(codedDomain);
         Domain gotDomain = fileGDBConnection.GetDomainDefinition("SpeedLimit");

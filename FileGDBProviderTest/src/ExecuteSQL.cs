@@ -37,15 +37,15 @@ namespace FileGDBProviderTest
           String columnName = schemaRow["ColumnName"] as String;
           int fieldIndex = fileGDBDataReader.GetOrdinal(columnName);
 
-          object o; // The actual object read from row.
+          object value; // The actual object read from row.
           if (dataType == typeof(System.Int16))
-            o = fileGDBDataReader.GetInt16(fieldIndex);
+            value = fileGDBDataReader.GetInt16(fieldIndex);
           else if (dataType == typeof(System.Int32))
-            o = fileGDBDataReader.GetInt32(fieldIndex);
+            value = fileGDBDataReader.GetInt32(fieldIndex);
           else if (dataType == typeof(GeoDataString))
-            o = fileGDBDataReader.GetString(fieldIndex);
+            value = fileGDBDataReader.GetString(fieldIndex);
           else if (dataType == typeof(System.Guid))
-            o = fileGDBDataReader.GetGuid(fieldIndex);
+            value = fileGDBDataReader.GetGuid(fieldIndex);
 
           else if (dataType.GetInterface("IGeometry") == typeof(IGeometry))
           {
@@ -70,7 +70,7 @@ namespace FileGDBProviderTest
                 break;
 
               case GeometryType.GeometryTypeMultiPatch:
-                MultiPatch multiPatchType = geom as MultiPatch;
+                MultiPatch multiPatch = geom as MultiPatch;
                 break;
             }
 

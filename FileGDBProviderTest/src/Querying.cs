@@ -86,18 +86,18 @@ namespace FileGDBProviderTest
       }
 
       // Box spans 2 degrees each way: X from -66 to -64, Y from 46 to 48.
-      Envelope slc = new Envelope();
-      slc.XMin = -66;
-      slc.YMin = 46;
-      slc.XMax = -64;
-      slc.YMax = 48;
+      Envelope envelope = new Envelope();
+      envelope.XMin = -66;
+      envelope.YMin = 46;
+      envelope.XMax = -64;
+      envelope.YMax = 48;
       GeoDataSpatialParameter spatialParam = new GeoDataSpatialParameter();
       spatialParam.GeoDataType = GeoDataType.Geometry;
       spatialParam.SourceColumn = "Shape";
       // The spatial filter travels as a command parameter, not in the SQL text, and keeps rows
       // whose Shape intersects the box.
       spatialParam.SpatialRelType = SpatialRelType.SpatialRelIntersects;
-      spatialParam.Value = slc;
+      spatialParam.Value = envelope;
 
       string selectCmd = "Select Name from Cities;";
       FileGDBCommand fileGDBCommand = new FileGDBCommand(selectCmd, fileGDBConnection);
