@@ -31,11 +31,11 @@ namespace FileGDBProviderTest
       fileGDBDataAdapter.Fill(geoDataSet);
       // Only the data is written here, so the copy below must infer its schema from the XML.
       IXmlSerializable serializableDataSet = geoDataSet as IXmlSerializable;
-      FileStream writer = new FileStream(@"C:\FileGDBProvider\points.xml", FileMode.Create);
-      XmlWriter xmlWriter = XmlWriter.Create(writer);
+      FileStream fileStream = new FileStream(@"C:\FileGDBProvider\points.xml", FileMode.Create);
+      XmlWriter xmlWriter = XmlWriter.Create(fileStream);
       serializableDataSet.WriteXml(xmlWriter);
       xmlWriter.Flush();
-      writer.Close();
+      fileStream.Close();
 
       XmlTextReader xmlReader = new XmlTextReader(@"C:\FileGDBProvider\points.xml");
       GeoDataSet newGeoDataSet = new GeoDataSet("TESTCopy");
@@ -63,12 +63,12 @@ namespace FileGDBProviderTest
         File.Delete(@"C:\FileGDBProvider\pointsDiffGram.xml");
       // The file was deleted just above, so OpenOrCreate always starts from an empty file and no
       // stale tail remains.
-      writer = new FileStream(@"C:\FileGDBProvider\pointsDiffGram.xml", FileMode.OpenOrCreate);
-      xmlWriter = XmlWriter.Create(writer);
+      fileStream = new FileStream(@"C:\FileGDBProvider\pointsDiffGram.xml", FileMode.OpenOrCreate);
+      xmlWriter = XmlWriter.Create(fileStream);
       // DiffGram keeps row states, so the new feature arrives in the copy as an added row that
       // Update can insert.
-      geoDataSet.WriteXml(writer, System.Data.XmlWriteMode.DiffGram);
-      writer.Close();
+      geoDataSet.WriteXml(fileStream, System.Data.XmlWriteMode.DiffGram);
+      fileStream.Close();
       xmlReader = new XmlTextReader(@"C:\FileGDBProvider\pointsDiffGram.xml");
       newGeoDataSet.ReadXml(xmlReader, System.Data.XmlReadMode.DiffGram);
       xmlReader.Close();

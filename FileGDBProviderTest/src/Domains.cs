@@ -71,12 +71,9 @@ namespace FileGDBProviderTest
       }
       catch (FileGDBException fileGDBException)
       {
-        FileGDBErrorCollection errors = fileGDBException.Errors;
-        foreach (FileGDBError error in errors)
+        foreach (FileGDBError error in fileGDBException.Errors)
         {
-          String errorMessage = error.Message;
-          int errorCode = error.ErrorCode;
-          Console.WriteLine(errorMessage + errorCode);
+          Console.WriteLine(error.Message + error.ErrorCode);
         }
         return false;
       }
