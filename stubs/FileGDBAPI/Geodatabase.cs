@@ -70,8 +70,8 @@ namespace FileGDBAPI
             foreach (string f in Directory.GetFiles(Dir, "*" + Store.DefExt))
             {
                 XElement root = Store.Load(f).Root;
-                string cp = Store.Val(root, "CatalogPath");
-                if (Store.Eq(cp, p) || Store.Eq(cp, "\\" + p) || Store.Eq(Store.Val(root, "Name"), name)) return f;
+                string catalogPath = Store.Val(root, "CatalogPath");
+                if (Store.Eq(catalogPath, p) || Store.Eq(catalogPath, "\\" + p) || Store.Eq(Store.Val(root, "Name"), name)) return f;
             }
             return null;
         }
@@ -122,8 +122,8 @@ namespace FileGDBAPI
                 string prefix = "";
                 if (!string.IsNullOrEmpty(parent) && parent != "\\")
                 {
-                    string pf = s.FindDef(parent);
-                    XElement p = pf == null ? null : Store.Load(pf).Root;
+                    string parentFile = s.FindDef(parent);
+                    XElement p = parentFile == null ? null : Store.Load(parentFile).Root;
                     if (p == null || Store.Val(p, "DatasetType") != "esriDTFeatureDataset"
                         && !((string)p.Attribute(Store.Xsi + "type") ?? "").EndsWith("DEFeatureDataset")) return Hr.ParentNotFound;
                     prefix = Store.Val(p, "CatalogPath") ?? "\\" + Store.Val(p, "Name");
