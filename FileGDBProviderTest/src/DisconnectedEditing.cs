@@ -30,12 +30,12 @@ namespace FileGDBProviderTest
       GeoDataSet geoDataSet = new GeoDataSet("TEST");
       fileGDBDataAdapter.Fill(geoDataSet);
       // Only the data is written here, so the copy below must infer its schema from the XML.
-      IXmlSerializable schemaXML = geoDataSet as IXmlSerializable;
-      FileStream writer = new FileStream(@"C:\FileGDBProvider\points.xml", FileMode.Create);
-      XmlWriter xmlWriter = XmlWriter.Create(writer);
-      schemaXML.WriteXml(xmlWriter);
+      IXmlSerializable serializableDataSet = geoDataSet as IXmlSerializable;
+      FileStream fileStream = new FileStream(@"C:\FileGDBProvider\points.xml", FileMode.Create);
+      XmlWriter xmlWriter = XmlWriter.Create(fileStream);
+      serializableDataSet.WriteXml(xmlWriter);
       xmlWriter.Flush();
-      writer.Close();
+      fileStream.Close();
 
       XmlTextReader xmlReader = new XmlTextReader(@"C:\FileGDBProvider\points.xml");
       GeoDataSet newGeoDataSet = new GeoDataSet("TESTCopy");
@@ -63,12 +63,12 @@ namespace FileGDBProviderTest
         File.Delete(@"C:\FileGDBProvider\pointsDiffGram.xml");
       // The file was deleted just above, so OpenOrCreate always starts from an empty file and no
       // stale tail remains.
-      writer = new FileStream(@"C:\FileGDBProvider\pointsDiffGram.xml", FileMode.OpenOrCreate);
-      xmlWriter = XmlWriter.Create(writer);
+      fileStream = new FileStream(@"C:\FileGDBProvider\pointsDiffGram.xml", FileMode.OpenOrCreate);
+      xmlWriter = XmlWriter.Create(fileStream);
       // DiffGram keeps row states, so the new feature arrives in the copy as an added row that
       // Update can insert.
-      geoDataSet.WriteXml(writer, System.Data.XmlWriteMode.DiffGram);
-      writer.Close();
+      geoDataSet.WriteXml(fileStream, System.Data.XmlWriteMode.DiffGram);
+      fileStream.Close();
       xmlReader = new XmlTextReader(@"C:\FileGDBProvider\pointsDiffGram.xml");
       newGeoDataSet.ReadXml(xmlReader, System.Data.XmlReadMode.DiffGram);
       xmlReader.Close();
@@ -91,7 +91,7 @@ namespace FileGDBProviderTest
       // Clearing and then AcceptChanges empties the table without leaving pending deletes for the
       // next Update.
       geoDataFeatureClass3.Features.Clear();
-      (geoDataFeatureClass3 as System.Data.DataTable).AcceptChanges();
+      geoDataFeatureClass3.AcceptChanges();
 
       double X = -117.4; double Y = 33.65;
       double X1 = -116.8; double Y1 = 33.86;
