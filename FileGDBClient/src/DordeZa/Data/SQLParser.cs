@@ -60,7 +60,7 @@ namespace DordeZa.Data
             }
         }
 
-        public int get_SQLCount(StatementType sType)
+        public int GetSQLCount(StatementType sType)
         {
             int nCount;
             if (sType == StatementType.Select)
@@ -87,7 +87,7 @@ namespace DordeZa.Data
             return nCount;
         }
 
-        public ArrayList get_StatementsByType(StatementType sType)
+        public ArrayList GetStatementsByType(StatementType sType)
         {
             if (sType == StatementType.Select)
             {
@@ -109,7 +109,7 @@ namespace DordeZa.Data
             return null;
         }
 
-        public string get_Tables(StatementType sType, int index)
+        public string GetTables(StatementType sType, int index)
         {
             SQLStatement statement = null;
             if (sType == StatementType.Select)
@@ -149,10 +149,10 @@ namespace DordeZa.Data
             return new string(statement.m_pTables.ToCharArray());
         }
 
-        public string get_Columns(StatementType sType, int index)
+        public string GetColumns(StatementType sType, int index)
         {
             SQLStatement statement = null;
-            // Unlike get_Tables there is no bounds check, so an index outside the range throws
+            // Unlike GetTables there is no bounds check, so an index outside the range throws
             // ArgumentOutOfRangeException.
             if (sType == StatementType.Select)
             {
@@ -174,7 +174,7 @@ namespace DordeZa.Data
             return new string(statement.m_pColumns.ToCharArray());
         }
 
-        public string get_WhereClause(StatementType sType, int index)
+        public string GetWhereClause(StatementType sType, int index)
         {
             SQLStatement statement = null;
             if (sType == StatementType.Select)

@@ -30,10 +30,10 @@ namespace DordeZa.Data.FileGDBClient
 			m_rowsAffected = -1;
 			foreach (StatementType sType in new StatementType[] { StatementType.Insert, StatementType.Update, StatementType.Delete })
 			{
-				if (parser.get_SQLCount(sType) > 0)
+				if (parser.GetSQLCount(sType) > 0)
 				{
 					m_rowsAffected = Math.Max(m_rowsAffected, 0);
-					this.TransferChanges(m_pConnection.GetWorkspacePtr(), parser.get_StatementsByType(sType), sType);
+					this.TransferChanges(m_pConnection.GetWorkspacePtr(), parser.GetStatementsByType(sType), sType);
 				}
 			}
 			return m_rowsAffected;

@@ -185,9 +185,9 @@ private unsafe void SetupReaderState()
         FileGDBGlue.ReleaseTable(pGDB, m_pTable);
         m_pTable = null;
     }
-    string tableName = m_pSQLParser.get_Tables(StatementType.Select, m_currentResult);
-    string columns = m_pSQLParser.get_Columns(StatementType.Select, m_currentResult);
-    string where = m_pSQLParser.get_WhereClause(StatementType.Select, m_currentResult);
+    string tableName = m_pSQLParser.GetTables(StatementType.Select, m_currentResult);
+    string columns = m_pSQLParser.GetColumns(StatementType.Select, m_currentResult);
+    string where = m_pSQLParser.GetWhereClause(StatementType.Select, m_currentResult);
     m_pTable = FileGDBGlue.OpenTable(pGDB, tableName);
 
     m_pDETable = GdbInterop.GetDETable(m_pTable);

@@ -969,7 +969,7 @@ internal   void Init(System.Data.IDbConnection pConnection, string pCommandText,
     m_pSQLParser.Parse( );
 
     // Only Select statements count toward the results this reader can step through.
-    m_sqlCount = m_pSQLParser.get_SQLCount(StatementType.Select);
+    m_sqlCount = m_pSQLParser.GetSQLCount(StatementType.Select);
 
     // With no Select statement, SetupReaderState is not called and the reader keeps its
     // constructed defaults.
